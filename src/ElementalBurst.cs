@@ -1,0 +1,53 @@
+using UnityEngine;
+
+public class ElementalBurst : MonoBehaviour {
+
+    public float lifetime;
+
+    public GameObject debuff;
+
+    private float count;
+    private float count2;
+    private bool activ;
+    private Collider col;
+
+    public float customSpawTime;
+    private float swapTime;
+
+    // Use this for initialization
+    void Start () {
+        activ = true;
+        col = GetComponent<Collider>();
+
+        // The collider flips every swapTime seconds, 0.2 s by default: on for 0.2 s, off for 0.2
+        // s, so contact can register anew.
+        swapTime = customSpawTime > 0 ? customSpawTime : 0.2f;
+    }
+	
+	// Update is called once per frame
+	void Update () {
+        if (!activ) return;
+
+        count += Time.deltaTime;
+        if (count >= lifetime)
+        {
+            // After lifetime the flipping stops and the collider stays in whichever state it last
+            // had.
+            activ = false;
+        }
+
+        count2 += Time.deltaTime;
+        if (count2 >= swapTime)
+        {
+            col.enabled = !col.enabled;
+            count2 = 0;
+        }
+    }
+
+    void OnTriggerEnter (Collider other) {
+        if (debuff && other.CompareTag("Hero")) {
+            GameObject x = Instantiate(debuff,Vector3.zero,Quaternion.identity) as GameObject;
+            x.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0, 3);
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class FollowObject : MonoBehaviour {
+
+    Vector3 offset;
+    Transform target;
+    public bool useLerp;
+    public float smoothing;
+
+    public GameObject vfx;
+
+    void LateUpdate() {
+        if (target) {
+            if (useLerp) {
+                // In lerp mode the offset is ignored and the follower closes in on the target's
+                // exact position.
+                transform.position = Vector3.Lerp(transform.position, target.position, smoothing * Time.deltaTime);
+            }
+            else {
+                transform.position = target.position + offset;
+            }
+            
+        }
+        else {
+            // The follower destroys itself as soon as its target is gone.
+            Destroy(gameObject);
+        }
+    }
+
+    public void SetTarget(Transform x) {
+        target = x;
+    }
+
+    public void SetTarget(Transform x, Vector3 ofs) {
+        target = x;
+        offset = ofs;
+    }
+
+    public void SpawnVFX() {
+        if (vfx) {
+            Instantiate(vfx, transform.position, Quaternion.identity);
+        }
+    }
+}
