@@ -64,7 +64,7 @@ public class ConsumableGUIButton : MonoBehaviour
     {
         con = gdm.LoadConsumableData();
 
-        if (slot == ConsumeSlot.slotA)
+        if (slot == ConsumeSlot.A)
         {
             item = con.slotA;
             amt = con.amountA;

@@ -19,7 +19,7 @@ public class DebuffManager : MonoBehaviour
     {
         switch (type)
         {
-            case Debuff.Burn:
+            case Debuff.burn:
                 GameObject burnGo = Instantiate(debuf, Vector3.zero, Quaternion.identity) as GameObject;
                 burnGo.GetComponent<DebuffScript>().StartBurn(target, duration, amount);
                 break;

@@ -55,7 +55,7 @@ public class EnemyAI_Basic : EnemyAI
 	}
 	void Update ()
 	{
-		if(manager.state == GameManager.gameState.Dungeon)
+		if(manager.state == GAME_STATE.PLAYING)
 		{
 		if(target == null)
 		target = ActivePlayer.instance.transform;

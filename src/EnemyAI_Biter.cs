@@ -60,7 +60,7 @@ public class EnemyAI_Biter : EnemyAI {
 	
 	// Update is called once per frame
 	void Update () {
-        if (manager.state == GAME_STATE.PLAY) {
+        if (manager.state == GAME_STATE.PLAYING) {
 
             if (target == null) {
                 target = ActivePlayer.instance.transform;

@@ -58,7 +58,7 @@ public class EnemyAI_DemonMarch : EnemyAI {
     }
     
     void Update () {
-        if(manager.state == GAME_STATE.PLAY)
+        if(manager.state == GAME_STATE.PLAYING)
         {
 
             // The soldier stays idle until SetLine assigns a target. It never falls back to the

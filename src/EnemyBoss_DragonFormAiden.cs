@@ -94,7 +94,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
     // Update is called once per frame
     private void Update()
     {
-        if (manager.state != GAME_STATE.PLAY)
+        if (manager.state != GAME_STATE.PLAYING)
         {
             return;
         }

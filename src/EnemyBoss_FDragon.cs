@@ -59,7 +59,7 @@ public class EnemyBoss_FDragon : EnemyAI {
 	// Update is called once per frame
 	void Update ()
 	{
-		if (manager.state != GAME_STATE.PLAY)
+		if (manager.state != GAME_STATE.PLAYING)
 			return;
 		
 		if (target == null)

@@ -49,7 +49,7 @@ public class EnemyBoss_Gigan : EnemyAI
     void Update()
     {
         //Is the game isn't over should enemy just idle.
-        if (manager.state == State.Ongoing)
+        if (manager.state == GAME_STATE.PLAYING)
         {
             if (target == null)
             {

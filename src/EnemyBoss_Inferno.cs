@@ -79,7 +79,7 @@ public class EnemyBoss_Inferno : EnemyAI {
 		
 	void MeleeMovement ()
 	{
-		if (manager.state != GAME_STATE.PLAY)
+		if (manager.state != GAME_STATE.PLAYING)
 			return;
 
 		if (target == null)

@@ -9,7 +9,7 @@ public enum GAME_STATE
 }
 
 public enum SUPPORT_BUFF {
-    none, move_speed, attack_speed
+    none, move_speed, attack_speed, defense
 }
 
 public class GameManager : MonoBehaviour
@@ -220,9 +220,9 @@ public class GameManager : MonoBehaviour
 
     void Update()
     {
-        // The stage clock counts unscaled time only while the state is HOLD; it is reset to zero
-        // when the hero first spawns and is read as the clear time.
-        if (state == GAME_STATE.HOLD) {
+        // The stage clock counts unscaled time only while the stage is played (PLAYING); it is reset
+        // to zero when the hero first spawns and is read as the clear time.
+        if (state == GAME_STATE.PLAYING) {
             timeLoaded += Time.unscaledDeltaTime;
         }
 

@@ -273,10 +273,10 @@ public class InventoryManager : MonoBehaviour {
 			case Options.ATK:
 				// Weapons only roll ATK and other gear only rolls DEF, so either roll maps to the
 				// one allowed for the type.
-				if(e.type != ArmorType.Weapons) opt = Options.DEF;
+				if(e.type != EquipmentType.weapon) opt = Options.DEF;
 				break;
 			case Options.DEF:
-				if(e.type == ArmorType.Weapons) opt = Options.ATK;
+				if(e.type == EquipmentType.weapon) opt = Options.ATK;
 				break;
 			default:
 				break;

@@ -470,8 +470,8 @@ public class PlayerStatus : MonoBehaviour
         //increase all attribute by 1
         IncreaseAllAttribute();
         //increase level
-        maxExp = gdm.expTable.table[level - 1].nextLevelExp;
         level++;
+        if (level < maxLevel) maxExp = gdm.expTable.table[level - 1].nextLevelExp;
         attributes.level = level;
         gdm.DataUpdated();
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class EnemyThrowingAxe : MonoBehaviour {
+public class EnemyBomb : MonoBehaviour {
 
     public GameObject core;
     public float lobHeight = 4f;

@@ -1,0 +1,4 @@
+public enum AttackType
+{
+    slash, blow
+}

@@ -1,0 +1,4 @@
+public enum Blacksmith
+{
+    closed, upgrade, appraise, socket, transcend, dismantle, craft
+}

@@ -1,0 +1,4 @@
+public enum ButtonEvent
+{
+    login, openAchivment, openLeaderboard
+}

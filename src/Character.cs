@@ -1,0 +1,4 @@
+public enum Character
+{
+    Alaster, Edna, Louisa, Soul, Gate
+}

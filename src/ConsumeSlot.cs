@@ -1,0 +1,4 @@
+public enum ConsumeSlot
+{
+    A, B
+}

@@ -1,0 +1,4 @@
+public enum CwBodyPart
+{
+    leftHand, rightHand, tail, other
+}

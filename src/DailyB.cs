@@ -1,0 +1,4 @@
+public enum DailyB
+{
+    infinity, chaotic, march, treasure
+}

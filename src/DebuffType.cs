@@ -1,0 +1,4 @@
+public enum DebuffType
+{
+    none, burn, freeze, poison, paralyze, silence
+}

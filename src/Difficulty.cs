@@ -1,0 +1,4 @@
+public enum Difficulty
+{
+    normal, hard, hell, abyss
+}

@@ -1,0 +1,4 @@
+public enum DropItemType
+{
+    gold, ruby, item, lifeorb, redpot, blupot
+}

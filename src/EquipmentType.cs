@@ -1,0 +1,4 @@
+public enum EquipmentType
+{
+    armor, glove, shoes, weapon
+}

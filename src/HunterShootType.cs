@@ -1,0 +1,4 @@
+public enum HunterShootType
+{
+    Single, TriSpread, FiveSpread, Surround
+}

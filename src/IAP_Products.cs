@@ -1,0 +1,4 @@
+public enum IAP_Products
+{
+    premium, starter, wf_alaster
+}

@@ -1,0 +1,4 @@
+public enum ItemCategory
+{
+    equip, material, consume
+}

@@ -1,0 +1,4 @@
+public enum Languages
+{
+    english, spanish, portuguese, indonesia
+}

@@ -1,0 +1,4 @@
+public enum MenuNPC
+{
+    merchant, blacksmith, prizebox
+}

@@ -1,0 +1,4 @@
+public enum PetCombatType
+{
+    toNearest, toMaster, free
+}

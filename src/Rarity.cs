@@ -1,0 +1,4 @@
+public enum Rarity
+{
+    common, rare, epic
+}

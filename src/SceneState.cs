@@ -1,0 +1,4 @@
+public enum SceneState
+{
+    menu, mission
+}

@@ -1,0 +1,4 @@
+public enum ShurikenEnd
+{
+    destroy, ezPooling
+}

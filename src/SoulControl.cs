@@ -1,0 +1,55 @@
+using UnityEngine;
+
+/// <summary>
+/// Soul's control: keeps the skill values PlayerStatus builds, the move lock, and the awaken
+/// skill that turns the full rage gauge into rage mode with wings shown until it ends.
+/// </summary>
+public class SoulControl : CharacterControl {
+
+	// Read by EnemyHealth for Soul's damage boost.
+	[HideInInspector]
+	public PlayerStatus status;
+	public GameObject wings;
+	// Default skill values, stored once PlayerStatus has built them.
+	PlayerStatus.SkillData skillA, skillB, skillC, skillD;
+	bool skillsReady;
+	bool canMove = true;
+
+	void Awake()
+	{
+		status = GetComponent<PlayerStatus>();
+	}
+
+	public void AllSkillInitialized()
+	{
+		skillA = status.skillA;
+		skillB = status.skillB;
+		skillC = status.skillC;
+		skillD = status.skillD;
+		skillsReady = true;
+	}
+
+	/// <summary>
+	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
+	/// cleared so the button can't fire twice, and rage mode starts.
+	/// </summary>
+	public void BtnAwakenPressed()
+	{
+		GameManager.instance.UnreadyFury();
+		GameManager.instance.ActivateFury();
+		wings.SetActive(true);
+	}
+
+	/// <summary>
+	/// Called by PlayerStatus when rage mode ends.
+	/// </summary>
+	public void EndWings()
+	{
+		wings.SetActive(false);
+	}
+
+	public void EnableMove()
+	{
+		canMove = true;
+	}
+}

@@ -1,0 +1,9 @@
+// Stand-in for Google Play Games' BasicApi data-source choice.
+namespace GooglePlayGames.BasicApi
+{
+    public enum DataSource
+    {
+        ReadCacheOrNetwork,
+        ReadNetworkOnly
+    }
+}

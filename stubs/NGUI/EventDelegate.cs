@@ -1,0 +1,45 @@
+// Stand-in for NGUI's EventDelegate: a method picked in the inspector (target + name) or a callback, run in list order.
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public class EventDelegate
+{
+    public delegate void Callback();
+
+    MonoBehaviour mTarget;
+    string mMethodName;
+    Callback mCallback;
+
+    public EventDelegate(Callback call)
+    {
+        mCallback = call;
+    }
+
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        mTarget = target;
+        mMethodName = methodName;
+    }
+
+    public void Execute()
+    {
+        if (mCallback != null)
+        {
+            mCallback();
+        }
+        else if (mTarget != null)
+        {
+            MethodInfo m = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+            m.Invoke(mTarget, null);
+        }
+    }
+
+    public static void Execute(List<EventDelegate> list)
+    {
+        for (int i = 0; i < list.Count; i++)
+        {
+            list[i].Execute();
+        }
+    }
+}
