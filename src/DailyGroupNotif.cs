@@ -19,4 +19,10 @@ public class DailyGroupNotif : MonoBehaviour {
 		}
 		notifier.SetActive(true);
 	}
+
+	public void RemoveNotif (int i)
+	{
+		slots.Remove(i);
+		notifier.SetActive(slots.Count > 0);
+	}
 }
