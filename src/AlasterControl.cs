@@ -1,29 +1,26 @@
 using UnityEngine;
 
 /// <summary>
-/// Alaster's control: keeps the skill values PlayerStatus builds, the move lock, and the awaken
-/// skill that turns the full rage gauge into rage mode.
+/// Alaster's control: his four skills (Shield Blow, Power Stomp, Shield Rush, Hurricane) and the
+/// awaken skill that turns the full rage gauge into rage mode.
 /// </summary>
-public class AlasterControl : CharacterControl {
+public class AlasterControl : HeroControl {
 
-	PlayerStatus status;
-	// Default skill values, stored once PlayerStatus has built them.
-	PlayerStatus.SkillData skillA, skillB, skillC, skillD;
-	bool skillsReady;
-	bool canMove = true;
+	public AlasterShieldBlow shieldBlow;
+	public AlasterPowerStomp powerStomp;
+	public AlasterShieldRush shieldRush;
+	public AlasterHurricane hurricane;
 
-	void Awake()
+	protected override void Cast(int num, float damage, float critical)
 	{
-		status = GetComponent<PlayerStatus>();
-	}
-
-	public void AllSkillInitialized()
-	{
-		skillA = status.skillA;
-		skillB = status.skillB;
-		skillC = status.skillC;
-		skillD = status.skillD;
-		skillsReady = true;
+		Vector3 p = transform.position;
+		Quaternion r = transform.rotation;
+		switch (num) {
+			case 1: Instantiate(shieldBlow, p, r).SetDamage(transform, damage, critical); break;
+			case 2: Instantiate(powerStomp, p, r).SetDamage(transform, damage, critical); break;
+			case 3: Instantiate(shieldRush, p, r).SetDamage(transform, damage, critical); break;
+			case 4: Instantiate(hurricane, p, r).SetDamage(transform, damage, critical); break;
+		}
 	}
 
 	/// <summary>
@@ -34,10 +31,5 @@ public class AlasterControl : CharacterControl {
 	{
 		GameManager.instance.UnreadyFury();
 		GameManager.instance.ActivateFury();
-	}
-
-	public void EnableMove()
-	{
-		canMove = true;
 	}
 }

@@ -789,24 +789,24 @@ public class BlacksmithMenu : MonoBehaviour
     }
     icon.spriteName = e.id;
     nameL.text = e.m_name + " +" + e.enhanceLevel;
-    mainA.text = inventoryReference.OptionLabel(e.mainOption1.option, InventoryManager.GetEnhancedValue(e.mainOption1.value, e.enhanceLevel));
-    mainB.text = inventoryReference.OptionLabel(e.mainOption2.option, InventoryManager.GetEnhancedValue(e.mainOption2.value, e.enhanceLevel));
+    mainA.text = playerEquipReference.OptionLabel(e.mainOption1.option, InventoryManager.GetEnhancedValue(e.mainOption1.value, e.enhanceLevel));
+    mainB.text = playerEquipReference.OptionLabel(e.mainOption2.option, InventoryManager.GetEnhancedValue(e.mainOption2.value, e.enhanceLevel));
 
     //substat
     subA.text = string.Empty;
     if (IsMaxOptionValue(e.subOption1.option, e.subOption1.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subA.text = "[FF5555][MAX] ";
     else subA.text                                                                                                      = "[00ff00]";
-    subA.text += inventoryReference.OptionLabel(e.subOption1.option, e.subOption1.value);
+    subA.text += playerEquipReference.OptionLabel(e.subOption1.option, e.subOption1.value);
 
     subB.text = string.Empty;
     if (IsMaxOptionValue(e.subOption2.option, e.subOption2.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subB.text = "[FF5555][MAX] ";
     else subB.text                                                                                                      = "[00ff00]";
-    subB.text += inventoryReference.OptionLabel(e.subOption2.option, e.subOption2.value);
+    subB.text += playerEquipReference.OptionLabel(e.subOption2.option, e.subOption2.value);
 
     subC.text = string.Empty;
     if (IsMaxOptionValue(e.subOption3.option, e.subOption3.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subC.text = "[FF5555][MAX] ";
     else subC.text                                                                                                      = "[00ff00]";
-    subC.text += inventoryReference.OptionLabel(e.subOption3.option, e.subOption3.value);
+    subC.text += playerEquipReference.OptionLabel(e.subOption3.option, e.subOption3.value);
 
     SetLockableStats(e.rarity);
     baseRate  = GetUpgradeChance(e.enhanceLevel);
@@ -1202,24 +1202,24 @@ public class BlacksmithMenu : MonoBehaviour
     nameL.color    = GetRarityColor(e.rarity);
     icon.spriteName = e.id;
     nameL.text = e.m_name + " +" + e.enhanceLevel;
-    mainA.text = inventoryReference.OptionLabel(e.mainOption1.option, InventoryManager.GetEnhancedValue(e.mainOption1.value, e.enhanceLevel));
-    mainB.text = inventoryReference.OptionLabel(e.mainOption2.option, InventoryManager.GetEnhancedValue(e.mainOption2.value, e.enhanceLevel));
+    mainA.text = playerEquipReference.OptionLabel(e.mainOption1.option, InventoryManager.GetEnhancedValue(e.mainOption1.value, e.enhanceLevel));
+    mainB.text = playerEquipReference.OptionLabel(e.mainOption2.option, InventoryManager.GetEnhancedValue(e.mainOption2.value, e.enhanceLevel));
 
     //substat
     subA.text = string.Empty;
     if (IsMaxOptionValue(e.subOption1.option, e.subOption1.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subA.text = "[FF5555][MAX] ";
     else subA.text                                                                                                      = "[00ff00]";
-    subA.text += inventoryReference.OptionLabel(e.subOption1.option, e.subOption1.value);
+    subA.text += playerEquipReference.OptionLabel(e.subOption1.option, e.subOption1.value);
 
     subB.text = string.Empty;
     if (IsMaxOptionValue(e.subOption2.option, e.subOption2.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subB.text = "[FF5555][MAX] ";
     else subB.text                                                                                                      = "[00ff00]";
-    subB.text += inventoryReference.OptionLabel(e.subOption2.option, e.subOption2.value);
+    subB.text += playerEquipReference.OptionLabel(e.subOption2.option, e.subOption2.value);
 
     subC.text = string.Empty;
     if (IsMaxOptionValue(e.subOption3.option, e.subOption3.value, e.levelReq, e.mainOption1.value, e.enhanceLevel)) subC.text = "[FF5555][MAX] ";
     else subC.text                                                                                                      = "[00ff00]";
-    subC.text += inventoryReference.OptionLabel(e.subOption3.option, e.subOption3.value);
+    subC.text += playerEquipReference.OptionLabel(e.subOption3.option, e.subOption3.value);
     maxTranscend.SetActive(false);
     // Only gear with level requirement 60 at +20 or higher can be transcended. From +30 the max
     // banner replaces both the button and the notice.
@@ -1547,9 +1547,9 @@ public class BlacksmithMenu : MonoBehaviour
       // Inventory gear is read from the manager's stored JSON. Equipped gear is used directly.
       JsonUtility.FromJsonOverwrite(im.equipmentData[transBaseIndex], user);
     }
-    opts[0] = inventoryReference.OptionLabel(user.subOption1.option, user.subOption1.value);
-    opts[1] = inventoryReference.OptionLabel(user.subOption2.option, user.subOption2.value);
-    opts[2] = inventoryReference.OptionLabel(user.subOption3.option, user.subOption3.value);
+    opts[0] = playerEquipReference.OptionLabel(user.subOption1.option, user.subOption1.value);
+    opts[1] = playerEquipReference.OptionLabel(user.subOption2.option, user.subOption2.value);
+    opts[2] = playerEquipReference.OptionLabel(user.subOption3.option, user.subOption3.value);
   }
 
   public void TransRemoveMats()
@@ -2277,19 +2277,19 @@ public class BlacksmithMenu : MonoBehaviour
     s_nameL.color = rarColor;
     s_icon.spriteName = e.id;
     s_nameL.text = e.m_name + " +" + e.enhanceLevel;
-    s_iconA.spriteName = inventoryReference.JewelIcon(e.socket1.option);
+    s_iconA.spriteName = playerEquipReference.GetSocketJewelName(e.socket1.option);
     if (e.socket1.option != Options.None)
     {
-      s_slotA.text = inventoryReference.OptionLabel(e.socket1.option, e.socket1.value);
+      s_slotA.text = playerEquipReference.OptionLabel(e.socket1.option, e.socket1.value);
     }
     else
     {
       s_slotA.text = "[888888]empty socket slot";
     }
-    s_iconB.spriteName = inventoryReference.JewelIcon(e.socket2.option);
+    s_iconB.spriteName = playerEquipReference.GetSocketJewelName(e.socket2.option);
     if (e.socket2.option != Options.None)
     {
-      s_slotB.text = inventoryReference.OptionLabel(e.socket2.option, e.socket2.value);
+      s_slotB.text = playerEquipReference.OptionLabel(e.socket2.option, e.socket2.value);
     }
     else
     {
@@ -2568,8 +2568,8 @@ public class BlacksmithMenu : MonoBehaviour
     c_nameL.color       = rarColor;
     c_icon.spriteName   = e.id;
     c_nameL.text        = e.m_name;
-    c_mainA.text        = inventoryReference.OptionLabel(e.mainOption1.option, e.mainOption1.value);
-    c_mainB.text        = inventoryReference.OptionLabel(e.mainOption2.option, e.mainOption2.value);
+    c_mainA.text        = playerEquipReference.OptionLabel(e.mainOption1.option, e.mainOption1.value);
+    c_mainB.text        = playerEquipReference.OptionLabel(e.mainOption2.option, e.mainOption2.value);
     c_price.text        = string.Format("{0:0,0}", cost);
     c_setA.text         = string.Empty;
     c_setB.text         = string.Empty;

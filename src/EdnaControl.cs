@@ -1,32 +1,84 @@
+using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Edna's control: keeps the skill values PlayerStatus builds, her burn chance, the move lock,
-/// and Pyro Storm, her awaken skill that turns the full rage gauge into rage mode.
+/// Edna's control: her four fire skills on charge buttons (SkillButtonEdna), her burn chance, and
+/// Pyro Storm, her awaken skill that turns the full rage gauge into rage mode.
 /// </summary>
-public class EdnaControl : CharacterControl {
+public class EdnaControl : HeroControl {
 
 	// Chance that her hits burn; her first passive adds to it.
 	public float burnChance;
 
-	PlayerStatus status;
-	// Default skill values, stored once PlayerStatus has built them.
-	PlayerStatus.SkillData skillA, skillB, skillC, skillD;
-	bool skillsReady;
-	bool canMove = true;
+	public EdnaBurningField burningField;
+	public AlasterHurricane pyroWave;
+	public AlasterShieldRush flameRush;
+	public AlasterHurricane firestorm;
+	int charges;
 
-	void Awake()
+	public override void AllSkillInitialized()
 	{
-		status = GetComponent<PlayerStatus>();
+		base.AllSkillInitialized();
+		for (int i = 1; i <= 4; i++) {
+			if (Skill(i).level > 0) StartCoroutine(InitCharges(i));
+		}
 	}
 
-	public void AllSkillInitialized()
+	public override void UnlockSkillB()
 	{
-		skillA = status.skillA;
-		skillB = status.skillB;
-		skillC = status.skillC;
-		skillD = status.skillD;
-		skillsReady = true;
+		base.UnlockSkillB();
+		StartCoroutine(InitCharges(2));
+	}
+	public override void UnlockSkillC()
+	{
+		base.UnlockSkillC();
+		StartCoroutine(InitCharges(3));
+	}
+	public override void UnlockSkillD()
+	{
+		base.UnlockSkillD();
+		StartCoroutine(InitCharges(4));
+	}
+
+	/// <summary>
+	/// Waits for the end of the next frame, by which a button just shown has run its own setup; it
+	/// starts with one charge.
+	/// </summary>
+	IEnumerator InitCharges(int num)
+	{
+		yield return null;
+		yield return new WaitForEndOfFrame();
+		skillBtn[num - 1].GetComponent<SkillButtonEdna>().Init(Skill(num).cooldown);
+	}
+
+	protected override bool Ready(int num)
+	{
+		SkillButtonEdna sb = skillBtn[num - 1].GetComponent<SkillButtonEdna>();
+		if (!sb.IsReady()) HudManager.instance.PopCooldown(transform, 3f, sb.remainingTime);
+		return sb.IsReady();
+	}
+
+	/// <summary>
+	/// A cast spends every charge the button holds; each one adds the skill's damage in Cast.
+	/// </summary>
+	protected override void StartCooldown(int num, float cooldown)
+	{
+		SkillButtonEdna sb = skillBtn[num - 1].GetComponent<SkillButtonEdna>();
+		charges = sb.level;
+		sb.Use();
+	}
+
+	protected override void Cast(int num, float damage, float critical)
+	{
+		damage *= charges;
+		Vector3 p = transform.position;
+		Quaternion r = transform.rotation;
+		switch (num) {
+			case 1: Instantiate(burningField, p, r).SetDamage(transform, damage, critical); break;
+			case 2: Instantiate(pyroWave, p, r).SetDamage(transform, damage, critical); break;
+			case 3: Instantiate(flameRush, p, r).SetDamage(transform, damage, critical); break;
+			case 4: Instantiate(firestorm, p, r).SetDamage(transform, damage, critical); break;
+		}
 	}
 
 	/// <summary>
@@ -37,10 +89,5 @@ public class EdnaControl : CharacterControl {
 	{
 		GameManager.instance.UnreadyFury();
 		GameManager.instance.ActivateFury();
-	}
-
-	public void EnableMove()
-	{
-		canMove = true;
 	}
 }

@@ -23,6 +23,7 @@ public class HudManager : MonoBehaviour {
 	public Transform ruby;
 	public Transform guard;
 	public Transform resist;
+	public Transform bite;
 	// Needs an "icon" UISprite child and a "label" UILabel child.
 	public Transform item;
 
@@ -52,6 +53,14 @@ public class HudManager : MonoBehaviour {
 	public void PopCritical(Transform t, float offset, float dmg)
 	{
 		PopNumber(damageEnemy, t, offset, dmg, true);
+	}
+
+	/// <summary>
+	/// The crit effect at the target, played by CriticalFX.
+	/// </summary>
+	public void CritFx(Transform t, bool overrideTimeBreak, AttackType type)
+	{
+		CriticalFX.instance.Crit(t.position, overrideTimeBreak, type);
 	}
 
 	public void PopDamagePlayer(Transform t, float offset, float dmg)
@@ -108,6 +117,11 @@ public class HudManager : MonoBehaviour {
 	public void PopResist(Transform t, float offset)
 	{
 		Spawn(resist, t, offset);
+	}
+
+	public void PopBite(Transform t)
+	{
+		Spawn(bite, t, 3);
 	}
 
 	/// <summary>

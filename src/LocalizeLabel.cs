@@ -11,7 +11,7 @@ public class LocalizeLabel : MonoBehaviour {
 
     string lang;
 
-	void Start () {
+	public void Start () {
         lang = PlayerPrefs.GetString("lang");
         Localize();
 	}

@@ -1,29 +1,18 @@
 using UnityEngine;
 
 /// <summary>
-/// Louisa's control: keeps the skill values PlayerStatus builds, the move lock, and the awaken
-/// skill that turns the full rage gauge into rage mode.
+/// Louisa's control: her four strikes (each a LouisaAssassinate, live until its animation's
+/// EndSkill) and the awaken skill that turns the full rage gauge into rage mode.
 /// </summary>
-public class LouisaControl : CharacterControl {
+public class LouisaControl : HeroControl {
 
-	PlayerStatus status;
-	// Default skill values, stored once PlayerStatus has built them.
-	PlayerStatus.SkillData skillA, skillB, skillC, skillD;
-	bool skillsReady;
-	bool canMove = true;
+	public LouisaAssassinate[] strikes = new LouisaAssassinate[4];
 
-	void Awake()
+	protected override void Cast(int num, float damage, float critical)
 	{
-		status = GetComponent<PlayerStatus>();
-	}
-
-	public void AllSkillInitialized()
-	{
-		skillA = status.skillA;
-		skillB = status.skillB;
-		skillC = status.skillC;
-		skillD = status.skillD;
-		skillsReady = true;
+		// Her strikes roll their crit once for every hit.
+		bool crit = Random.Range(0, 100) <= critical;
+		Instantiate(strikes[num - 1], transform.position, transform.rotation).SetDamage(transform, damage, crit);
 	}
 
 	/// <summary>
@@ -34,10 +23,5 @@ public class LouisaControl : CharacterControl {
 	{
 		GameManager.instance.UnreadyFury();
 		GameManager.instance.ActivateFury();
-	}
-
-	public void EnableMove()
-	{
-		canMove = true;
 	}
 }

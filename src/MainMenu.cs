@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Controller of the menu scene; other scripts reach its windows through the instance, which is
@@ -9,11 +10,206 @@ public class MainMenu : MonoBehaviour {
 	public static MainMenu instance;
 
 	public InventoryGUI inventory;
+	public BlacksmithMenu blacksmithMenu;
 	public QuestViewer dqViewer;
 	public GameObject dailyGroupA;
+	public PlayerStatus charRef;
+	public PlayerStatusWindow statusWindow;
+	public GameObject cloudsave;
+	public GameObject defaultBtnSet;
+
+	[Header ("Panels")]
+	public GameObject skillWindow;
+	public GameObject costumeViewer;
+	public GameObject companion;
+	public GameObject message;
+	public GameObject boosters;
+	public GameObject redeem;
+	public GameObject achievement;
+	public GameObject prizeBox;
+	public GameObject prizeList;
+	public GameObject setting;
+	public GameObject worldMap;
+	public GameObject quitPrompt;
+	public GameObject dailyA;
+	public GameObject attendance;
+	public GameObject dBooster;
+	public GameObject dailyB;
+	public GameObject treasureChamber;
+	public GameObject demonMarch;
+	public GameObject chaoticDimension;
+
+	[Header ("NPCs")]
+	public GameObject blacksmith;
+	public GameObject merchant;
+	public Animator lea;
+
+	public Animator invFullNotif;
+	public UISlider petHunger;
+	public AudioClip spendClip;
+	AudioSource m_audio;
 
 	void Awake()
 	{
 		instance = this;
+		m_audio = gameObject.AddComponent<AudioSource>();
+	}
+
+	// Every price in the menus goes through these: too little refuses, otherwise the amount is
+	// taken at once.
+	public bool CanSpendGold(int amount)
+	{
+		GameDataManager gdm = GameDataManager.instance;
+		if (gdm.gold < amount)
+			return false;
+		gdm.UseGold(amount);
+		PlaySpendMoneyClip();
+		return true;
+	}
+
+	public bool CanSpendRuby(int amount)
+	{
+		GameDataManager gdm = GameDataManager.instance;
+		if (gdm.ruby < amount)
+			return false;
+		gdm.UseRuby(amount);
+		PlaySpendMoneyClip();
+		return true;
+	}
+
+	public void PlaySpendMoneyClip()
+	{
+		m_audio.PlayOneShot(spendClip);
+	}
+
+	public void InventoryFull()
+	{
+		invFullNotif.gameObject.SetActive(true);
+		invFullNotif.SetTrigger("go");
+	}
+
+	// Reached only from a paid purchase that includes premium.
+	public void PremiumActivated()
+	{
+		PlayerPrefs.SetInt("premium", 1);
+	}
+
+	public void FeedPet(int hunger)
+	{
+		petHunger.value = hunger / 100f;
+	}
+
+	// The stage named in "loadLevel" is started by the load scene.
+	public void StageProceed()
+	{
+		SceneManager.LoadScene("load");
+	}
+
+	#region NPCs
+	public void ShowButtons()
+	{
+		defaultBtnSet.SetActive(true);
+	}
+
+	public void HideButtons()
+	{
+		defaultBtnSet.SetActive(false);
+	}
+
+	public void ShowBlacksmith()
+	{
+		Open(blacksmith, ActiveMenu.blacksmith);
+	}
+
+	public void HideBlacksmith()
+	{
+		Close(blacksmith);
+	}
+
+	public void ShowMerchant()
+	{
+		Open(merchant, ActiveMenu.merchant);
+	}
+
+	public void HideMerchant()
+	{
+		Close(merchant);
+	}
+
+	public void AnimateLeaExit()
+	{
+		lea.SetTrigger("exit");
+	}
+	#endregion
+
+	#region Panels
+	// A panel opened from the hub is what the back button closes next.
+	void Open(GameObject panel, ActiveMenu menu)
+	{
+		panel.SetActive(true);
+		//M7 BackFunction.instance.SetActiveMenu(menu);
+	}
+
+	void Close(GameObject panel)
+	{
+		panel.SetActive(false);
+		//M7 BackFunction.instance.SetActiveMenu(ActiveMenu.none);
+	}
+
+	public void OpenQuitPrompt() { Open(quitPrompt, ActiveMenu.quit); }
+	public void OpenAttendance() { Open(attendance, ActiveMenu.attendance); }
+
+	public void CloseStatusWindow() { Close(statusWindow.gameObject); }
+	public void CloseSkillWindow() { Close(skillWindow); }
+	public void CloseInventory() { Close(inventory.gameObject); }
+	public void CloseMessage() { Close(message); }
+	public void CloseCloudSave() { Close(cloudsave); }
+	public void CloseBoosters() { Close(boosters); }
+	public void CloseRedeem() { Close(redeem); }
+	public void CloseAchievement() { Close(achievement); }
+	public void ClosePrizeBox() { Close(prizeBox); }
+	public void ClosePrizeList() { Close(prizeList); }
+	public void CloseSetting() { Close(setting); }
+	public void CloseWorldMap() { Close(worldMap); }
+	public void CloseQuitPrompt() { Close(quitPrompt); }
+	public void CloseDailyA() { Close(dailyA); }
+	public void CloseAttendance() { Close(attendance); }
+	public void CloseDBooster() { Close(dBooster); }
+	public void CloseDailyB() { Close(dailyB); }
+	public void CloseTreasureChamber() { Close(treasureChamber); }
+	public void CloseDemonMarch() { Close(demonMarch); }
+	public void CloseChaoticDimension() { Close(chaoticDimension); }
+
+	// The costume viewer stops the orbit while it is open.
+	public void CloseCostumeViewer()
+	{
+		Close(costumeViewer);
+		//M7 MouseOrbit.instance.EnableOrbit();
+	}
+
+	// DailyQuest refreshes the viewer only while it is open.
+	public void CloseQuest()
+	{
+		Close(dqViewer.gameObject);
+		DailyQuest.instance.OpenViewer(false);
+	}
+
+	// The pet selector hides the hub's buttons, so they come back with the menu's close.
+	public void CloseCompanion2()
+	{
+		Close(companion);
+		ShowButtons();
+	}
+	#endregion
+
+	// Saves the language key, then relocalises the labels and the dialogue database in place.
+	public void ChangeLanguage(string key)
+	{
+		PlayerPrefs.SetString("lang", key);
+		foreach (LocalizeLabel label in FindObjectsOfType<LocalizeLabel>())
+		{
+			label.Start();
+		}
+		ECLocalizer.instance.LoadDialogueDatabase();
 	}
 }

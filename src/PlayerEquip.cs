@@ -467,7 +467,7 @@ public class PlayerEquip : MonoBehaviour
 	/// prefix is an NGUI colour tag that tints socket options by jewel group. Options not listed,
 	/// including None, give an empty string.
 	/// </summary>
-	private string OptionLabel(Options opt, float val)
+	public string OptionLabel(Options opt, float val)
 	{
 		string result = string.Empty;
 		switch (opt)
@@ -642,7 +642,7 @@ public class PlayerEquip : MonoBehaviour
 	/// The three socket options of each group share one jewel sprite. Any other option gives an
 	/// empty sprite name.
 	/// </summary>
-	private string GetSocketJewelName(Options opt)
+	public string GetSocketJewelName(Options opt)
 	{
 		string result = string.Empty;
 		switch (opt)

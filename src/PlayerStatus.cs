@@ -478,7 +478,7 @@ public class PlayerStatus : MonoBehaviour
         //reset if max level
         if (level == maxLevel)
         {
-            attributes.exp = 0f;
+            attributes.exp = currentExp = 0f;
             gdm.DataUpdated();
         }
 

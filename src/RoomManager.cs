@@ -294,7 +294,7 @@ public class RoomManager : MonoBehaviour
 
 		// In boss rush, only the final wave counts as the boss fight and switches the music.
 		if(isBossRush){
-			if(currentWave < stage.roomData[currentRoom].waves.Length)
+			if(currentWave < stage.roomData[currentRoom].waves.Length - 1)
 				isBossFight = false;
 			else {
 				isBossFight = true;

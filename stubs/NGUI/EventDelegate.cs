@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
     public delegate void Callback();
@@ -10,6 +11,10 @@ public class EventDelegate
     MonoBehaviour mTarget;
     string mMethodName;
     Callback mCallback;
+
+    public EventDelegate()
+    {
+    }
 
     public EventDelegate(Callback call)
     {

@@ -19,9 +19,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             actor = GameObject.Find(GetParameterAs<string>(0, string.Empty)).transform;
             rotTarget = GetParameterAsFloat(1, 0.1f);
             rotTime = GetParameterAsFloat(2, 0.1f);
-            // The oncomplete callback is sent to the actor, not this command object, so Reached
-            // runs only if the actor's object receives that message.
-            iTween.RotateTo(actor.gameObject, iTween.Hash("y", rotTarget, "time", rotTime, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "Reached"));
+            iTween.RotateTo(actor.gameObject, iTween.Hash("y", rotTarget, "time", rotTime, "easetype", iTween.EaseType.easeOutQuad, "oncomplete", "Reached", "oncompletetarget", gameObject));
         }
 
         private void Reached()

@@ -23,7 +23,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // ends.
             originalPos = Camera.main.transform.position;
             duration = GetParameterAs<double>(0, 2d);
-            iTween.ShakePosition(Camera.main.gameObject, iTween.Hash("amount", magnitude, "time", duration, "oncomplete", "StopShake"));
+            iTween.ShakePosition(Camera.main.gameObject, iTween.Hash("amount", magnitude, "time", duration, "oncomplete", "StopShake", "oncompletetarget", gameObject));
         }
 
         private void StopShake()

@@ -19,7 +19,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // Stored so StopShake can put the camera back exactly.
             originalPos = Camera.main.transform.position;
             duration = GetParameterAs<double>(0, 2d);
-            iTween.ShakePosition(Camera.main.gameObject, iTween.Hash("amount", magnitude, "time", duration, "oncomplete", "StopShake"));
+            iTween.ShakePosition(Camera.main.gameObject, iTween.Hash("amount", magnitude, "time", duration, "oncomplete", "StopShake", "oncompletetarget", gameObject));
         }
 
         private void StopShake()

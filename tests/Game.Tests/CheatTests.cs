@@ -1,0 +1,104 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class CheatTests
+{
+    static Cheat Load(GameObject debugMenu)
+    {
+        Cheat cheat = null;
+        Host.Scenes["menu"] = () =>
+        {
+            GameObject go = new GameObject("Secret");
+            go.AddComponent<AudioSource>();
+            go.AddComponent<UIButton>();
+            cheat = go.AddComponent<Cheat>();
+            cheat.activateThese = new[] { debugMenu };
+        };
+        Host.LoadScene("menu");
+        Host.Frame();
+        return cheat;
+    }
+
+    [Fact]
+    public void TheDebugMenuOpensOnExactlyTheTwentiethTap()
+    {
+        Host.Reset();
+        GameObject debugMenu = Host.MakePrefab("Debug");
+        Cheat cheat = Load(debugMenu);
+        debugMenu.SetActive(false);
+
+        for (int i = 0; i < 19; i++) cheat.SecretButtonClicked();
+        Assert.False(debugMenu.activeSelf);
+        cheat.SecretButtonClicked();
+        Assert.True(debugMenu.activeSelf);
+        debugMenu.SetActive(false);
+        cheat.SecretButtonClicked();
+        Assert.False(debugMenu.activeSelf);
+    }
+
+    [Fact]
+    public void ResetDataDeletesEverythingAndRestartsTheFirstScene()
+    {
+        Host.Reset();
+        Host.BuildScenes.Add("start");
+        Host.BuildScenes.Add("menu");
+        Cheat cheat = Load(Host.MakePrefab("Debug"));
+        PlayerPrefs.SetInt("premium", 1);
+
+        cheat.ResetData();
+        Host.Frame();
+
+        Assert.Equal("start", SceneManager.GetActiveScene().name);
+        Assert.False(PlayerPrefs.HasKey("premium"));
+    }
+
+    [Fact]
+    public void LevelUpRaisesTheHeroAndResetCharaDataDeletesItsSave()
+    {
+        Host.Reset();
+        GameDataManager gdm = GameDataManagerTests.LoadTitle();
+        PlayerStatus hero = null;
+        Host.Scenes["stage"] = () =>
+        {
+            GameObject gmObject = new GameObject("GameManager");
+            gmObject.SetActive(false);
+            GameManager gm = GameManager.instance = gmObject.AddComponent<GameManager>();
+            gm.playerLevel = new GameObject("level").AddComponent<UILabel>();
+            gm.playerHpBar = Bar("hp");
+            gm.playerMpBar = Bar("mp");
+            gm.playerExpBar = Bar("exp");
+            gm.furyBar = Bar("fury");
+            new GameObject("BattleLog").AddComponent<BattleLog>().logs = new TweenAlpha[0];
+            GameObject go = new GameObject("Alaster");
+            go.AddComponent<Animator>();
+            go.AddComponent<PlayerHealth>();
+            go.AddComponent<ActivePlayer>();
+            hero = go.AddComponent<PlayerStatus>();
+            hero.skill = go.AddComponent<SkillDatabase>();
+            new GameObject("Cheat").AddComponent<Cheat>();
+        };
+        Host.LoadScene("stage");
+        Host.Frame();
+        Cheat cheat = Object.FindObjectOfType<Cheat>();
+
+        cheat.LevelUp();
+        Host.Run(1.1f);
+        Assert.Equal(2, hero.level);
+        Assert.Equal("2", GameManager.instance.playerLevel.text);
+        Assert.Contains("\"level\":2,", PlayerPrefs.GetString("alaster_attributes"));
+
+        cheat.ResetCharaData();
+        Assert.False(PlayerPrefs.HasKey("alaster_attributes"));
+        Assert.Empty(Host.Errors);
+    }
+
+    static Transform Bar(string name)
+    {
+        GameObject bar = new GameObject(name);
+        bar.AddComponent<UISlider>();
+        bar.AddComponent<PlayerCombatStatusBar>();
+        new GameObject("value").AddComponent<UILabel>().transform.parent = bar.transform;
+        return bar.transform;
+    }
+}
