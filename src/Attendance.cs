@@ -122,8 +122,10 @@ public class Attendance : MonoBehaviour
 		UpdateUI();
 	}
 
+	// The reward clock reports here whether it reached its server.
 	void OnInitialize(bool error, string errorMessage)
 	{
+		SetConnectionStatus(!error);
 	}
 
 	void OnClaimPrizeDailyRewards(int day)

@@ -2921,7 +2921,7 @@ public class BlacksmithMenu : MonoBehaviour
     if (resetSelected)
     {
       // Setting the id to 4 makes the next browse wrap around to 0, which resets the booster to
-      // none. The browse then steps forward to the first gem the player owns.
+      // none.
       boosterId = 4;
       BrowseBooster();
     }

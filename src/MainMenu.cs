@@ -15,6 +15,7 @@ public class MainMenu : MonoBehaviour {
 	public GameObject dailyGroupA;
 	public PlayerStatus charRef;
 	public PlayerStatusWindow statusWindow;
+	public CompanionWindow companionWindow;
 	public GameObject cloudsave;
 	public GameObject defaultBtnSet;
 

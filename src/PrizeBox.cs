@@ -158,12 +158,20 @@ public class PrizeBox : MonoBehaviour
         // handlers.
         TimedRewards.onClaimPrize += OnClaimPrizeTimedRewards;
         TimedRewards.onCanClaim += OnCanClaim;
+        DailyRewardsCore<TimedRewards>.onInitialize += OnInitialize;
     }
 
     void OnDisable()
     {
         TimedRewards.onClaimPrize -= OnClaimPrizeTimedRewards;
         TimedRewards.onCanClaim -= OnCanClaim;
+        DailyRewardsCore<TimedRewards>.onInitialize -= OnInitialize;
+    }
+
+    // The box's clock reports here whether it reached its server.
+    void OnInitialize(bool error, string errorMessage)
+    {
+        SetConnectionStatus(!error);
     }
 
     void OnCanClaim()

@@ -47,12 +47,10 @@ public class EnemyTests
         go.SetActive(false);
         GameManager gm = go.AddComponent<GameManager>();
         gm.screenFade = gm.hitFx = go.AddComponent<Animator>();
-        go.AddComponent<AudioSource>();
         gm.pauseMenu = Child(go, "pause").transform;
         gm.pauseBtn = Child(go, "pauseBtn");
         gm.waveText = Child(go, "wave").AddComponent<UILabel>();
-        gm.hitMat = new Material(Shader.Find("hit"));
-        gm.readyMat = new Material(Shader.Find("ready"));
+        gm.hitMat = gm.readyMat = new Material(Shader.Find("hit"));
         GameObject boss = Child(go, "bossHpBar");
         boss.AddComponent<UISprite>();
         HpBarFollow bar = boss.AddComponent<HpBarFollow>();
@@ -220,6 +218,9 @@ public class EnemyTests
         Host.Run(1f);
         Assert.Equal(0.7f, bar.hpBar.value, 3);
         Assert.InRange(enemy.transform.position.z, 4.9f, 5f);
+        int hp = HeroHp();
+        enemy.gameObject.SendMessage("Attack");
+        Assert.Equal(hp, HeroHp());
         Assert.Empty(Host.Errors);
     }
 

@@ -73,7 +73,7 @@ public class InventoryTests
     }
 
     // The menu with its inventory window: a grid of four slot buttons, the viewer and the seller.
-    static InventoryGUI Menu()
+    internal static InventoryGUI Menu()
     {
         Data();
         MainMenu menu = new GameObject("menu").AddComponent<MainMenu>();
@@ -150,7 +150,7 @@ public class InventoryTests
 
     // Alaster at level 30 on the menu: his model (GearChanger over the registry, costumes 0 and 2,
     // the weapons with their auras) and the status window's equipment panel.
-    static PlayerEquip Hero(InventoryGUI gui)
+    internal static PlayerEquip Hero(InventoryGUI gui)
     {
         PlayerPrefs.SetString("selected", "alaster");
         PlayerPrefs.SetString("alaster_attributes", "{\"level\":30}");

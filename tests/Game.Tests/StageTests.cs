@@ -130,7 +130,7 @@ public class StageTests
 
     // A stage scene "1-0-5" (stage 1, progress 1): rooms[r][w] enemies in wave w of room r, the
     // opening talk if talk, the hero (Alaster) with the pet if pet is set.
-    void Build(int[][] rooms, bool talk = false, string pet = "")
+    internal void Build(int[][] rooms, bool talk = false, string pet = "")
     {
         Host.LoadScene("1-0-5");
         PlayerPrefs.SetString("selected", "alaster");
@@ -150,7 +150,7 @@ public class StageTests
         InventoryManager im = data.AddComponent<InventoryManager>();
         im.materialDatabase = data.AddComponent<ItemDatabase>();
         im.materialDatabase.database = new List<Item> { NewItem("ironbar"), NewItem("cloth"), NewItem("voids") };
-        im.consumeDatabase = new GameObject("consumables").AddComponent<ItemDatabase>();
+        im.consumeDatabase = data.AddComponent<ItemDatabase>();
         im.consumeDatabase.database = new List<Item> { NewItem("medred") };
         data.AddComponent<DifficultyManager>();
         data.AddComponent<TimedBuff>();
@@ -382,6 +382,8 @@ public class StageTests
         Host.Run(7f);
         Assert.True(gm.win);
         Assert.True(gm.m_result.gameObject.activeSelf);
+        // The count-ups send iTween's float to UpdateKill(int) and the like, which SendMessage does
+        // not deliver; a tap fills the labels at once.
         Host.Click();
         Host.Frame();
         Assert.Equal("00:09", Result("time/val").GetComponent<UILabel>().text);
@@ -459,6 +461,7 @@ public class StageTests
         Assert.Equal(6, hero.level);
         Assert.Equal(new Vector3(-2, 0, -2), ActivePet.instance.transform.position);
 
+        // Five levels over the enemy take a tenth off its 100 exp: 550 + 90 of 600, 40 of 700 left.
         Kill(Enemies()[0]);
         Assert.Equal(7, hero.level);
         Assert.Equal("7", gm.playerLevel.text);
