@@ -32,4 +32,10 @@ public class AdManager : MonoBehaviour {
 	{
 		GameManager.instance.ApplyBonusGold();
 	}
+
+	//prize box: the ad that moves its clock an hour on
+	public void AdvanceOneHour ()
+	{
+		PrizeBox.instance.AdvanceOneHour();
+	}
 }

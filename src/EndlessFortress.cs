@@ -347,10 +347,10 @@ public class EndlessFortress : MonoBehaviour
 		level 		= baseStat.level + statIncrementMultiplier * statIncrement.level;
 		// Increment is a percent of the base. Example: hp 100, increment 20, multiplier 2 gives
 		// 100 + 2 * 20 / 100 * 100 = 140.
-		health 		= baseStat.hp + statIncrementMultiplier * statIncrement.hp / 100 * baseStat.hp;
-		damage 		= baseStat.dmg + statIncrementMultiplier * statIncrement.dmg / 100 * baseStat.dmg;
-		exp 		= baseStat.exp + statIncrementMultiplier * statIncrement.exp / 100 * baseStat.exp;
-		gold 		= baseStat.gold + statIncrementMultiplier * statIncrement.gold / 100 * baseStat.gold;
+		health 		= baseStat.hp + statIncrementMultiplier * statIncrement.hp / 100f * baseStat.hp;
+		damage 		= baseStat.dmg + statIncrementMultiplier * statIncrement.dmg / 100f * baseStat.dmg;
+		exp 		= baseStat.exp + statIncrementMultiplier * statIncrement.exp / 100f * baseStat.exp;
+		gold 		= baseStat.gold + statIncrementMultiplier * statIncrement.gold / 100f * baseStat.gold;
 		
 		gm.averageLevel = level;
 		gm.averageHp = Mathf.RoundToInt(health);

@@ -40,8 +40,7 @@ public class GameUtility {
         }
         for (int i = 0; i < 10; i++) {
             // Rejects a run that reaches floor 50·i or more within 200·i seconds, for i from 0 to
-            // 9. With i at 0 the condition is true for every floor, so it always marks the score
-            // as cheated.
+            // 9. With i at 0 it rejects a run of no seconds.
             if (f >= 50*i && s <= 200*i) {
                 wasCheated = true;
             }

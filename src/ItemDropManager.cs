@@ -282,6 +282,7 @@ public class ItemDropManager : MonoBehaviour
     public void TreasureDrop(Transform source)
     {
         sourceObj = source;
+        objPos = sourceObj.position;
 
         StartCoroutine(TreasureDropSpawnSeq());
     }

@@ -148,13 +148,13 @@ public class MainMenu : MonoBehaviour {
 	void Open(GameObject panel, ActiveMenu menu)
 	{
 		panel.SetActive(true);
-		//M7 BackFunction.instance.SetActiveMenu(menu);
+		BackFunction.instance.SetActiveMenu(menu);
 	}
 
 	void Close(GameObject panel)
 	{
 		panel.SetActive(false);
-		//M7 BackFunction.instance.SetActiveMenu(ActiveMenu.none);
+		BackFunction.instance.SetActiveMenu(ActiveMenu.none);
 	}
 
 	public void OpenQuitPrompt() { Open(quitPrompt, ActiveMenu.quit); }
@@ -185,7 +185,7 @@ public class MainMenu : MonoBehaviour {
 	public void CloseCostumeViewer()
 	{
 		Close(costumeViewer);
-		//M7 MouseOrbit.instance.EnableOrbit();
+		MouseOrbit.instance.EnableOrbit();
 	}
 
 	// DailyQuest refreshes the viewer only while it is open.

@@ -11,5 +11,8 @@ public class TreasureChest : MonoBehaviour {
 		// The tag goes at once, so the other hits of the same swing or skill don't open it again.
 		tag = "Untagged";
 		ItemDropManager.instance.TreasureDrop(transform);
+		// The chest of a fortress boss floor opens the way to the next floor.
+		if (RoomManager.instance.isEndlessFortress)
+			EndlessFortress.instance.EnablePortal();
 	}
 }

@@ -12,6 +12,23 @@ public class CloudSaveTests
         return go;
     }
 
+    // The cloud save window of the title screen, with the platform's sign-in.
+    static CloudSaveHandler Handler()
+    {
+        Host.Reset();
+        GameDataManagerTests.LoadTitle();
+        new GameObject("GoogleServiceManager").AddComponent<GoogleServiceManager>();
+        CloudSaveHandler h = new GameObject("CloudSave").AddComponent<CloudSaveHandler>();
+        h.sd = h.gameObject.AddComponent<SaveData>();
+        h.saveInfo = MainMenuTests.Panel("info", true, MainMenuTests.Panel("SaveWindow")).AddComponent<UILabel>();
+        h.saveSuccess = MainMenuTests.Panel("saved");
+        h.loadSuccess = MainMenuTests.Panel("loaded");
+        h.saveWarning = MainMenuTests.Panel("saveWarning");
+        h.loadWarning = MainMenuTests.Panel("loadWarning");
+        Host.Frame();
+        return h;
+    }
+
     [Fact]
     public void TheLoginButtonConnectsAndTurnsOnTheServiceButtons()
     {
@@ -34,5 +51,49 @@ public class CloudSaveTests
         Assert.True(UICamera.Tap(leaderboard));
         Assert.Equal("leaderboard", PlayGamesPlatform.Instance.shownUI);
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SaveThenLoadGivesBackTheSavedValuesAndQuits()
+    {
+        CloudSaveHandler h = Handler();
+        GameDataManager.instance.timeCounter = 1000000f;
+        PlayerPrefs.SetString("selected", "edna");
+        PlayerPrefs.SetInt("costume_edna_6", 1);
+
+        h.OpenSavedGame();
+        Assert.False(h.saveInfo.transform.parent.gameObject.activeSelf);
+        h.OpenSavedGame();
+        Assert.True(h.saveInfo.transform.parent.gameObject.activeSelf);
+        h.Save();
+        Assert.True(h.saveSuccess.activeSelf);
+        Assert.Equal("saved at 277:46:40 playtime", h.saveInfo.text);
+
+        PlayerPrefs.DeleteAll();
+        GameDataManager.instance.timeCounter = 0f;
+        h.OpenSavedGame();
+        h.Load();
+        Assert.True(h.loadSuccess.activeSelf);
+        Assert.Equal("edna", PlayerPrefs.GetString("selected"));
+        Assert.Equal(1, PlayerPrefs.GetInt("costume_edna_6"));
+
+        h.CloseLoadInfo();
+        Assert.True(Host.Quit);
+    }
+
+    [Fact]
+    public void LoadingACloudSaveWithLessPlaytimeWarnsFirst()
+    {
+        CloudSaveHandler h = Handler();
+        GameDataManager.instance.timeCounter = 2000000f;
+        PlayerPrefs.SetString("selected", "louisa");
+        GoogleServiceManager.instance.ConnectToGoogleService();
+
+        h.OpenSavedGame();
+        h.Load();
+
+        Assert.True(h.loadWarning.activeSelf);
+        Assert.False(h.loadSuccess.activeSelf);
+        Assert.Equal("louisa", PlayerPrefs.GetString("selected"));
     }
 }

@@ -1,3 +1,4 @@
+using PixelCrushers.DialogueSystem;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -26,16 +27,113 @@ public class MainMenuTests
     static MainMenu LoadMenu()
     {
         Host.Reset();
+        GameDataManagerTests.LoadTitle().conversation = new GameObject("Conversation").AddComponent<ECConversationManager>();
+        GameDataManager.instance.dialogueUI = Host.MakePrefab("DialogueUI");
+        Object.DontDestroyOnLoad(GameDataManager.instance.conversation);
         MainMenu menu = null;
         Host.Scenes["menu"] = () =>
         {
-            Data();
+            new GameObject("UI Root").AddComponent<ECUIRoot>();
+            new GameObject("Dialogue Manager").AddComponent<DialogueSystemController>();
+            new GameObject("Back").AddComponent<BackFunction>();
             menu = new GameObject("MainMenu").AddComponent<MainMenu>();
             menu.defaultBtnSet = Panel("Buttons", true);
+            menu.setting = Panel("Setting");
+            menu.quitPrompt = Panel("Quit");
+            menu.blacksmith = Panel("Blacksmith");
+            menu.merchant = Panel("Merchant");
+            menu.lea = new GameObject("Lea").AddComponent<Animator>();
+            GameObject cam = new GameObject("Camera");
+            cam.AddComponent<AudioSource>();
+            MouseOrbit orbit = cam.AddComponent<MouseOrbit>();
+            orbit.target = new GameObject("Hero").transform;
+            orbit.bsLookTarget = new GameObject("Look").transform;
+            orbit.bsMovePath = new[] { Point(0, 2, -5), Point(8, 2, 4) };
+            orbit.bsLookPath = new[] { Point(0, 1, 0), Point(10, 1, 6) };
+            orbit.shLookTarget = new GameObject("LookLea").transform;
+            orbit.shMovePath = new[] { Point(0, 2, -5), Point(-8, 2, 4) };
+            orbit.shLookPath = new[] { Point(0, 1, 0), Point(-10, 1, 6) };
+            GameObject pad = new GameObject("Pad");
+            pad.AddComponent<BtnCameraControl>().cam = orbit;
         };
         Host.LoadScene("menu");
         Host.Frame();
         return menu;
+    }
+
+    static Transform Point(float x, float y, float z)
+    {
+        Transform t = new GameObject("p").transform;
+        t.position = new Vector3(x, y, z);
+        return t;
+    }
+
+    [Fact]
+    public void EscapeClosesTheActiveMenuOrOpensTheQuitPrompt()
+    {
+        MainMenu menu = LoadMenu();
+        BackFunction back = BackFunction.instance;
+        menu.setting.SetActive(true);
+        back.SetActiveMenu(ActiveMenu.settings);
+
+        Host.Press(KeyCode.Escape);
+        Host.Frame();
+        Assert.False(menu.setting.activeSelf);
+        Assert.Equal(ActiveMenu.none, back.active);
+
+        Host.Press(KeyCode.Escape);
+        Host.Frame();
+        Assert.True(menu.quitPrompt.activeSelf);
+        Host.Press(KeyCode.Escape);
+        Host.Frame();
+        Assert.False(menu.quitPrompt.activeSelf);
+        Assert.Equal(ActiveMenu.none, back.active);
+    }
+
+    [Fact]
+    public void DraggingWhilePressedOrbitsTheCameraAroundTheHero()
+    {
+        LoadMenu();
+        Transform cam = MouseOrbit.instance.transform;
+        Host.Touches.Add(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(10f, 0f) });
+        Host.Frame();
+        Assert.Equal(0f, cam.eulerAngles.y, 3);
+
+        UICamera.Notify(GameObject.Find("Pad"), "OnPress", true);
+        Host.Frame();
+
+        Assert.Equal(24f, cam.eulerAngles.y, 3);
+        Assert.Equal(5f, cam.position.magnitude, 3);
+    }
+
+    [Fact]
+    public void TheCameraFliesToTheBlacksmithWhoTalksOnceAndEscapeBringsItBack()
+    {
+        MainMenu menu = LoadMenu();
+        MouseOrbit orbit = MouseOrbit.instance;
+        ECConversationManager talk = GameDataManager.instance.conversation;
+        Vector3 home = orbit.transform.position;
+
+        orbit.GoToBlacksmith();
+        Host.Run(2.1f);
+        Assert.True(menu.blacksmith.activeSelf);
+        Assert.False(menu.defaultBtnSet.activeSelf);
+        Assert.Equal(ActiveMenu.blacksmith, BackFunction.instance.active);
+        Assert.Equal(0f, Vector3.Distance(orbit.bsMovePath[1].position, orbit.transform.position), 3);
+        Assert.True(talk.IsConversationRunning());
+        Assert.Equal(1, PlayerPrefs.GetInt("tutorial_blacksmith"));
+
+        Host.Press(KeyCode.Escape);
+        Host.Run(1.5f);
+        Assert.False(menu.blacksmith.activeSelf);
+        Assert.True(menu.defaultBtnSet.activeSelf);
+        Assert.Equal(0f, Vector3.Distance(home, orbit.transform.position), 3);
+
+        talk.EndConversation();
+        orbit.GoToBlacksmith();
+        Host.Run(0.1f);
+        Assert.False(talk.IsConversationRunning());
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]
@@ -56,6 +154,25 @@ public class MainMenuTests
         Assert.Contains("\"gold\":40,\"ruby\":0,", saved);
         Assert.Contains("\"stat_goldSpent\":60,", saved);
         Assert.Contains("\"stat_rubySpent\":5,", saved);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void LeaWalksOffBeforeTheCameraLeavesTheMerchant()
+    {
+        MainMenu menu = LoadMenu();
+        MouseOrbit.instance.GoToShop();
+        Host.Run(2.1f);
+        Assert.True(menu.merchant.activeSelf);
+        Assert.Equal(1, PlayerPrefs.GetInt("tutorial_merchant"));
+
+        MouseOrbit.instance.Return();
+        Assert.True(menu.lea.GetBool("exit"));
+        Host.Run(0.9f);
+        Assert.True(menu.merchant.activeSelf);
+        Host.Run(0.2f);
+        Assert.False(menu.merchant.activeSelf);
+        Assert.Equal(ActiveMenu.none, BackFunction.instance.active);
         Assert.Empty(Host.Errors);
     }
 
