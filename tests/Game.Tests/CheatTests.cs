@@ -57,30 +57,10 @@ public class CheatTests
     public void LevelUpRaisesTheHeroAndResetCharaDataDeletesItsSave()
     {
         Host.Reset();
-        GameDataManager gdm = GameDataManagerTests.LoadTitle();
-        PlayerStatus hero = null;
-        Host.Scenes["stage"] = () =>
-        {
-            GameObject gmObject = new GameObject("GameManager");
-            gmObject.SetActive(false);
-            GameManager gm = GameManager.instance = gmObject.AddComponent<GameManager>();
-            gm.playerLevel = new GameObject("level").AddComponent<UILabel>();
-            gm.playerHpBar = Bar("hp");
-            gm.playerMpBar = Bar("mp");
-            gm.playerExpBar = Bar("exp");
-            gm.furyBar = Bar("fury");
-            new GameObject("BattleLog").AddComponent<BattleLog>().logs = new TweenAlpha[0];
-            GameObject go = new GameObject("Alaster");
-            go.AddComponent<Animator>();
-            go.AddComponent<PlayerHealth>();
-            go.AddComponent<ActivePlayer>();
-            hero = go.AddComponent<PlayerStatus>();
-            hero.skill = go.AddComponent<SkillDatabase>();
-            new GameObject("Cheat").AddComponent<Cheat>();
-        };
-        Host.LoadScene("stage");
-        Host.Frame();
-        Cheat cheat = Object.FindObjectOfType<Cheat>();
+        GameDataManagerTests.LoadTitle();
+        PlayerStatus hero = PlayerStatusTests.LoadStage();
+        hero.gameObject.AddComponent<ActivePlayer>();
+        Cheat cheat = new GameObject("Cheat").AddComponent<Cheat>();
 
         cheat.LevelUp();
         Host.Run(1.1f);
@@ -91,14 +71,5 @@ public class CheatTests
         cheat.ResetCharaData();
         Assert.False(PlayerPrefs.HasKey("alaster_attributes"));
         Assert.Empty(Host.Errors);
-    }
-
-    static Transform Bar(string name)
-    {
-        GameObject bar = new GameObject(name);
-        bar.AddComponent<UISlider>();
-        bar.AddComponent<PlayerCombatStatusBar>();
-        new GameObject("value").AddComponent<UILabel>().transform.parent = bar.transform;
-        return bar.transform;
     }
 }

@@ -4,7 +4,7 @@ using Xunit;
 public class PlayerStatusTests
 {
     // The stage's part that a hero's experience needs: the combat HUD, the battle log and the hero.
-    static PlayerStatus LoadStage()
+    internal static PlayerStatus LoadStage()
     {
         PlayerStatus hero = null;
         Host.Scenes["stage"] = () =>
