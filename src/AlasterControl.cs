@@ -22,14 +22,4 @@ public class AlasterControl : HeroControl {
 			case 4: Instantiate(hurricane, p, r).SetDamage(transform, damage, critical); break;
 		}
 	}
-
-	/// <summary>
-	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
-	/// cleared so the button can't fire twice, and rage mode starts.
-	/// </summary>
-	public void BtnAwakenPressed()
-	{
-		GameManager.instance.UnreadyFury();
-		GameManager.instance.ActivateFury();
-	}
 }

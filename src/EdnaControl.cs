@@ -24,20 +24,10 @@ public class EdnaControl : HeroControl {
 		}
 	}
 
-	public override void UnlockSkillB()
+	protected override void Unlock(int num)
 	{
-		base.UnlockSkillB();
-		StartCoroutine(InitCharges(2));
-	}
-	public override void UnlockSkillC()
-	{
-		base.UnlockSkillC();
-		StartCoroutine(InitCharges(3));
-	}
-	public override void UnlockSkillD()
-	{
-		base.UnlockSkillD();
-		StartCoroutine(InitCharges(4));
+		base.Unlock(num);
+		StartCoroutine(InitCharges(num));
 	}
 
 	/// <summary>
@@ -81,13 +71,8 @@ public class EdnaControl : HeroControl {
 		}
 	}
 
-	/// <summary>
-	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
-	/// cleared so the button can't fire twice, and rage mode starts.
-	/// </summary>
 	public void BtnPyroStormPressed()
 	{
-		GameManager.instance.UnreadyFury();
-		GameManager.instance.ActivateFury();
+		BtnAwakenPressed();
 	}
 }

@@ -52,15 +52,19 @@ public class HeroControl : CharacterControl {
 
 	public override void UnlockSkillB()
 	{
-		skillBtn[1].gameObject.SetActive(true);
+		Unlock(2);
 	}
 	public override void UnlockSkillC()
 	{
-		skillBtn[2].gameObject.SetActive(true);
+		Unlock(3);
 	}
 	public override void UnlockSkillD()
 	{
-		skillBtn[3].gameObject.SetActive(true);
+		Unlock(4);
+	}
+	protected virtual void Unlock(int num)
+	{
+		skillBtn[num - 1].gameObject.SetActive(true);
 	}
 
 	public override void Stunned(bool state)
@@ -76,6 +80,16 @@ public class HeroControl : CharacterControl {
 	public override void Silence(bool state)
 	{
 		silenced = state;
+	}
+
+	/// <summary>
+	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
+	/// cleared so the button can't fire twice, and rage mode starts.
+	/// </summary>
+	public virtual void BtnAwakenPressed()
+	{
+		GameManager.instance.UnreadyFury();
+		GameManager.instance.ActivateFury();
 	}
 
 	/// <summary>

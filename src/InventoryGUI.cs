@@ -193,7 +193,7 @@ public class InventoryGUI : MonoBehaviour {
 		else
 		{
 			GameDataManager.instance.AddGold(inspected.sellPrice * amount);
-			if (amount >= inspected.amount) DeleteAt(inspectedIndex, inspectedCat);
+			if (amount >= inspected.amount) DeleteByIndex(inspectedIndex, inspectedCat);
 			else if (inspectedCat == ItemCategory.material) im.ReduceMaterial(inspected.id, amount);
 			else im.ReduceConsume(inspected.id, amount);
 		}
@@ -260,29 +260,24 @@ public class InventoryGUI : MonoBehaviour {
 
 	public void DeleteItem(ItemCategory cat)
 	{
-		DeleteAt(inspectedIndex, cat);
+		DeleteByIndex(inspectedIndex, cat);
 		inspected = null;
 	}
 
 	public void DeleteByFoundId(ItemCategory cat)
 	{
-		DeleteAt(foundIndex, cat);
-	}
-
-	public void DeleteByIndex(int index, ItemCategory cat)
-	{
-		DeleteAt(index, cat);
+		DeleteByIndex(foundIndex, cat);
 	}
 
 	public void DeleteMaterialByKey(string key)
 	{
-		DeleteAt(FindIndexById(key, ItemCategory.material), ItemCategory.material);
+		DeleteByIndex(FindIndexById(key, ItemCategory.material), ItemCategory.material);
 	}
 
 	/// <summary>
 	/// The removal shifts later indices, so the id map is rebuilt by the next refresh.
 	/// </summary>
-	void DeleteAt(int index, ItemCategory cat)
+	public void DeleteByIndex(int index, ItemCategory cat)
 	{
 		if (cat == ItemCategory.consume)
 		{
@@ -326,13 +321,7 @@ public class InventoryGUI : MonoBehaviour {
 	{
 		if (sorted[(int)ItemCategory.equip]) return;
 
-		eq.Clear();
-		foreach (string json in InventoryManager.instance.equipmentData)
-		{
-			Equipment e = ScriptableObject.CreateInstance<Equipment>();
-			JsonUtility.FromJsonOverwrite(json, e);
-			eq.Add(e);
-		}
+		ReadItems(InventoryManager.instance.equipmentData, eq);
 		sorted[(int)ItemCategory.equip] = true;
 		Draw(ItemCategory.equip);
 	}
@@ -357,12 +346,12 @@ public class InventoryGUI : MonoBehaviour {
 		Draw(ItemCategory.consume);
 	}
 
-	void ReadItems(List<string> data, List<Item> list)
+	void ReadItems<T>(List<string> data, List<T> list) where T : ScriptableObject
 	{
 		list.Clear();
 		foreach (string json in data)
 		{
-			Item e = ScriptableObject.CreateInstance<Item>();
+			T e = ScriptableObject.CreateInstance<T>();
 			JsonUtility.FromJsonOverwrite(json, e);
 			list.Add(e);
 		}

@@ -14,14 +14,4 @@ public class LouisaControl : HeroControl {
 		bool crit = Random.Range(0, 100) <= critical;
 		Instantiate(strikes[num - 1], transform.position, transform.rotation).SetDamage(transform, damage, crit);
 	}
-
-	/// <summary>
-	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
-	/// cleared so the button can't fire twice, and rage mode starts.
-	/// </summary>
-	public void BtnAwakenPressed()
-	{
-		GameManager.instance.UnreadyFury();
-		GameManager.instance.ActivateFury();
-	}
 }

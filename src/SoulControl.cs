@@ -92,14 +92,9 @@ public class SoulControl : HeroControl {
 		if (chasm) chasm.ForceEnd();
 	}
 
-	/// <summary>
-	/// Called through PlayerStatus.TriggerActivation once the gauge is full: the ready state is
-	/// cleared so the button can't fire twice, and rage mode starts.
-	/// </summary>
-	public void BtnAwakenPressed()
+	public override void BtnAwakenPressed()
 	{
-		GameManager.instance.UnreadyFury();
-		GameManager.instance.ActivateFury();
+		base.BtnAwakenPressed();
 		wings.SetActive(true);
 	}
 

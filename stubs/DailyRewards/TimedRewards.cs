@@ -1,6 +1,5 @@
 // Stand-in for Niobium Studios' timed rewards: a box that opens maxTime hours after its last claim; the wait can be cut short.
 using System;
-using UnityEngine;
 
 namespace NiobiumStudios
 {

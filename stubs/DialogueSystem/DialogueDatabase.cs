@@ -55,7 +55,6 @@ namespace PixelCrushers.DialogueSystem
         public int conversationID;
         public bool isRoot;
         public int ActorID;
-        public int ConversantID;
         public string DialogueText = string.Empty;
         public string Sequence = string.Empty;
         public string conditionsString = string.Empty;

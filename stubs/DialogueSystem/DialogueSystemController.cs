@@ -86,8 +86,7 @@ namespace PixelCrushers.DialogueSystem
             Lua.Run(entry.userScript);
             if (!IsConversationActive || current != entry) return;
             Actor speaker = database.GetActor(entry.ActorID);
-            Actor listener = database.GetActor(entry.ConversantID);
-            subtitle = new Subtitle(new CharacterInfo(speaker), new CharacterInfo(listener), new FormattedText(entry.DialogueText), entry.Sequence, entry);
+            subtitle = new Subtitle(new CharacterInfo(speaker), new FormattedText(entry.DialogueText));
             shown = !chosen && !string.IsNullOrEmpty(entry.DialogueText);
             if (shown) ui.ShowSubtitle(subtitle);
             sequencer.Play(entry.Sequence);
@@ -117,7 +116,7 @@ namespace PixelCrushers.DialogueSystem
                 if (!Lua.IsTrue(entry.conditionsString)) continue;
                 next.Add(entry);
                 Actor actor = database.GetActor(entry.ActorID);
-                if (actor != null && actor.IsPlayer) responses.Add(new Response(new FormattedText(entry.DialogueText), entry));
+                if (actor != null && actor.IsPlayer) responses.Add(new Response(entry));
             }
             if (responses.Count > 1)
             {

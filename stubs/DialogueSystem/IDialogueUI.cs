@@ -13,29 +13,18 @@ namespace PixelCrushers.DialogueSystem
         void HideSubtitle(Subtitle subtitle);
         void ShowResponses(Subtitle subtitle, Response[] responses, float timeout);
         void HideResponses();
-        void ShowQTEIndicator(int index);
-        void HideQTEIndicator(int index);
-        void ShowAlert(string message, float duration);
-        void HideAlert();
     }
 
     public class CharacterInfo
     {
-        public int id;
         public string nameInDatabase;
-        public Transform transform;
-        public bool isPlayer;
         public Texture2D portrait;
 
         public CharacterInfo(Actor actor)
         {
             if (actor == null) return;
-            id = actor.id;
             nameInDatabase = actor.Name;
-            isPlayer = actor.IsPlayer;
             portrait = actor.portrait;
-            GameObject go = string.IsNullOrEmpty(actor.Name) ? null : GameObject.Find(actor.Name);
-            if (go != null) transform = go.transform;
         }
     }
 
@@ -52,18 +41,12 @@ namespace PixelCrushers.DialogueSystem
     public class Subtitle
     {
         public CharacterInfo speakerInfo;
-        public CharacterInfo listenerInfo;
         public FormattedText formattedText;
-        public string sequence;
-        public DialogueEntry dialogueEntry;
 
-        public Subtitle(CharacterInfo speakerInfo, CharacterInfo listenerInfo, FormattedText formattedText, string sequence, DialogueEntry dialogueEntry)
+        public Subtitle(CharacterInfo speakerInfo, FormattedText formattedText)
         {
             this.speakerInfo = speakerInfo;
-            this.listenerInfo = listenerInfo;
             this.formattedText = formattedText;
-            this.sequence = sequence;
-            this.dialogueEntry = dialogueEntry;
         }
 
         public Texture2D GetSpeakerPortrait()
@@ -74,12 +57,10 @@ namespace PixelCrushers.DialogueSystem
 
     public class Response
     {
-        public FormattedText formattedText;
         public DialogueEntry destinationEntry;
 
-        public Response(FormattedText formattedText, DialogueEntry destinationEntry)
+        public Response(DialogueEntry destinationEntry)
         {
-            this.formattedText = formattedText;
             this.destinationEntry = destinationEntry;
         }
     }
@@ -87,10 +68,5 @@ namespace PixelCrushers.DialogueSystem
     public class SelectedResponseEventArgs : EventArgs
     {
         public Response response;
-
-        public SelectedResponseEventArgs(Response response)
-        {
-            this.response = response;
-        }
     }
 }

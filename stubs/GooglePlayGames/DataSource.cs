@@ -3,7 +3,6 @@ namespace GooglePlayGames.BasicApi
 {
     public enum DataSource
     {
-        ReadCacheOrNetwork,
         ReadNetworkOnly
     }
 }

@@ -9,7 +9,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
         class Save : ISavedGameMetadata
         {
             public string Filename { get; set; }
-            public string Description { get; set; }
             public DateTime LastModifiedTimestamp { get; set; }
             public TimeSpan TotalTimePlayed { get; set; }
             public byte[] data = new byte[0];
@@ -21,7 +20,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
         {
             if (!saves.TryGetValue(filename, out Save save))
             {
-                saves[filename] = save = new Save { Filename = filename, Description = "", LastModifiedTimestamp = DateTime.Now };
+                saves[filename] = save = new Save { Filename = filename, LastModifiedTimestamp = DateTime.Now };
             }
             callback(SavedGameRequestStatus.Success, save);
         }
@@ -47,10 +46,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
             if (updateForMetadata.UpdatedPlayedTime.HasValue)
             {
                 save.TotalTimePlayed = updateForMetadata.UpdatedPlayedTime.Value;
-            }
-            if (updateForMetadata.UpdatedDescription != null)
-            {
-                save.Description = updateForMetadata.UpdatedDescription;
             }
             save.LastModifiedTimestamp = DateTime.Now;
             callback(SavedGameRequestStatus.Success, save);

@@ -17,7 +17,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public interface ISavedGameMetadata
     {
         string Filename { get; }
-        string Description { get; }
         DateTime LastModifiedTimestamp { get; }
         TimeSpan TotalTimePlayed { get; }
     }
@@ -32,12 +31,10 @@ namespace GooglePlayGames.BasicApi.SavedGame
     public struct SavedGameMetadataUpdate
     {
         public TimeSpan? UpdatedPlayedTime;
-        public string UpdatedDescription;
 
         public struct Builder
         {
             TimeSpan? playedTime;
-            string description;
 
             public Builder WithUpdatedPlayedTime(TimeSpan newPlayedTime)
             {
@@ -47,13 +44,12 @@ namespace GooglePlayGames.BasicApi.SavedGame
 
             public Builder WithUpdatedDescription(string newDescription)
             {
-                description = newDescription;
                 return this;
             }
 
             public SavedGameMetadataUpdate Build()
             {
-                return new SavedGameMetadataUpdate { UpdatedPlayedTime = playedTime, UpdatedDescription = description };
+                return new SavedGameMetadataUpdate { UpdatedPlayedTime = playedTime };
             }
         }
     }

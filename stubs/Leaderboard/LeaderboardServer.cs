@@ -1,5 +1,4 @@
-// Stand-in for the web leaderboard service that the fortress menu calls by URL (/lb/<code>/add-pipe, /pipe, /pipe-get):
-// a small HTTP server on 127.0.0.1 that keeps the scores per board in memory, sorts them and answers in `|`-separated lines.
+// Stand-in for the web leaderboard service (/lb/<code>/add-pipe, /pipe, /pipe-get): an HTTP server on 127.0.0.1 keeping, sorting and answering scores in `|`-separated lines.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -41,11 +40,6 @@ public class LeaderboardServer
         listener.Start();
         Task.Run(Accept);
         return ((IPEndPoint)listener.LocalEndpoint).Port;
-    }
-
-    public void Stop()
-    {
-        listener.Stop();
     }
 
     async Task Accept()

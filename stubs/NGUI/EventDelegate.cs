@@ -1,4 +1,4 @@
-// Stand-in for NGUI's EventDelegate: a method picked in the inspector (target + name) or a callback, run in list order.
+// Stand-in for NGUI's EventDelegate: a method picked in the inspector (target + name), run in list order.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -6,19 +6,11 @@ using UnityEngine;
 [System.Serializable]
 public class EventDelegate
 {
-    public delegate void Callback();
-
     MonoBehaviour mTarget;
     string mMethodName;
-    Callback mCallback;
 
     public EventDelegate()
     {
-    }
-
-    public EventDelegate(Callback call)
-    {
-        mCallback = call;
     }
 
     public EventDelegate(MonoBehaviour target, string methodName)
@@ -29,11 +21,7 @@ public class EventDelegate
 
     public void Execute()
     {
-        if (mCallback != null)
-        {
-            mCallback();
-        }
-        else if (mTarget != null)
+        if (mTarget != null)
         {
             MethodInfo m = mTarget.GetType().GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
             m.Invoke(mTarget, null);

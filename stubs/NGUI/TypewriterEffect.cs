@@ -14,11 +14,6 @@ public class TypewriterEffect : MonoBehaviour
     bool mActive;
     bool mReset = true;
 
-    public bool isActive
-    {
-        get { return mActive; }
-    }
-
     void OnEnable()
     {
         mReset = true;

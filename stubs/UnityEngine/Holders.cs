@@ -4,19 +4,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public struct AnimatorStateInfo
-    {
-        internal string stateName;
-
-        public bool IsName(string name) => stateName == name || (stateName != null && stateName.EndsWith("." + name));
-        public float normalizedTime { get; internal set; }
-        public float length => 1f;
-    }
-
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        string state = "";
 
         public float speed { get; set; } = 1f;
 
@@ -28,21 +18,10 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && v is bool b && b;
         public float GetFloat(string name) => parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public int GetInteger(string name) => parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
-        public void Play(string stateName) => state = stateName;
-        public void Play(string stateName, int layer) => state = stateName;
-        public void Play(string stateName, int layer, float normalizedTime) => state = stateName;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { stateName = state };
-
-        public void Rebind()
-        {
-            parameters.Clear();
-            state = "";
-        }
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
     }
 
     public class AudioSource : Behaviour
@@ -51,15 +30,10 @@ namespace UnityEngine
 
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
-        public float time { get; set; }
         public bool isPlaying => playing && enabled;
 
         public void Play() => playing = clip != null;
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
 
         public void PlayOneShot(AudioClip clip)
         {
@@ -70,10 +44,6 @@ namespace UnityEngine
         }
 
         public static void PlayClipAtPoint(AudioClip clip, Vector3 position)
-        {
-        }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume)
         {
         }
     }
@@ -88,23 +58,15 @@ namespace UnityEngine
         bool playing;
 
         public bool isPlaying => playing;
-        public bool isPaused { get; private set; }
 
         [Obsolete]
         public float startRotation { get; set; }
-
-        [Obsolete]
-        public float startSize { get; set; } = 1f;
-
-        [Obsolete]
-        public Color startColor { get; set; } = Color.white;
 
         public void Play() => Play(true);
 
         public void Play(bool withChildren)
         {
             playing = true;
-            isPaused = false;
             if (withChildren)
             {
                 foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>())
@@ -126,12 +88,6 @@ namespace UnityEngine
                     p.playing = false;
                 }
             }
-        }
-
-        public void Pause()
-        {
-            playing = false;
-            isPaused = true;
         }
     }
 
@@ -218,20 +174,7 @@ namespace UnityEngine
             set => sharedMaterial = value;
         }
 
-        public Material[] sharedMaterials
-        {
-            get => (Material[])shared.Clone();
-            set => shared = (Material[])value.Clone();
-        }
 
-        public Material[] materials
-        {
-            get => sharedMaterials;
-            set => sharedMaterials = value;
-        }
-
-        public bool isVisible => enabledFlag;
-        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public class MeshRenderer : Renderer
@@ -246,37 +189,25 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh mesh { get; set; }
-        public Mesh sharedMesh
-        {
-            get => mesh;
-            set => mesh = value;
-        }
     }
 
     public class Mesh : Object
     {
-        public Vector3[] vertices { get; set; } = new Vector3[0];
-        public int[] triangles { get; set; } = new int[0];
     }
 
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; set; }
     }
 
     public class Camera : Behaviour
@@ -299,7 +230,6 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
         public float aspect => (float)Screen.width / Screen.height;
 
         float HalfHeight(float z) => orthographic ? orthographicSize : Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * z;
@@ -323,12 +253,6 @@ namespace UnityEngine
         }
     }
 
-    public class Light : Behaviour
-    {
-        public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1f;
-    }
-
     public static class Gizmos
     {
         public static Color color { get; set; } = Color.white;
@@ -336,16 +260,10 @@ namespace UnityEngine
         public static void DrawLine(Vector3 from, Vector3 to)
         {
         }
-
-        public static void DrawWireSphere(Vector3 center, float radius)
-        {
-        }
     }
 
     public static class GUI
     {
-        public static Color color { get; set; } = Color.white;
-
         public static void Label(Rect position, string text)
         {
         }
@@ -354,26 +272,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message)
-        {
-        }
-
-        public static void Log(object message, Object context)
-        {
-        }
-
-        public static void LogWarning(object message)
-        {
-        }
-
-        public static void LogWarning(object message, Object context)
-        {
-        }
-
-        public static void LogError(object message)
-        {
-        }
-
-        public static void LogError(object message, Object context)
         {
         }
 
@@ -398,67 +296,13 @@ namespace UnityEngine
 
     public class HeaderAttribute : PropertyAttribute
     {
-        public readonly string header;
-
         public HeaderAttribute(string header)
         {
-            this.header = header;
-        }
-    }
-
-    public class TooltipAttribute : PropertyAttribute
-    {
-        public readonly string tooltip;
-
-        public TooltipAttribute(string tooltip)
-        {
-            this.tooltip = tooltip;
-        }
-    }
-
-    public class SpaceAttribute : PropertyAttribute
-    {
-        public readonly float height;
-
-        public SpaceAttribute()
-        {
-            height = 8f;
-        }
-
-        public SpaceAttribute(float height)
-        {
-            this.height = height;
-        }
-    }
-
-    public class RangeAttribute : PropertyAttribute
-    {
-        public readonly float min;
-        public readonly float max;
-
-        public RangeAttribute(float min, float max)
-        {
-            this.min = min;
-            this.max = max;
         }
     }
 
     public class TextAreaAttribute : PropertyAttribute
     {
-        public readonly int minLines;
-        public readonly int maxLines;
-
-        public TextAreaAttribute()
-        {
-            minLines = 3;
-            maxLines = 3;
-        }
-
-        public TextAreaAttribute(int minLines, int maxLines)
-        {
-            this.minLines = minLines;
-            this.maxLines = maxLines;
-        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -467,44 +311,5 @@ namespace UnityEngine
         public string fileName { get; set; }
         public string menuName { get; set; }
         public int order { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
-
-        public RequireComponent(Type requiredComponent)
-        {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
-            m_Type2 = requiredComponent3;
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public sealed class ContextMenu : Attribute
-    {
-        public ContextMenu(string itemName)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class ExecuteInEditMode : Attribute
-    {
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
         public static List<string> OpenedUrls { get; } = new List<string>();
         public static List<Exception> Errors { get; } = new List<Exception>();
         public static List<Touch> Touches { get; } = new List<Touch>();
-        public static Vector3 MousePosition { get; set; }
 
         public static void Reset()
         {
@@ -52,7 +51,6 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Touches.Clear();
-            MousePosition = Vector3.zero;
             Random.InitState(0);
             Physics.Reset();
             AudioListener.volume = 1f;
@@ -71,7 +69,6 @@ namespace UnityEngine
 
         public static void Press(KeyCode key) => Input.pendingKeys.Add(key);
         public static void Click(int button = 0) => Input.pendingButtons.Add(button);
-        public static void SetAxis(string name, float value) => Input.axes[name] = value;
 
         public static void LoadScene(string name) => LoadSceneNow(name);
 
@@ -152,7 +149,7 @@ namespace UnityEngine
             mb.started = true;
             if (Call(mb, "Start", null) is IEnumerator e)
             {
-                StartCoroutine(mb, e, null);
+                StartCoroutine(mb, e);
             }
         }
 
@@ -308,13 +305,13 @@ namespace UnityEngine
             return none;
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null || (owner.go != null && !owner.go.activeInHierarchy))
             {
                 return null;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner, routine = routine };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);

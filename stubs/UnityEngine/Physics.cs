@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine's physics, plainly: collider shapes in world space, overlap and ray tests, trigger and collision messages; no dynamics.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,8 +24,6 @@ namespace UnityEngine
         {
             return o is SphereCollider || o is CapsuleCollider ? o.Overlaps(this) : bounds.Intersects(o.bounds);
         }
-
-        public Vector3 ClosestPoint(Vector3 p) => bounds.ClosestPoint(p);
 
         internal static Vector3 MaxAbs(Vector3 s) => Vector3.one * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
     }
@@ -150,23 +147,14 @@ namespace UnityEngine
 
     public enum RigidbodyConstraints
     {
-        None = 0,
         FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezeRotationX = 16,
-        FreezeRotationY = 32,
-        FreezeRotationZ = 64,
-        FreezePosition = 14,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezePositionZ = 8
     }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
 
         public void AddForce(Vector3 force) => velocity += force;
@@ -178,11 +166,8 @@ namespace UnityEngine
 
     public class Collision
     {
-        internal Collider self;
         public Collider collider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Rigidbody rigidbody => collider.attachedRigidbody;
     }
 
     public static class Physics
@@ -202,8 +187,6 @@ namespace UnityEngine
         {
             return Host.SceneComponents<Collider>(false).FindAll(c => c.Live && (mask & (1 << c.gameObject.layer)) != 0);
         }
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius) => OverlapSphere(position, radius, AllLayers);
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask)
         {
@@ -303,7 +286,7 @@ namespace UnityEngine
                 return;
             }
             string message = (trigger ? "OnTrigger" : "OnCollision") + phase;
-            object arg = trigger ? other : (object)new Collision { self = self, collider = other };
+            object arg = trigger ? other : (object)new Collision { collider = other };
             var targets = new List<GameObject> { self.gameObject };
             Rigidbody rb = self.attachedRigidbody;
             if (rb != null && rb.gameObject != self.gameObject)

@@ -1,7 +1,5 @@
-// Stand-in for the Unity engine's PlayerPrefs: a key/value store in memory, written to a file under persistentDataPath on Save.
+// Stand-in for the Unity engine's PlayerPrefs: a key/value store in memory.
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -21,10 +19,5 @@ namespace UnityEngine
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) => values.Remove(key);
         public static void DeleteAll() => values.Clear();
-
-        public static void Save()
-        {
-            File.WriteAllText(Path.Combine(Application.persistentDataPath, "playerprefs.json"), JsonSerializer.Serialize(values));
-        }
     }
 }

@@ -4,8 +4,6 @@ using UnityEngine.Events;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 }
 
@@ -20,8 +18,7 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode
     {
-        Single,
-        Additive
+        Single
     }
 
     public struct Scene
@@ -29,9 +26,6 @@ namespace UnityEngine.SceneManagement
         internal string sceneName;
 
         public string name => sceneName ?? "";
-        public int buildIndex => Host.BuildScenes.IndexOf(name);
-        public bool isLoaded => sceneName != null;
-        public bool IsValid() => sceneName != null;
     }
 
     public static class SceneManager
@@ -57,8 +51,6 @@ namespace UnityEngine.SceneManagement
             ops.Add(op);
             return op;
         }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(Host.BuildScenes[sceneBuildIndex]);
 
         internal static void EndOfFrame()
         {

@@ -5,9 +5,7 @@ namespace UnityEngine.Purchasing
 {
     public enum ProductType
     {
-        Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable = 1
     }
 
     public enum PurchaseProcessingResult

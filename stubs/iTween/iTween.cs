@@ -13,7 +13,6 @@ public class iTween : MonoBehaviour
     float delay;
     float elapsed;
     EaseType ease = EaseType.easeOutExpo;
-    bool ignoreTimeScale;
     bool running;
     Vector3 from3, to3, moved;
     Color fromColor, toColor;
@@ -122,7 +121,6 @@ public class iTween : MonoBehaviour
         if (h.Contains("time")) t.time = (float)h["time"];
         if (h.Contains("delay")) t.delay = (float)h["delay"];
         if (h.Contains("easetype")) t.ease = (EaseType)h["easetype"];
-        if (h.Contains("ignoretimescale")) t.ignoreTimeScale = (bool)h["ignoretimescale"];
     }
 
     void Kill()
@@ -134,7 +132,7 @@ public class iTween : MonoBehaviour
 
     void Update()
     {
-        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        float dt = Time.deltaTime;
         if (!running)
         {
             delay -= dt;
@@ -181,10 +179,7 @@ public class iTween : MonoBehaviour
                 tr.LookAt(look is Transform ? ((Transform)look).position : (Vector3)look);
                 to3 = tr.eulerAngles;
                 tr.rotation = keep;
-                string axis = args["axis"] as string;
-                if (axis == "x") to3 = new Vector3(to3.x, from3.y, from3.z);
-                else if (axis == "y") to3 = new Vector3(from3.x, to3.y, from3.z);
-                else if (axis == "z") to3 = new Vector3(from3.x, from3.y, to3.z);
+                if (args["axis"] as string == "y") to3 = new Vector3(from3.x, to3.y, from3.z);
                 break;
             case "valueto":
                 object f = args["from"], t = args["to"];
@@ -202,7 +197,6 @@ public class iTween : MonoBehaviour
         if (v is Vector3) return (Vector3)v;
         if (args.Contains("x")) start.x = (float)args["x"];
         if (args.Contains("y")) start.y = (float)args["y"];
-        if (args.Contains("z")) start.z = (float)args["z"];
         return start;
     }
 
@@ -239,8 +233,7 @@ public class iTween : MonoBehaviour
                 if (args["from"] is Vector3) v = from3 + (to3 - from3) * e;
                 else if (args["from"] is Color) v = Color.Lerp(fromColor, toColor, e);
                 else v = fromFloat + (toFloat - fromFloat) * e;
-                GameObject target = args["onupdatetarget"] as GameObject;
-                (target != null ? target : gameObject).SendMessage((string)args["onupdate"], v, SendMessageOptions.DontRequireReceiver);
+                gameObject.SendMessage((string)args["onupdate"], v, SendMessageOptions.DontRequireReceiver);
                 break;
         }
     }
@@ -252,8 +245,7 @@ public class iTween : MonoBehaviour
         if (name == null) return;
         GameObject target = args["oncompletetarget"] as GameObject;
         if (target == null) target = gameObject;
-        if (args.Contains("oncompleteparams")) target.SendMessage(name, args["oncompleteparams"], SendMessageOptions.DontRequireReceiver);
-        else target.SendMessage(name, SendMessageOptions.DontRequireReceiver);
+        target.SendMessage(name, SendMessageOptions.DontRequireReceiver);
     }
 
     // A kick toward +amount that swings back and dies away, ending at rest.
