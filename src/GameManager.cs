@@ -968,7 +968,7 @@ public class GameManager : MonoBehaviour
             resultDone = true;
         }
     }
-    void UpdateTime(int val) {
+    void UpdateTime(float f) { int val = (int)f;
         // iTween calls this every frame; the label and tick sound update only when the whole value
         // changes.
         if (val == ptime) return;
@@ -977,15 +977,15 @@ public class GameManager : MonoBehaviour
         m_time.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
         countAudio.Play();
     }
-    void UpdateKill(int val) { if (val == pkill) return; pkill = val;
+    void UpdateKill(float f) { int val = (int)f; if (val == pkill) return; pkill = val;
         m_kill.text = val.ToString();
         countAudio.Play();
     }
-    void UpdateExp(int val) { if (val == pexp) return; pexp = val;
+    void UpdateExp(float f) { int val = (int)f; if (val == pexp) return; pexp = val;
         m_exp.text = string.Format("{0:0,0}", val);
         countAudio.Play();
     }
-    void UpdateGold(int val) { if (val == pgold) return; pgold = val;
+    void UpdateGold(float f) { int val = (int)f; if (val == pgold) return; pgold = val;
         m_gold.text = string.Format("{0:0,0}", val);
         countAudio.Play();
     }

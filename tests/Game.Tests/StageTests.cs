@@ -382,10 +382,8 @@ public class StageTests
         Host.Run(7f);
         Assert.True(gm.win);
         Assert.True(gm.m_result.gameObject.activeSelf);
-        // The count-ups send iTween's float to UpdateKill(int) and the like, which SendMessage does
-        // not deliver; a tap fills the labels at once.
-        Host.Click();
-        Host.Frame();
+        // The labels count up to the stage's values.
+        Host.Run(6f);
         Assert.Equal("00:09", Result("time/val").GetComponent<UILabel>().text);
         Assert.Equal("3", Result("kill/val").GetComponent<UILabel>().text);
         Assert.Equal("300", Result("exp/val").GetComponent<UILabel>().text);
