@@ -14,6 +14,7 @@ public class ECLocalizer : MonoBehaviour {
     public DialogueDatabase indonesia;
 
     private string prevLang = string.Empty;
+    private DialogueDatabase loaded;
 
     private void Awake () {
         instance = this;
@@ -40,10 +41,11 @@ public class ECLocalizer : MonoBehaviour {
             default: target = english; break;
         }
 
-        // The initial database is removed before the chosen one is added, so the same conversation
-        // ids never exist twice.
+        // The initial database and the one loaded before are removed before the chosen one is
+        // added, so the same conversation ids never exist twice.
         DialogueManager.RemoveDatabase(DialogueManager.Instance.initialDatabase);
-        DialogueManager.AddDatabase(target);
+        DialogueManager.RemoveDatabase(loaded);
+        DialogueManager.AddDatabase(loaded = target);
     }
 
 }

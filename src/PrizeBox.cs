@@ -438,28 +438,28 @@ public class PrizeBox : MonoBehaviour
         for (int i = 1; i <= 7; i++)
         {
             string id = "costume_alaster_" + i;
-            if (!PlayerPrefs.HasKey(id))
+            if (PlayerPrefs.GetInt(id) != 1)
                 allCos.Add(id);
         }
 
         for (int i = 1; i <= 7; i++)
         {
             string id = "costume_edna_" + i;
-            if (!PlayerPrefs.HasKey(id))
+            if (PlayerPrefs.GetInt(id) != 1)
                 allCos.Add(id);
         }
 
         for (int i = 1; i <= 7; i++)
         {
             string id = "costume_louisa_" + i;
-            if (!PlayerPrefs.HasKey(id))
+            if (PlayerPrefs.GetInt(id) != 1)
                 allCos.Add(id);
         }
 
         for (int i = 1; i <= 7; i++)
         {
             string id = "costume_soul_" + i;
-            if (!PlayerPrefs.HasKey(id))
+            if (PlayerPrefs.GetInt(id) != 1)
                 allCos.Add(id);
         }
 
@@ -471,7 +471,7 @@ public class PrizeBox : MonoBehaviour
         for (int i = 1; i <= 7; i++)
         {
             string id = "costume_" + charName + "_" + i;
-            if (!PlayerPrefs.HasKey(id))
+            if (PlayerPrefs.GetInt(id) != 1)
                 cosIds.Add(i);
         }
 

@@ -98,7 +98,8 @@ public class SaveData : MonoBehaviour
 		mdataArray[6] = PlayerPrefs.GetString(lastRewardTime);
 		mdataArray[7] = PlayerPrefs.GetString(louisaData);
 		mdataArray[8] = PlayerPrefs.GetString(selected);
-		mdataArray[9] = PlayerPrefs.GetInt(getOffer).ToString();
+		// Read with HasKey, so an unset key is saved empty and Load leaves it unset.
+		mdataArray[9] = PlayerPrefs.HasKey(getOffer) ? PlayerPrefs.GetInt(getOffer).ToString() : "";
 
 		mdataArray[10] = PlayerPrefs.GetInt(xmas_a).ToString();
 		mdataArray[11] = PlayerPrefs.GetInt(xmas_e).ToString();
@@ -130,7 +131,7 @@ public class SaveData : MonoBehaviour
 		mdataArray[34] = PlayerPrefs.GetInt(dq2claim).ToString();
 		mdataArray[35] = PlayerPrefs.GetInt(dqclaim).ToString();
 
-		mdataArray[36] = PlayerPrefs.GetInt(dbooster).ToString();
+		mdataArray[36] = PlayerPrefs.HasKey(dbooster) ? PlayerPrefs.GetInt(dbooster).ToString() : "";
 
 		mdataArray[37] = PlayerPrefs.GetInt(ch_treasure).ToString();
 		mdataArray[38] = PlayerPrefs.GetInt(ch_march).ToString();

@@ -142,6 +142,39 @@ public class BossTests
     }
 
     [Fact]
+    public void FireDragonBlastsThenRaisesAWallAndPastHalfHealthFiresEveryTwoSeconds()
+    {
+        Stage();
+        Transform blast = EnemyTests.Prefab("blast", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<EnemyProjectile>().travelSpeed = 20;
+            p.GetComponent<EnemyProjectile>().destroyTime = 2;
+        });
+        EnemyBoss_FDragon dragon = EnemyTests.Spawn<EnemyBoss_FDragon>(new Vector3(0, 0, 10), p =>
+        {
+            Boss(p, "Fire Dragon").attackDelay = 6;
+            EnemyBoss_FDragon ai = p.GetComponent<EnemyBoss_FDragon>();
+            ai.dragonBlast = blast;
+            ai.flameWall = EnemyTests.Prefab("wall").gameObject;
+            ai.blastCaster = ai.wallCaster = EnemyTests.Child(p, "mouth").transform;
+            ai.blastCaster.localPosition = new Vector3(0, 0, 1.5f);
+        });
+
+        Host.Run(5.5f);
+        Assert.True(dragon.GetComponent<Animator>().GetBool("shoot"));
+        dragon.gameObject.SendMessage("DragonBlast");
+        Host.Run(0.6f);
+        Assert.InRange(EnemyTests.HeroHp(), 890, 910);
+        Assert.NotNull(GameObject.Find("wall(Clone)"));
+
+        EnemyTests.Hit(dragon, 3000);
+        EnemyTests.Hit(dragon, 3000);
+        Assert.Equal(2f, dragon.GetComponent<EnemyStatus>().attackDelay);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void BerserkerLeapsAtItsUltMarksSummonsAndSmashesOnceTheMinionsFall()
     {
         Stage();

@@ -11,8 +11,8 @@ public class CheatTests
         {
             GameObject go = new GameObject("Secret");
             go.AddComponent<AudioSource>();
-            go.AddComponent<UIButton>();
             cheat = go.AddComponent<Cheat>();
+            go.AddComponent<UIButton>().onClick.Add(new EventDelegate(cheat, "SecretButtonClicked"));
             cheat.activateThese = new[] { debugMenu };
         };
         Host.LoadScene("menu");
@@ -28,12 +28,12 @@ public class CheatTests
         Cheat cheat = Load(debugMenu);
         debugMenu.SetActive(false);
 
-        for (int i = 0; i < 19; i++) cheat.SecretButtonClicked();
+        for (int i = 0; i < 19; i++) UICamera.Tap(cheat.gameObject);
         Assert.False(debugMenu.activeSelf);
-        cheat.SecretButtonClicked();
+        UICamera.Tap(cheat.gameObject);
         Assert.True(debugMenu.activeSelf);
         debugMenu.SetActive(false);
-        cheat.SecretButtonClicked();
+        UICamera.Tap(cheat.gameObject);
         Assert.False(debugMenu.activeSelf);
     }
 

@@ -76,6 +76,7 @@ public class CloudSaveTests
         Assert.True(h.loadSuccess.activeSelf);
         Assert.Equal("edna", PlayerPrefs.GetString("selected"));
         Assert.Equal(1, PlayerPrefs.GetInt("costume_edna_6"));
+        Assert.False(PlayerPrefs.HasKey("getOffer"));
 
         h.CloseLoadInfo();
         Assert.True(Host.Quit);

@@ -328,6 +328,37 @@ public class EnemyTests
     }
 
     [Fact]
+    public void MageCastsASpellOnTheHerosSpotThatStrikesAfterItsWarning()
+    {
+        Stage();
+        GameObject spell = Prefab("spell", p =>
+        {
+            MageSpell s = p.AddComponent<MageSpell>();
+            s.particle = Host.MakePrefab("blast");
+            s.warningPrefab = Host.MakePrefab("warning");
+            s.delay = 0.5f;
+            s.range = 2;
+        }).gameObject;
+        EnemyAI_Mage mage = Spawn<EnemyAI_Mage>(new Vector3(0, 0, 10), p =>
+        {
+            p.GetComponent<EnemyAI_Mage>().isStatic = true;
+            p.GetComponent<EnemyAI_Mage>().projectile = spell;
+        });
+
+        Host.Run(2.5f);
+        mage.gameObject.SendMessage("Attack");
+        Assert.Equal(new Vector3(0, 0.01f, 0), UnityEngine.Object.FindObjectOfType<MageSpell>().transform.position);
+        Assert.NotNull(GameObject.Find("warning(Clone)"));
+        Host.Run(0.4f);
+        Assert.Equal(1000, HeroHp());
+        Host.Run(0.2f);
+        Assert.InRange(HeroHp(), 890, 910);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MageSpell>());
+        Assert.Null(GameObject.Find("warning(Clone)"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void BomberLobsABombThatBlowsUpOnTheHero()
     {
         Stage();

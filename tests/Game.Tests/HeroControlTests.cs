@@ -70,7 +70,7 @@ public class HeroControlTests
             d.mainData = d.gameObject.AddComponent<PlayerAttributes>();
             d.consume = d.gameObject.AddComponent<PlayerConsumable>();
             d.expTable = d.gameObject.AddComponent<EXPDataTable>();
-            d.expTable.table = Array.ConvertAll(new int[5], i => new EXPDataTable.LevelUp { nextLevelExp = 100 });
+            d.expTable.table = Array.ConvertAll(new int[20], i => new EXPDataTable.LevelUp { nextLevelExp = 100 });
             d.gameObject.AddComponent<AttributeModifiers>();
         });
         // The manager's own Awake and Start play the stage's opening, which these tests skip.
@@ -254,6 +254,34 @@ public class HeroControlTests
     }
 
     [Fact]
+    public void EdnaPyroWaveSetsWhatItHoldsBurningOnItsBurnEvent()
+    {
+        Host.Reset();
+        PlayerPrefs.SetString("edna_attributes", "{\"level\":5,\"skillA_lv\":1,\"skillB_lv\":1}");
+        HeroControl edna = Stage(Character.Edna, (ps, p) =>
+        {
+            EdnaControl c = p.GetComponent<EdnaControl>();
+            c.burnChance = 100;
+            c.pyroWave = SkillPrefab<AlasterHurricane>();
+            c.pyroWave.gameObject.AddComponent<AnimationEventListener>();
+            GameObject wave = new GameObject("collider");
+            wave.transform.SetParent(c.pyroWave.transform, false);
+            wave.AddComponent<SphereCollider>().radius = 3;
+            wave.GetComponent<SphereCollider>().isTrigger = true;
+            wave.AddComponent<EdnaPyroWave>();
+        }, out EnemyHealth enemy);
+
+        Button(edna, "BtnSkillB").Press();
+        Host.Run(0.2f);
+        Assert.Equal(1f, enemy.hpPercent());
+        UnityEngine.Object.FindObjectOfType<AnimationEventListener>().SendMessage("Burn");
+        Host.Run(1.5f);
+
+        Assert.True(enemy.hpPercent() < 1f);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void LouisaStrikeHurtsWhatItTouches()
     {
         Host.Reset();
@@ -319,10 +347,19 @@ public class HeroControlTests
         Button(alaster, "BtnSkillA").Press();
         Host.Run(0.5f);
         Assert.Equal(x, alaster.transform.position.x);
+        // Auto-target turned the hero to the enemy behind him.
+        Assert.True(alaster.transform.forward.x < 0);
 
         Host.Broadcast("EnableMove");
         Host.Run(0.5f);
         Assert.True(alaster.transform.position.x > x);
+
+        PlayerHealth health = alaster.GetComponent<PlayerHealth>();
+        health.stun = new GameObject("stun");
+        health.Stun(1);
+        x = alaster.transform.position.x;
+        Host.Run(0.5f);
+        Assert.Equal(x, alaster.transform.position.x);
     }
 
     [Fact]

@@ -367,6 +367,27 @@ public class InventoryTests
     }
 
     [Fact]
+    public void InAMissionACleanserFromSlotBMakesTheHeroImmune()
+    {
+        EnemyTests.Stage();
+        Data();
+        Item cleanser = Stock("cleanser", 20);
+        cleanser.type = ItemType.cleanser;
+        GameDataManager.instance.consume.ChangeItem(ConsumeSlot.B, cleanser, 1);
+        PlayerHealth health = ActivePlayer.instance.GetComponent<PlayerHealth>();
+        health.immuneFx = Host.MakePrefab("immune");
+        health.immuneFx.AddComponent<FollowObject>();
+        health.gameObject.AddComponent<CharacterControl>();
+        ConsumableGUIButton b = QuickSlot(ConsumeSlot.B, SceneState.mission);
+        Host.Frame();
+
+        UICamera.Tap(b.gameObject);
+        Assert.True(health.immune);
+        Assert.Equal(0, GameDataManager.instance.LoadConsumableData().amountB);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void TheWornCostumeIsPutOnTheHeroAndBrowsingBackToNoneTakesItsCapeOff()
     {
         Host.Reset();
@@ -381,6 +402,36 @@ public class InventoryTests
         gear.ChangeCostumeById(0);
         Assert.Same(costumes[0].mesh_body, gear.body.sharedMesh);
         Assert.False(gear.alasterCape.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ACostumeBoughtForRubiesIsOwnedAndWornOnceSelected()
+    {
+        Host.Reset();
+        CostumeSelector cs = ShopTests.Costumes();
+        MainMenu.instance.costumeViewer = cs.gameObject;
+        MainMenu.instance.gameObject.AddComponent<BackFunction>();
+        GameDataManager.instance.ruby = 99;
+        GearChanger gear = MainMenu.instance.charRef.GetComponent<GearChanger>();
+
+        cs.OpenViewer();
+        cs.Next();
+        cs.Next();
+        Assert.Equal("100 Ruby", cs.priceRuby.text);
+        cs.Buy();
+        Assert.True(cs.locked.activeSelf);
+        Assert.Equal(99, GameDataManager.instance.ruby);
+        cs.Previous();
+        cs.Buy();
+        Assert.Equal(24, GameDataManager.instance.ruby);
+        Assert.Equal(1, PlayerPrefs.GetInt("costume_alaster_1"));
+        Assert.True(cs.unlocked.activeSelf);
+
+        cs.Select();
+        Assert.Equal(1, PlayerPrefs.GetInt("costume_alaster"));
+        Assert.Same(GearChangeManager.instance.alasterCostume[1].mesh_body, gear.body.sharedMesh);
+        Assert.False(cs.gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
 }

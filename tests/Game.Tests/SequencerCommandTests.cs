@@ -80,6 +80,43 @@ public class SequencerCommandTests
     }
 
     [Fact]
+    public void MuteReplaySoundShakeHideThenShowAndFadeOutsHoldTheTalkUntilDone()
+    {
+        Host.Reset();
+        AudioSource music = new GameObject("Music").AddComponent<AudioSource>();
+        music.clip = new AudioClip();
+        music.gameObject.AddComponent<CutsceneBGM>();
+        UITexture logo = new GameObject("Logo").AddComponent<UITexture>();
+        DialogueTests.Talk(DialogueTests.World(), "prolog/03",
+            "Louisa: Hush.|BgmMute(); BgmPlay(); PlaySound(1); ShakeH(); ShakeStop(); Hide()",
+            "|Show(); BgmFadeOut()", "|UITextureFadeOut(Logo, 1)", "Louisa: Gone quiet.");
+        GameDataManager.instance.conversation.clips = new[] { new AudioClip(), new AudioClip() };
+        GameDataManager.instance.dialogueUI.GetComponent<ECDialogueUI>().dialoguePanel.GetComponent<TweenAlpha>().from = 0;
+        ECDialogueUI ui = DialogueTests.Play("prolog/03");
+        UIPanel panel = ui.dialoguePanel.GetComponent<UIPanel>();
+
+        Host.Run(0.3f);
+        Assert.NotEqual(0f, ui.portrait.transform.localPosition.x);
+        Assert.Equal(0f, music.volume);
+        Assert.True(music.isPlaying);
+        DialogueTests.Next();
+        Assert.Equal(0f, panel.alpha);
+        Host.Run(1f);
+        Assert.Equal(1f, panel.alpha, 3);
+        Assert.InRange(music.volume, 0.01f, 0.99f);
+        Assert.NotEqual("Gone quiet.", ui.line.text);
+        Host.Run(1.5f);
+        Assert.Equal(0f, music.volume);
+        Assert.InRange(logo.alpha, 0.01f, 0.99f);
+        Host.Run(1.5f);
+
+        Assert.Equal(0f, logo.alpha);
+        Assert.Equal(Vector3.zero, ui.portrait.transform.localPosition);
+        Assert.Equal("Gone quiet.", ui.line.text);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void ShakesAndFlashHoldTheTalkUntilDoneAndPutTheCameraBack()
     {
         Host.Reset();

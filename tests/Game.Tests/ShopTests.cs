@@ -110,12 +110,9 @@ public class ShopTests
         Assert.False(offer.offerButton.activeSelf);
     }
 
-    [Fact]
-    public void AWyvernSetUnlocksOnlyWhenTheStorePays()
+    // The costume viewer over Alaster's eight costumes (InventoryTests' menu and hero) with the store.
+    internal static CostumeSelector Costumes()
     {
-        Host.Reset();
-        StoreHost.prices["wf_alaster"] = "$9.99";
-        StoreHost.prices["wv_alaster"] = "$9.99";
         InventoryTests.Hero(InventoryTests.Menu());
         CostumeData[] sets = new CostumeData[8];
         for (int i = 0; i < 8; i++)
@@ -135,7 +132,16 @@ public class ShopTests
         cs.flameWyvernEntrance = InventoryTests.Child<ParticleSystem>(cs, "flame");
         cs.voidwyvernEntrance = InventoryTests.Child<ParticleSystem>(cs, "void");
         cs.clips = new AudioClip[4];
+        return cs;
+    }
 
+    [Fact]
+    public void AWyvernSetUnlocksOnlyWhenTheStorePays()
+    {
+        Host.Reset();
+        StoreHost.prices["wf_alaster"] = "$9.99";
+        StoreHost.prices["wv_alaster"] = "$9.99";
+        CostumeSelector cs = Costumes();
         cs.OpenViewer();
         cs.Previous();
         Host.Run(2.5f);

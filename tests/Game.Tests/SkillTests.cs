@@ -42,6 +42,18 @@ public class SkillTests
         skillB.Press();
         Host.Run(0.2f);
         Assert.True(enemy.hpPercent() < 1f);
+
+        // C opens at level 10 and D at 20, each with its button.
+        GameObject skillC = HeroControlTests.Button(alaster, "BtnSkillC").gameObject, skillD = HeroControlTests.Button(alaster, "BtnSkillD").gameObject;
+        for (int level = 6; level <= 20; level++)
+        {
+            Assert.Equal(level > 10, skillC.activeSelf);
+            Assert.Equal(level > 20, skillD.activeSelf);
+            ActivePlayer.instance.GetExp(100);
+        }
+        Assert.Equal(20, status.level);
+        Assert.True(skillD.activeSelf);
+        Assert.Equal(1, GameDataManager.instance.mainData.skillD_lv);
         Assert.Empty(Host.Errors);
     }
 }

@@ -157,7 +157,7 @@ public class StageTests
         data.AddComponent<AdManager>();
         DialogueDatabase db = ScriptableObject.CreateInstance<DialogueDatabase>();
         Conversation c = new Conversation { id = 1, Title = "alaster/1-0-5/0" };
-        c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = 1, isRoot = true, DialogueText = "Here they come." });
+        c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = 1, isRoot = true, DialogueText = "Here they come.", userScript = "MaxFury()" });
         db.conversations.Add(c);
         data.AddComponent<DialogueSystemController>().initialDatabase = db;
         data.SetActive(true);
@@ -288,6 +288,9 @@ public class StageTests
         gm.playerMpBar = t.Find("mp");
         gm.playerExpBar = Add<UISlider>(t, "exp").transform;
         gm.furyBar = Add<UISlider>(t, "fury").transform;
+        gm.furyReady = Go(t, "furyReady");
+        gm.furyGlow = Go(t, "furyGlow");
+        gm.furyTweenColor = Add<UISprite>(t, "furyTween").gameObject.AddComponent<TweenColor>();
         gm.waveText = Add<UILabel>(t, "wave");
         gm.stageClear = Go(t, "clear");
         gm.stageClear.AddComponent<TweenPosition>();
@@ -319,7 +322,7 @@ public class StageTests
 
         GameConversationListener talks = new GameObject("talks").AddComponent<GameConversationListener>();
         talks.begin = talk;
-        talks.LuaFunctions = new string[0];
+        talks.LuaFunctions = new[] { "MaxFury" };
     }
 
     Transform Result(string path)
@@ -352,6 +355,7 @@ public class StageTests
         Assert.True(ECDialogueUI.instance.dialoguePanel.activeSelf);
         Host.Run(3f);
         Assert.Equal("Here they come.", ECDialogueUI.instance.line.text);
+        Assert.Equal(1f, gm.furyBar.GetComponent<UISlider>().value);
         Assert.Empty(Enemies());
 
         UICamera.Tap(ECDialogueUI.instance.skipBtn);
@@ -501,6 +505,48 @@ public class StageTests
     }
 
     [Fact]
+    public void TheLastBossDropsGearAndAJewelIntoTheInventoryAndClearsTheStage()
+    {
+        Host.Reset();
+        Build(new[] { new[] { 1 } });
+        // The gear (level 10 in a family-1 stage) and jewels that a final boss can roll.
+        InventoryManager im = InventoryManager.instance;
+        im.equipmentSheet = ScriptableObject.CreateInstance<EquipmentSheet>();
+        im.equipmentSheet.equipments = new List<Equipment>();
+        foreach (string key in new[] { "a10armor", "a10glove", "a10shoes", "a10weapon", "e10weapon", "l10weapon", "s10weapon" })
+        {
+            foreach (string r in new[] { "_c", "_r" })
+            {
+                Equipment e = ScriptableObject.CreateInstance<Equipment>();
+                e.id = e.m_name = key + r;
+                im.equipmentSheet.equipments.Add(e);
+            }
+        }
+        ItemDatabase materials = im.gameObject.AddComponent<ItemDatabase>();
+        materials.database = new List<Item>(im.materialDatabase.database);
+        foreach (string jewel in new[] { "courage", "protection", "endurance" })
+        {
+            foreach (string r in new[] { "_c", "_r", "_e" }) materials.database.Add(NewItem("jewel_" + jewel + r));
+        }
+        materials.Init();
+        im.materialDatabase = materials;
+        (im.equipDatabase = im.gameObject.AddComponent<EquipmentDatabase>()).Init(im.equipmentSheet);
+        ItemDropManager.instance.gear = Drop(DropItemType.item);
+        ItemDropManager.instance.gear.GetComponent<DropItem>().category = ItemCategory.equip;
+        ItemDropManager.instance.jewels = Drop(DropItemType.item);
+        EnemyStatus boss = StageData.instance.roomData[0].waves[0].burst[0].enemyPrefab.GetComponent<EnemyStatus>();
+        boss.boss = boss.clearOnDie = true;
+        Host.Run(6f);
+
+        Kill(Enemies()[0]);
+        Host.Run(8f);
+        Assert.Single(im.equipmentData);
+        Assert.Contains(im.materialData, d => d.Contains("jewel_"));
+        Assert.True(gm.win);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void DefenceGuardResistancesDebuffsAndStunActOnTheHero()
     {
         Host.Reset();
@@ -560,6 +606,7 @@ public class StageTests
         potion.value = 50;
         potion.percentValue = true;
         gdm.consume.ChangeItem(ConsumeSlot.A, potion, 2);
+        InventoryManager.instance.AddItem("medred", ItemCategory.consume, 10);
         Host.Run(2f);
         PlayerHealth health = ActivePlayer.instance.GetComponent<PlayerHealth>();
         UILabel hp = gm.playerHpBar.Find("value").GetComponent<UILabel>();
@@ -582,6 +629,8 @@ public class StageTests
         Assert.False(Result("win").gameObject.activeSelf);
         Assert.True(Result("lose").gameObject.activeSelf);
         Assert.Equal(1, gdm.stageProgress);
+        Host.Run(3f); // the result's counters end and the quick slot is restocked from the stock
+        Assert.Contains("\"amountA\":5", PlayerPrefs.GetString("consumable"));
         Assert.Empty(Host.Errors);
     }
 

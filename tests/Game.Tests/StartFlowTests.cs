@@ -258,6 +258,9 @@ public class StartFlowTests
         label.gameObject.AddComponent<LocalizeLabel>().spanish = "Jugar";
         GameObject button = new GameObject("Spanish");
         button.AddComponent<LangSelectButton>().language = Languages.spanish;
+        GameObject indonesian = new GameObject("Indonesian");
+        indonesian.AddComponent<LangSelectButton>().language = Languages.indonesia;
+        localizer.indonesia = ScriptableObject.CreateInstance<DialogueDatabase>();
         Host.Frame();
 
         UICamera.Tap(button);
@@ -265,5 +268,7 @@ public class StartFlowTests
         Assert.Equal("sp", PlayerPrefs.GetString("lang"));
         Assert.Equal("Jugar", label.text);
         Assert.Equal(new[] { spanish }, DialogueManager.Instance.Databases);
+        UICamera.Tap(indonesian);
+        Assert.Equal(new[] { localizer.indonesia }, DialogueManager.Instance.Databases);
     }
 }
