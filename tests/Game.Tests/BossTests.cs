@@ -274,4 +274,223 @@ public class BossTests
         Assert.True(boss == null);
         Assert.Empty(Host.Errors);
     }
+
+    // A shot prefab (trigger and EnemyProjectile) and a child placed ahead of the boss to fire it from.
+    static GameObject Shot(string name)
+    {
+        return EnemyTests.Prefab(name, p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<EnemyProjectile>().travelSpeed = 20;
+            p.GetComponent<EnemyProjectile>().destroyTime = 2;
+        }).gameObject;
+    }
+
+    static Transform Ahead(GameObject p, string name)
+    {
+        Transform t = EnemyTests.Child(p, name).transform;
+        t.localPosition = new Vector3(0, 0, 1.5f);
+        return t;
+    }
+
+    [Fact]
+    public void InfernoClawsTheHeroAndPastHalfHealthRagesSummonsTwoAndFiresInstead()
+    {
+        Stage();
+        EnemyBoss_Inferno boss = EnemyTests.Spawn<EnemyBoss_Inferno>(new Vector3(0, 0, 10), p =>
+        {
+            Boss(p, "Inferno");
+            EnemyBoss_Inferno b = p.GetComponent<EnemyBoss_Inferno>();
+            b.infernoClaw = Shot("claw");
+            b.clawCaster = Ahead(p, "hand");
+            b.attackUnit = EnemyTests.Enemy<EnemyAI_Hunter>();
+            b.spawnFx = EnemyTests.Prefab("fx").gameObject;
+        });
+        Animator anim = boss.GetComponent<Animator>();
+        Host.Run(5.5f);
+
+        Assert.True(anim.GetBool("claw"));
+        boss.gameObject.SendMessage("Claw");
+        Host.Run(0.6f);
+        Assert.InRange(EnemyTests.HeroHp(), 890, 910);
+
+        EnemyTests.Hit(boss, 3000);
+        Assert.False(anim.GetBool("rage"));
+        EnemyTests.Hit(boss, 3000);
+        Assert.True(anim.GetBool("rage"));
+        Assert.Equal(4f, boss.GetComponent<EnemyStatus>().moveSpeed);
+        EnemyAI_Hunter[] minions = Object.FindObjectsOfType<EnemyAI_Hunter>();
+        Assert.Equal(2, minions.Length);
+        Assert.Contains(minions, m => m.transform.position == MonsterSpawner.instance.spawnPos[5].position);
+        Host.Run(2.5f);
+        Assert.True(anim.GetBool("tripleFire"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SoulCollectorWalksUpSwingsItsScytheAndPastHalfHealthFlinchesIntoSoulTerror()
+    {
+        Stage();
+        EnemyBoss_SoulCollector boss = EnemyTests.Spawn<EnemyBoss_SoulCollector>(new Vector3(0, 0, 10), p =>
+        {
+            Boss(p, "Soul Collector");
+            EnemyBoss_SoulCollector b = p.GetComponent<EnemyBoss_SoulCollector>();
+            b.rotationSpeed = 5;
+            b.weapon = EnemyTests.Child(p, "scythe");
+            b.weapon.transform.localPosition = new Vector3(0, 4, 0);
+            b.weapon.AddComponent<SphereCollider>().isTrigger = true;
+            b.weapon.AddComponent<SoulCollectorScythe>();
+            b.soulCharge = Ahead(p, "charge").gameObject;
+            b.darkSoul = Shot("soul");
+            b.clips = new AudioClip[3];
+        });
+        Animator anim = boss.GetComponent<Animator>();
+        Host.Run(7f);
+
+        Assert.InRange(boss.transform.position.z, 1.9f, 2f);
+        Assert.True(anim.GetBool("attack"));
+        Assert.Equal(1000, EnemyTests.HeroHp());
+        // The swing animation brings the raised scythe down in front of the boss.
+        boss.weapon.transform.localPosition = new Vector3(0, 0, 1.5f);
+        Host.Frame();
+        int hp = EnemyTests.HeroHp();
+        Assert.InRange(hp, 894, 906);
+
+        EnemyTests.Hit(boss, 3000);
+        EnemyTests.Hit(boss, 3000);
+        Assert.True(anim.GetBool("flinch"));
+        Host.Run(0.6f);
+        Assert.True(anim.GetBool("soulterror"));
+        Assert.Equal(hp, EnemyTests.HeroHp());
+        Host.Run(1f);
+        Assert.InRange(hp - EnemyTests.HeroHp(), 204, 256);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void DragonAidenSwipesAHeroOnItsTailLasersAndFliesToSummonAtHalfHealth()
+    {
+        Stage();
+        StageData.instance.roomData[0].playerSpawn = new GameObject("start").transform;
+        EnemyBoss_DragonFormAiden boss = EnemyTests.Spawn<EnemyBoss_DragonFormAiden>(new Vector3(0, 0, 10), p =>
+        {
+            Boss(p, "Aiden");
+            EnemyBoss_DragonFormAiden b = p.GetComponent<EnemyBoss_DragonFormAiden>();
+            GameObject tail = EnemyTests.Child(p, "tail");
+            tail.transform.localPosition = new Vector3(0, 0, 10);
+            tail.AddComponent<SphereCollider>().isTrigger = true;
+            tail.AddComponent<CrimsonWyvernColCheck>().part = CwBodyPart.tail;
+            b.laserPos = p.transform;
+            b.lazor = EnemyTests.Prefab("laser", l =>
+            {
+                l.AddComponent<SphereCollider>().radius = 12;
+                l.GetComponent<Collider>().isTrigger = true;
+                l.AddComponent<CrimsonWyvernBlaster>().lifetime = 0.5f;
+            }).gameObject;
+            b.attackUnit = EnemyTests.Enemy<EnemyAI_Hunter>();
+            b.spawnFx = EnemyTests.Prefab("fx").gameObject;
+        });
+        Animator anim = boss.GetComponent<Animator>();
+        Host.Run(7.5f);
+
+        Assert.True(anim.GetBool("tailSwipe"));
+        boss.gameObject.SendMessage("Lazor");
+        Host.Run(0.1f);
+        Assert.InRange(EnemyTests.HeroHp(), 690, 710);
+        Host.Run(0.4f);
+        Assert.InRange(EnemyTests.HeroHp(), 390, 410);
+        Host.Run(1f);
+        Assert.InRange(EnemyTests.HeroHp(), 390, 410);
+
+        EnemyTests.Hit(boss, 3000);
+        EnemyTests.Hit(boss, 3000);
+        Assert.True(anim.GetBool("fly"));
+        Assert.False(boss.GetComponent<Collider>().enabled);
+        boss.gameObject.SendMessage("ToFlyMode");
+        Host.Frame();
+        EnemyAI_Hunter[] minions = Object.FindObjectsOfType<EnemyAI_Hunter>();
+        Assert.Equal(2, minions.Length);
+        Assert.Contains(minions, m => m.transform.position == MonsterSpawner.instance.spawnPos[7].position);
+        EnemyTests.Hit(minions[0], 99999);
+        Assert.False(anim.GetBool("land"));
+        EnemyTests.Hit(minions[1], 99999);
+        Assert.True(anim.GetBool("land"));
+        boss.gameObject.SendMessage("ToGroundMode");
+        Host.Run(1.1f);
+        Assert.True(boss.GetComponent<Collider>().enabled);
+        Assert.Empty(Host.Errors);
+    }
+
+    static GameObject Fx(GameObject parent, string name, params string[] kids)
+    {
+        GameObject go = EnemyTests.Child(parent, name);
+        go.AddComponent<ParticleSystem>();
+        foreach (string k in kids)
+        {
+            Fx(go, k);
+        }
+        return go;
+    }
+
+    [Fact]
+    public void WarlockShootsTheHeroAndInRageTeleportsMidToSummonAndChannelAnOrbBehindItsShield()
+    {
+        Stage();
+        EnemyBoss_BoguWarlock boss = EnemyTests.Spawn<EnemyBoss_BoguWarlock>(new Vector3(0, 0, 10), p =>
+        {
+            Boss(p, "Bogu Warlock");
+            EnemyBoss_BoguWarlock b = p.GetComponent<EnemyBoss_BoguWarlock>();
+            b.magCircle = Fx(p, "circle", "Flame", "Ice", "Thunder").GetComponent<ParticleSystem>();
+            b.orbPopFx = Fx(p, "pop", "Flame", "Ice", "Thunder", "Void");
+            b.skillIndicator = Fx(p, "skill", "FlameII", "IceII", "ThunderII");
+            b.shieldBreak = b.energyCharge = b.magCircle;
+            b.shield = EnemyTests.Child(p, "shield");
+            b.orbParent = EnemyTests.Prefab("orbs", o =>
+            {
+                o.AddComponent<FollowObject>();
+                for (int i = 1; i < 5; i++)
+                {
+                    EnemyTests.Child(o, "Orb" + i);
+                }
+            }).gameObject;
+            b.orbsPrefab = new[] { Host.MakePrefab("flame"), Host.MakePrefab("ice"), Host.MakePrefab("thunder") };
+            b.projectileSource = Ahead(p, "staff");
+            b.projectile = EnemyTests.Prefab("bolt", o =>
+            {
+                o.AddComponent<SphereCollider>().isTrigger = true;
+                o.AddComponent<BoguWarlockProjectile>().travelSpeed = 20;
+                o.GetComponent<BoguWarlockProjectile>().destroyTime = 2;
+            }).gameObject;
+            b.minions = new[] { EnemyTests.Enemy<EnemyAI_Hunter>() };
+            b.spawnFx = EnemyTests.Prefab("fx");
+        });
+        Animator anim = boss.GetComponent<Animator>();
+        EnemyHealth health = boss.GetComponent<EnemyHealth>();
+        Host.Run(5f);
+        EnemyTests.Hit(boss, 3000);
+        EnemyTests.Hit(boss, 3000);
+        Assert.Equal(1.5f, boss.GetComponent<EnemyStatus>().attackDelay);
+
+        Host.Run(2.8f);
+        Assert.InRange(EnemyTests.HeroHp(), 890, 910);
+        Assert.False(anim.GetBool("teleportMid"));
+        Host.Run(2.8f);
+        Assert.InRange(EnemyTests.HeroHp(), 790, 810);
+        Assert.True(anim.GetBool("teleportMid"));
+        boss.gameObject.SendMessage("TeleportMiddle");
+        Assert.Equal(MonsterSpawner.instance.spawnPos[21].position, boss.transform.position);
+        boss.gameObject.SendMessage("TeleportMiddleDone");
+        Host.Run(0.6f);
+        Assert.True(boss.shield.activeSelf);
+        float hp = health.hpPercent();
+        EnemyTests.Hit(boss, 500);
+        Assert.Equal(hp, health.hpPercent());
+        Assert.Single(Object.FindObjectsOfType<EnemyAI_Hunter>());
+        Host.Run(1.8f);
+        Assert.False(boss.shield.activeSelf);
+        EnemyTests.Hit(boss, 500);
+        Assert.True(health.hpPercent() < hp);
+        Assert.Equal(1, GameObject.Find("orbs(Clone)").transform.Find("Orb1").childCount);
+        Assert.Empty(Host.Errors);
+    }
 }

@@ -128,6 +128,7 @@ public class EnemyTests
         ps.enabled = false;
         ps.level = 10;
         ps.hp = 1000;
+        ps.block = 0;
         hero.AddComponent<PlayerHealth>().hitclip = new[] { new AudioClip() };
         hero.AddComponent<ActivePlayer>();
         Host.Frame();
@@ -175,6 +176,16 @@ public class EnemyTests
     {
         bool dead;
         enemy.GetComponent<EnemyHealth>().TakeDamage(ActivePlayer.instance.transform, damage, false, knockback, false, out dead);
+    }
+
+    // Runs frames until cond holds, as timers with a random roll end (at most 6 s).
+    static void Until(Func<bool> cond)
+    {
+        for (int i = 0; i < 360 && !cond(); i++)
+        {
+            Host.Frame();
+        }
+        Assert.True(cond());
     }
 
     static Freeze Ice(EnemyAI enemy, float duration)
@@ -490,6 +501,244 @@ public class EnemyTests
         Host.Run(1f);
         Assert.Null(health.debuff);
         Assert.Equal(Color.white, enemy.transform.Find("body").GetComponent<Renderer>().material.color);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ChargerRamsTheHeroOnlyBetweenAttackAndAttackEnd()
+    {
+        Stage();
+        EnemyAI_Charger charger = Spawn<EnemyAI_Charger>(new Vector3(0, 0, 10), p => p.GetComponent<EnemyAI_Charger>().stunduration = 1);
+        EnemyHealth health = charger.GetComponent<EnemyHealth>();
+        PlayerHealth hero = ActivePlayer.instance.GetComponent<PlayerHealth>();
+        hero.stun = Host.MakePrefab("stunned");
+        hero.gameObject.AddComponent<CharacterControl>();
+        Until(() => charger.GetComponent<Animator>().GetBool("attack"));
+        Assert.InRange(charger.transform.position.z, 1.9f, 2f);
+        Assert.True(health.superarmor);
+
+        // The ram's root motion carries the charger through the hero (and back after AttackEnd).
+        Action<float> ram = step =>
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                charger.transform.position += Vector3.forward * step;
+                Host.Frame();
+            }
+        };
+        charger.gameObject.SendMessage("Attack");
+        ram(-0.2f);
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.True(hero.stunned);
+
+        charger.gameObject.SendMessage("AttackEnd");
+        Assert.False(health.superarmor);
+        int hp = HeroHp();
+        ram(0.2f);
+        Assert.Equal(hp, HeroHp());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void GiantMushroomDropsPoisonBombsNearTheHeroAndSpreadsFourShotsAroundItsFacing()
+    {
+        Stage();
+        GameObject bomb = Prefab("poison", p =>
+        {
+            MageSpell s = p.AddComponent<MageSpell>();
+            s.particle = Host.MakePrefab("cloud");
+            s.delay = 0.5f;
+            s.range = 2;
+        }).gameObject;
+        Transform spore = Prefab("spore", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<EnemyProjectile>();
+        });
+        EnemyAI_GiantMushroom mushroom = Spawn<EnemyAI_GiantMushroom>(new Vector3(0, 0, 5), p =>
+        {
+            EnemyAI_GiantMushroom ai = p.GetComponent<EnemyAI_GiantMushroom>();
+            ai.poisonBomb = bomb;
+            ai.projectile = spore;
+            ai.caster = p.transform;
+            ai.bombPos = new[] { Child(p, "b").transform };
+            ai.bombPos[0].localPosition = new Vector3(0, 0, 5);
+            p.GetComponent<EnemyStatus>().attackDelay = 0.5f;
+        });
+
+        Animator anim = mushroom.GetComponent<Animator>();
+        Until(() => anim.GetBool("spell"));
+        Assert.False(anim.GetBool("attack"));
+        mushroom.gameObject.SendMessage("PoisonBombs");
+        Host.Run(0.6f);
+        Assert.InRange(HeroHp(), 840, 860);
+
+        mushroom.gameObject.SendMessage("Attack");
+        float facing = mushroom.transform.eulerAngles.y;
+        float[] turns = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<EnemyProjectile>(), e => (float)Math.Round((e.transform.eulerAngles.y - facing + 540) % 360 - 180, 1));
+        Array.Sort(turns);
+        Assert.Equal(new[] { -22.5f, -7.5f, 7.5f, 22.5f }, turns);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void HopperLeapsOntoTheHeroAndItsLandingShockwaveHitsAndStuns()
+    {
+        Stage();
+        GameObject parent = Prefab("hopper", p =>
+        {
+            GameObject body = Enemy<EnemyAI_Hopper>(h =>
+            {
+                EnemyAI_Hopper ai = h.GetComponent<EnemyAI_Hopper>();
+                ai.caster = h.transform;
+                ai.shockwave = Host.MakePrefab("shockwave");
+                ai.shockwaveRadius = 3;
+            });
+            body.transform.SetParent(p.transform, false);
+            HopperParentObj hop = p.AddComponent<HopperParentObj>();
+            hop.core = body;
+            hop.travelSpeed = 1;
+            hop.warningArea = Host.MakePrefab("warning");
+        }).gameObject;
+        Transform at = new GameObject("at").transform;
+        at.position = new Vector3(0, 0, 10);
+        HopperParentObj hopper = MonsterSpawner.instance.SpawnEnemy(parent, at).GetComponent<HopperParentObj>();
+        EnemyAI_Hopper body = hopper.transform.GetChild(0).GetComponent<EnemyAI_Hopper>();
+        Animator anim = body.GetComponent<Animator>();
+
+        Until(() => anim.GetBool("hop"));
+        body.gameObject.SendMessage("Hop");
+        Assert.True(hopper.isHopping);
+        Assert.NotNull(GameObject.Find("warning(Clone)"));
+        Host.Run(0.5f);
+        Assert.True(body.transform.localPosition.y > 3);
+        Assert.Equal(1000, HeroHp());
+        Host.Run(0.6f);
+        Assert.False(hopper.isHopping);
+        Assert.Equal(new Vector3(0, 0.01f, 0), hopper.transform.position);
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.True(ActivePlayer.instance.GetComponent<PlayerHealth>().stunned);
+        Assert.NotNull(GameObject.Find("shockwave(Clone)"));
+        Assert.Null(GameObject.Find("warning(Clone)"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void IceDragonRainsSixBurstsAroundTheHeroThreeSecondsAfterItsSpell()
+    {
+        Stage();
+        GameObject burst = Prefab("iceBurst", p =>
+        {
+            MageSpell s = p.AddComponent<MageSpell>();
+            s.particle = Host.MakePrefab("shards");
+            s.delay = 0.5f;
+            s.range = 12;
+        }).gameObject;
+        EnemyAI_IceDragon dragon = Spawn<EnemyAI_IceDragon>(new Vector3(0, 0, 10), p =>
+        {
+            EnemyAI_IceDragon ai = p.GetComponent<EnemyAI_IceDragon>();
+            ai.iceRainCaster = p.transform;
+            ai.iceRain = Host.MakePrefab("iceRain");
+            ai.iceBurst = burst;
+        });
+
+        Until(() => dragon.GetComponent<Animator>().GetBool("spell"));
+        dragon.gameObject.SendMessage("IceRainLaunch");
+        Host.Run(2.9f);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<MageSpell>());
+        Host.Run(0.2f);
+        MageSpell[] bursts = UnityEngine.Object.FindObjectsOfType<MageSpell>();
+        Assert.Equal(6, bursts.Length);
+        Assert.All(bursts, b => Assert.True(Mathf.Abs(b.transform.position.x) <= 8 && Mathf.Abs(b.transform.position.z) <= 8));
+        Assert.Equal(1000, HeroHp());
+        // All six strike together; the first leaves the hero invulnerable to the rest.
+        Host.Run(0.5f);
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SeekerLocksAHuntersShotOntoAHeroWhoSteppedAside()
+    {
+        Stage();
+        Transform shot = Prefab("arrow", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            EnemyProjectile proj = p.AddComponent<EnemyProjectile>();
+            proj.travelSpeed = 5;
+            proj.destroyTime = 4;
+            proj.destroyToPool = false;
+            GameObject seeker = Child(p, "seeker");
+            seeker.transform.localPosition = new Vector3(0, 0, 4);
+            seeker.AddComponent<SphereCollider>().radius = 2;
+            seeker.GetComponent<Collider>().isTrigger = true;
+            seeker.AddComponent<EnemyProjectile_Seeker>();
+        });
+        EnemyAI_Hunter hunter = Spawn<EnemyAI_Hunter>(new Vector3(0, 0, 10), p =>
+        {
+            EnemyAI_Hunter ai = p.GetComponent<EnemyAI_Hunter>();
+            ai.isStatic = true;
+            ai.projectile = shot;
+            ai.caster = Child(p, "caster").transform;
+            ai.caster.localPosition = new Vector3(0, 0, 2);
+        });
+
+        Host.Run(2.5f);
+        hunter.gameObject.SendMessage("Attack");
+        ActivePlayer.instance.transform.position = new Vector3(2, 0, 0);
+        Host.Run(2.5f);
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<EnemyProjectile>());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void SlamsBurstsAndPondsDebuffTheHeroTheyTouch()
+    {
+        Stage();
+        GameObject chill = Host.MakePrefab("chill");
+        chill.AddComponent<PlayerDebuff>().type = DebuffType.freeze;
+        Func<int> debuffs = () => UnityEngine.Object.FindObjectsOfType<PlayerDebuff>().Length;
+        EnemyAI_Basic enemy = Spawn<EnemyAI_Basic>(new Vector3(0, 0, 10));
+        Host.Frame();
+
+        EnemyGroundSlam slam = new GameObject("slam").AddComponent<EnemyGroundSlam>();
+        slam.transform.position = new Vector3(2, 0, 0);
+        slam.radius = 2;
+        slam.debuff = chill;
+        slam.debuffDuration = 3;
+        slam.SetDamage(enemy.transform, 100);
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.Equal(1, debuffs());
+
+        Transform burst = Prefab("burst", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<ElementalBurst>().lifetime = 0.5f;
+            p.GetComponent<ElementalBurst>().debuff = chill;
+        });
+        UnityEngine.Object.Instantiate(burst, Vector3.zero, Quaternion.identity);
+        Host.Run(0.1f);
+        Assert.Equal(2, debuffs());
+        Host.Run(0.4f);
+        Assert.Equal(3, debuffs());
+        Host.Run(1f);
+        Assert.Equal(3, debuffs());
+
+        Transform pond = Prefab("pond", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<ElementalPond>().lifetime = 5;
+            p.GetComponent<ElementalPond>().debuff = chill;
+        });
+        int n = debuffs();
+        Transform spawned = EZ_Pooling.EZ_PoolManager.Spawn(pond, new Vector3(0, 0, 5), Quaternion.identity);
+        Host.Run(0.1f);
+        Assert.True(spawned.gameObject.activeSelf);
+        spawned.position = Vector3.zero;
+        Host.Run(0.1f);
+        Assert.False(spawned.gameObject.activeSelf);
+        Assert.Equal(n + 1, debuffs());
         Assert.Empty(Host.Errors);
     }
 }
