@@ -5,25 +5,6 @@ using Xunit;
 
 public class ModeTests
 {
-    // An enemy prefab as StageTests makes its own, with the mode's AI.
-    static GameObject Mob<T>(string name) where T : EnemyAI
-    {
-        GameObject e = Host.MakePrefab(name);
-        e.tag = "Enemy";
-        e.layer = 10;
-        GameObject body = new GameObject("body");
-        body.transform.SetParent(e.transform);
-        body.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
-        e.AddComponent<Animator>();
-        e.AddComponent<AudioSource>();
-        e.AddComponent<Rigidbody>();
-        e.AddComponent<CapsuleCollider>();
-        e.AddComponent<EnemyStatus>();
-        e.AddComponent<EnemyHealth>();
-        e.AddComponent<T>();
-        return e;
-    }
-
     static GameObject[] Enemies()
     {
         return GameObject.FindGameObjectsWithTag("Enemy");
@@ -49,7 +30,7 @@ public class ModeTests
         Host.Reset();
         StageTests s = new StageTests();
         s.Build(new[] { new[] { 1 } });
-        GameObject boss = Mob<EnemyBoss_Treasure>("treasure");
+        GameObject boss = StageTests.Enemy<EnemyBoss_Treasure>("treasure");
         boss.GetComponent<EnemyHealth>().isTreasureChestMonster = true;
         EnemyBoss_Treasure t = boss.GetComponent<EnemyBoss_Treasure>();
         t.attackDelayDecrement = 1.5f;
@@ -100,7 +81,7 @@ public class ModeTests
         cd.maxWave = 1;
         cd.health = 500;
         cd.exp = cd.gold = 100;
-        cd.bossesPrefab = Array.ConvertAll(new[] { "fixed0", "fixed1", "fixed2", "random0", "random1" }, n => Mob<EnemyAI_Fighter>(n));
+        cd.bossesPrefab = Array.ConvertAll(new[] { "fixed0", "fixed1", "fixed2", "random0", "random1" }, n => StageTests.Enemy<EnemyAI_Fighter>(n));
         cd.spawnPool = new Transform[3];
         for (int i = 0; i < 3; i++)
         {
@@ -138,7 +119,7 @@ public class ModeTests
     {
         new StageTests().Build(new[] { new int[0] });
         RoomManager.instance.isDemonMarch = true;
-        GameObject soldier = Mob<EnemyAI_DemonMarch>("soldier");
+        GameObject soldier = StageTests.Enemy<EnemyAI_DemonMarch>("soldier");
         soldier.GetComponent<EnemyStatus>().moveSpeed = 10;
         soldier.GetComponent<EnemyStatus>().attackRange = 2;
         EnemyAI_DemonMarch ai = soldier.GetComponent<EnemyAI_DemonMarch>();

@@ -89,9 +89,9 @@ public class StageTests
         return h;
     }
 
-    static GameObject Enemy()
+    internal static GameObject Enemy<T>(string name) where T : EnemyAI
     {
-        GameObject e = Host.MakePrefab("goblin");
+        GameObject e = Host.MakePrefab(name);
         e.tag = "Enemy";
         e.layer = 10;
         Add<MeshRenderer>(e.transform, "body").sharedMaterial = Mat();
@@ -101,7 +101,7 @@ public class StageTests
         e.AddComponent<CapsuleCollider>();
         e.AddComponent<EnemyStatus>();
         e.AddComponent<EnemyHealth>();
-        e.AddComponent<EnemyAI_Fighter>();
+        e.AddComponent<T>();
         return e;
     }
 
@@ -194,7 +194,7 @@ public class StageTests
         radar.portal.AddComponent<RadarIcon>();
 
         Add<AudioSource>(new GameObject("music").AddComponent<MainCamSound>().transform, "bgm");
-        GameObject enemy = Enemy();
+        GameObject enemy = Enemy<EnemyAI_Fighter>("goblin");
         StageData stage = new GameObject("stage").AddComponent<StageData>();
         stage.stageIndex = 1;
         stage.normal = new StageData.BaseStats { level = 1, dmg = 100, hp = 100, exp = 100, gold = 100 };
