@@ -12,7 +12,14 @@ public class GoogleServiceManager : MonoBehaviour
 
     void Awake()
     {
-        instance = this;
+        // One instance, from the first scene, lives across scenes so a sign-in lasts.
+        if (instance == null)
+        {
+            instance = this;
+            DontDestroyOnLoad(this);
+        }
+        else
+            Destroy(gameObject);
     }
 
     public void ConnectToGoogleService()

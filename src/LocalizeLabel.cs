@@ -11,7 +11,7 @@ public class LocalizeLabel : MonoBehaviour {
 
     string lang;
 
-	public void Start () {
+	void Start () {
         lang = PlayerPrefs.GetString("lang");
         Localize();
 	}

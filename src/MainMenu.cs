@@ -50,10 +50,34 @@ public class MainMenu : MonoBehaviour {
 	public AudioClip spendClip;
 	AudioSource m_audio;
 
+	[Header ("World map")]
+	public WorldMapStage[] mapStages;
+	public UILabel bestTime;
+	public UILabel difficultyLabel;
+	int selectedStage;
+
+	// A stage entry on the world map: its stage number, the scene that plays it and its button.
+	[System.Serializable]
+	public struct WorldMapStage
+	{
+		public int number;
+		public string scene;
+		public GameObject button;
+	}
+
 	void Awake()
 	{
 		instance = this;
 		m_audio = gameObject.AddComponent<AudioSource>();
+	}
+
+	// Back from a stage whose clear has a story, that story plays once.
+	void Start()
+	{
+		if (PlayerPrefs.HasKey("stageEpilog") && GameDataManager.instance.ClearStoryAvailable(PlayerPrefs.GetInt("stageId")))
+		{
+			GameDataManager.instance.PlayConversation(PlayerPrefs.GetString("stageEpilog"), 0);
+		}
 	}
 
 	// Every price in the menus goes through these: too little refuses, otherwise the amount is
@@ -105,6 +129,63 @@ public class MainMenu : MonoBehaviour {
 	{
 		SceneManager.LoadScene("load");
 	}
+
+	#region World map
+	// Shows the stages reached so far and picks the furthest one.
+	public void OpenWorldMap()
+	{
+		Open(worldMap, ActiveMenu.worldmap);
+		for (int i = 0; i < mapStages.Length; i++)
+		{
+			bool reached = mapStages[i].number <= GameDataManager.instance.stageProgress;
+			mapStages[i].button.SetActive(reached);
+			if (reached) selectedStage = i;
+		}
+		ShowDifficulty();
+	}
+
+	// Each stage entry's button calls this; UIButton.current is the one tapped.
+	public void SelectStage()
+	{
+		selectedStage = System.Array.FindIndex(mapStages, s => s.button == UIButton.current.gameObject);
+		ShowBestTime();
+	}
+
+	public void AdjustDifficulty()
+	{
+		DifficultyManager.instance.Adjust();
+		ShowDifficulty();
+	}
+
+	public void ProceedToStage()
+	{
+		PlayerPrefs.SetString("loadLevel", mapStages[selectedStage].scene);
+		StageProceed();
+	}
+
+	void ShowDifficulty()
+	{
+		difficultyLabel.text = DifficultyManager.instance.difficulty.ToString();
+		ShowBestTime();
+	}
+
+	// The selected stage's best time at the current difficulty, shown as the result shows times.
+	void ShowBestTime()
+	{
+		GameDataManager gdm = GameDataManager.instance;
+		int id = mapStages[selectedStage].number;
+		float best = 0;
+		switch (DifficultyManager.instance.difficulty)
+		{
+			case Difficulty.normal: best = gdm.GetNormalBestTime(id); break;
+			case Difficulty.hard: best = gdm.GetHardBestTime(id); break;
+			case Difficulty.hell: best = gdm.GetHellBestTime(id); break;
+			case Difficulty.abyss: best = gdm.GetAbyssBestTime(id); break;
+		}
+		System.TimeSpan ts = System.TimeSpan.FromSeconds((double)best);
+		bestTime.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
+	}
+	#endregion
 
 	#region NPCs
 	public void ShowButtons()
@@ -203,14 +284,11 @@ public class MainMenu : MonoBehaviour {
 	}
 	#endregion
 
-	// Saves the language key, then relocalises the labels and the dialogue database in place.
+	// Saves the language key, then reloads the menu: its labels and the dialogue database localise
+	// in their Start.
 	public void ChangeLanguage(string key)
 	{
 		PlayerPrefs.SetString("lang", key);
-		foreach (LocalizeLabel label in FindObjectsOfType<LocalizeLabel>())
-		{
-			label.Start();
-		}
-		ECLocalizer.instance.LoadDialogueDatabase();
+		SceneManager.LoadScene("menu");
 	}
 }

@@ -21,6 +21,7 @@ Host.Scenes["start"] = () =>
     new GameObject("FpsCounter").AddComponent<FpsCounter>();
     new GameObject("ResultManager").AddComponent<ResultManager>();
     new GameObject("CutsceneBGM").AddComponent<CutsceneBGM>();
+    new GameObject("GoogleServiceManager").AddComponent<GoogleServiceManager>();
 
     // The start screen: fader, blink, credits and the tap-to-start button.
     GameObject screen = new GameObject("StartScreen");

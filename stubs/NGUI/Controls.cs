@@ -25,6 +25,7 @@ public class UIButtonColor : MonoBehaviour
 
 public class UIButton : UIButtonColor
 {
+    public static UIButton current;
     public List<EventDelegate> onClick = new List<EventDelegate>();
 
     public bool isEnabled
@@ -44,7 +45,10 @@ public class UIButton : UIButtonColor
 
     protected virtual void OnClick()
     {
-        if (isEnabled) EventDelegate.Execute(onClick);
+        if (!isEnabled) return;
+        current = this;
+        EventDelegate.Execute(onClick);
+        current = null;
     }
 }
 

@@ -50,6 +50,17 @@ public class CloudSaveTests
         Assert.Equal("achievements", PlayGamesPlatform.Instance.shownUI);
         Assert.True(UICamera.Tap(leaderboard));
         Assert.Equal("leaderboard", PlayGamesPlatform.Instance.shownUI);
+
+        // After a mission the menu's own buttons find the sign-in still made.
+        Host.LoadScene("1-1");
+        Host.Scenes["menu"] = () =>
+        {
+            new GameObject("GoogleServiceManager").AddComponent<GoogleServiceManager>();
+            Login(ButtonEvent.openAchivment).AddComponent<GoogleServiceButton>();
+        };
+        Host.LoadScene("menu");
+        Host.Frame();
+        Assert.True(UICamera.Tap(GameObject.Find("openAchivment")));
         Assert.Empty(Host.Errors);
     }
 

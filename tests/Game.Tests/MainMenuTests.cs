@@ -30,9 +30,11 @@ public class MainMenuTests
         GameDataManagerTests.LoadTitle().conversation = new GameObject("Conversation").AddComponent<ECConversationManager>();
         GameDataManager.instance.dialogueUI = Host.MakePrefab("DialogueUI");
         Object.DontDestroyOnLoad(GameDataManager.instance.conversation);
+        new GameObject("DifficultyManager").AddComponent<DifficultyManager>();
         MainMenu menu = null;
         Host.Scenes["menu"] = () =>
         {
+            new GameObject("DifficultyManager").AddComponent<DifficultyManager>();
             new GameObject("UI Root").AddComponent<ECUIRoot>();
             new GameObject("Dialogue Manager").AddComponent<DialogueSystemController>();
             new GameObject("Back").AddComponent<BackFunction>();
@@ -186,6 +188,43 @@ public class MainMenuTests
         Host.Frame();
 
         Assert.Equal("load", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheWorldMapProceedsToAReachedStageAtTheDifficultyChosenThere()
+    {
+        MainMenu menu = LoadMenu();
+        GameObject map = menu.worldMap = Panel("WorldMap");
+        GameObject open = StartFlowTests.Button("Map", menu, "OpenWorldMap");
+        GameObject difficulty = StartFlowTests.Button("Difficulty", menu, "AdjustDifficulty", map);
+        GameObject proceed = StartFlowTests.Button("Proceed", menu, "ProceedToStage", map);
+        menu.difficultyLabel = difficulty.AddComponent<UILabel>();
+        menu.bestTime = Panel("BestTime", true, map).AddComponent<UILabel>();
+        menu.mapStages = new MainMenu.WorldMapStage[3];
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject button = StartFlowTests.Button("Stage" + (i + 1), menu, "SelectStage", map);
+            menu.mapStages[i] = new MainMenu.WorldMapStage { number = i + 1, scene = "1-1-" + (i + 1), button = button };
+        }
+        GameDataManager.instance.StageClear(1, Difficulty.hard, 83f, false, false);
+
+        UICamera.Tap(open);
+        Assert.Equal(ActiveMenu.worldmap, BackFunction.instance.active);
+        Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(menu.mapStages, s => s.button.activeSelf));
+        Assert.Equal("normal", menu.difficultyLabel.text);
+
+        UICamera.Tap(difficulty);
+        UICamera.Tap(GameObject.Find("Stage1"));
+        Assert.Equal("hard", menu.difficultyLabel.text);
+        Assert.Equal("01:23", menu.bestTime.text);
+
+        UICamera.Tap(proceed);
+        Host.Frame();
+        Assert.Equal("load", SceneManager.GetActiveScene().name);
+        Assert.Equal("1-1-1", PlayerPrefs.GetString("loadLevel"));
+        Host.LoadScene("1-1-1");
+        Assert.Equal(Difficulty.hard, DifficultyManager.instance.difficulty);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]

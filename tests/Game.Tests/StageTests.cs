@@ -547,6 +547,40 @@ public class StageTests
     }
 
     [Fact]
+    public void AChaptersLastStageClearedFirstPlaysItsClearStoryOnceBackInTheMenu()
+    {
+        Host.Reset();
+        Build(new[] { new[] { 1 } });
+        StageData.instance.hasClearDialog = true;
+        RoomManager.instance.nextStageId = "";
+        RoomManager.instance.clearDialogSuffix = "clear/";
+        Conversation story = new Conversation { id = 2, Title = "clear/1-0-5" };
+        story.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = 2, isRoot = true, DialogueText = "The first seal is broken." });
+        DialogueManager.Instance.initialDatabase.conversations.Add(story);
+        Host.Scenes["menu"] = () =>
+        {
+            new GameObject("UI Root").AddComponent<ECUIRoot>();
+            new GameObject("MainMenu").AddComponent<MainMenu>();
+        };
+        Host.Run(6f);
+        Kill(Enemies()[0]);
+        Host.Run(14f);
+
+        UICamera.Tap(Result("menu").gameObject);
+        Host.Run(1.5f);
+        Assert.Equal("menu", PlayerPrefs.GetString("loadLevel"));
+        Host.LoadScene("menu");
+        Host.Run(3f);
+        Assert.Equal("The first seal is broken.", ECDialogueUI.instance.line.text);
+
+        DialogueManager.StopConversation();
+        Host.LoadScene("menu");
+        Host.Run(3f);
+        Assert.False(DialogueManager.IsConversationActive);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void DefenceGuardResistancesDebuffsAndStunActOnTheHero()
     {
         Host.Reset();

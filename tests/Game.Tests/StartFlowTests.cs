@@ -12,7 +12,7 @@ public class StartFlowTests
         Host.LoadScene(scene);
     }
 
-    static GameObject Button(string name, MonoBehaviour target, string method, GameObject parent = null)
+    internal static GameObject Button(string name, MonoBehaviour target, string method, GameObject parent = null)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent?.transform);
@@ -206,7 +206,7 @@ public class StartFlowTests
             spanish.isGamePrologue = true;
         });
         UICamera.Tap(GameObject.Find("Spanish"));
-        Host.Frame();
+        Host.Run(0.1f);
         Assert.Equal("sp", PlayerPrefs.GetString("lang"));
         Assert.Equal("prologue", SceneManager.GetActiveScene().name);
 
@@ -243,32 +243,36 @@ public class StartFlowTests
     }
 
     [Fact]
-    public void InTheMenuTheChoiceRelocalisesLabelsAndDialogue()
+    public void InTheMenuTheChoiceReloadsItWithLabelsAndDialogueInThatLanguageEnglishToo()
     {
         Host.Reset();
         DialogueDatabase english = ScriptableObject.CreateInstance<DialogueDatabase>();
         DialogueDatabase spanish = ScriptableObject.CreateInstance<DialogueDatabase>();
-        new GameObject("Dialogue Manager").AddComponent<DialogueSystemController>().initialDatabase = english;
-        ECLocalizer localizer = new GameObject("Localizer").AddComponent<ECLocalizer>();
-        localizer.english = english;
-        localizer.spanish = spanish;
-        new GameObject("MainMenu").AddComponent<MainMenu>();
-        UILabel label = Label("Play");
-        label.text = "Play";
-        label.gameObject.AddComponent<LocalizeLabel>().spanish = "Jugar";
-        GameObject button = new GameObject("Spanish");
-        button.AddComponent<LangSelectButton>().language = Languages.spanish;
-        GameObject indonesian = new GameObject("Indonesian");
-        indonesian.AddComponent<LangSelectButton>().language = Languages.indonesia;
-        localizer.indonesia = ScriptableObject.CreateInstance<DialogueDatabase>();
+        Load("menu", () =>
+        {
+            new GameObject("Dialogue Manager").AddComponent<DialogueSystemController>().initialDatabase = english;
+            ECLocalizer localizer = new GameObject("Localizer").AddComponent<ECLocalizer>();
+            localizer.english = english;
+            localizer.spanish = spanish;
+            new GameObject("MainMenu").AddComponent<MainMenu>();
+            UILabel label = Label("Play");
+            label.text = "Play";
+            label.gameObject.AddComponent<LocalizeLabel>().spanish = "Jugar";
+            new GameObject("Spanish").AddComponent<LangSelectButton>().language = Languages.spanish;
+            new GameObject("English").AddComponent<LangSelectButton>().language = Languages.english;
+        });
         Host.Frame();
 
-        UICamera.Tap(button);
-
+        UICamera.Tap(GameObject.Find("Spanish"));
+        Host.Run(0.1f);
         Assert.Equal("sp", PlayerPrefs.GetString("lang"));
-        Assert.Equal("Jugar", label.text);
+        Assert.Equal("Jugar", GameObject.Find("Play").GetComponent<UILabel>().text);
         Assert.Equal(new[] { spanish }, DialogueManager.Instance.Databases);
-        UICamera.Tap(indonesian);
-        Assert.Equal(new[] { localizer.indonesia }, DialogueManager.Instance.Databases);
+
+        UICamera.Tap(GameObject.Find("English"));
+        Host.Run(0.1f);
+        Assert.Equal("Play", GameObject.Find("Play").GetComponent<UILabel>().text);
+        Assert.Equal(new[] { english }, DialogueManager.Instance.Databases);
+        Assert.Empty(Host.Errors);
     }
 }
