@@ -51,6 +51,7 @@ public class TypewriterEffect : MonoBehaviour
             mOffset = 0;
             mBudget = 1f;
         }
+        if (string.IsNullOrEmpty(mFullText)) return;
         mBudget += dt * charsPerSecond;
         while (mBudget >= 1f && mOffset < mFullText.Length)
         {

@@ -277,6 +277,7 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
+            Host.Errors.Add(exception);
         }
     }
 

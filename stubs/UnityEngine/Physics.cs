@@ -247,7 +247,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < live.Count; j++)
                 {
                     Collider a = live[i], b = live[j];
-                    if (a.gameObject == b.gameObject || (!a.isTrigger && !b.isTrigger && a.attachedRigidbody == null && b.attachedRigidbody == null))
+                    if (a.gameObject == b.gameObject || (a.attachedRigidbody == null && b.attachedRigidbody == null))
                     {
                         continue;
                     }

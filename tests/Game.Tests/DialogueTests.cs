@@ -263,6 +263,25 @@ public class DialogueTests
     }
 
     [Fact]
+    public void ATalkOpeningOnASilentLineShowsNoLineOfTheTalkBefore()
+    {
+        Host.Reset();
+        DialogueDatabase db = World();
+        Talk(db, "menu/bye", "Louisa: Goodbye.");
+        Talk(db, "menu/back", "|Delay(1)", "Louisa: I am back.");
+        Play("menu/bye");
+        Next();
+        Host.Run(1f);
+
+        ECDialogueUI ui = Play("menu/back");
+        Host.Run(0.5f);
+
+        Assert.Equal("", ui.line.text);
+        Assert.False(ui.endLineNotifier.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void YesOrNoSetsTheLuaVariableThatPicksTheNextLine()
     {
         Host.Reset();

@@ -117,6 +117,7 @@ public class EnemyTests
         GameObject hero = new GameObject("hero");
         hero.tag = "Hero";
         hero.layer = LayerMask.NameToLayer("Hero");
+        hero.AddComponent<Rigidbody>();
         hero.AddComponent<SphereCollider>();
         hero.AddComponent<Animator>();
         hero.AddComponent<AudioSource>();
@@ -302,8 +303,10 @@ public class EnemyTests
         Assert.Empty(Host.Errors);
     }
 
-    [Fact]
-    public void HunterShotsFlyIntoTheHeroAndBurnHim()
+    [Theory]
+    [InlineData(HunterShootType.Single)]
+    [InlineData(HunterShootType.TriSpread)]
+    public void HunterShotsFlyIntoTheHeroAndBurnHim(HunterShootType type)
     {
         Stage();
         GameObject burn = Host.MakePrefab("burn");
@@ -321,6 +324,7 @@ public class EnemyTests
         {
             EnemyAI_Hunter ai = p.GetComponent<EnemyAI_Hunter>();
             ai.isStatic = true;
+            ai.type = type;
             ai.projectile = shot;
             ai.caster = Child(p, "caster").transform;
             ai.caster.localPosition = new Vector3(0, 0, 1.5f);
@@ -690,6 +694,22 @@ public class EnemyTests
         Assert.InRange(HeroHp(), 895, 905);
         Assert.Null(UnityEngine.Object.FindObjectOfType<EnemyProjectile>());
         Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AHitHeroWhosePartHasNoRendererShowsTheBlinkCoroutinesFaultInTheErrors()
+    {
+        Stage();
+        UnityEngine.Object.Destroy(ActivePlayer.instance.transform.GetChild(2).GetComponent<MeshRenderer>());
+        EnemyAI_Basic enemy = Spawn<EnemyAI_Basic>(new Vector3(0, 0, 10));
+        Host.Frame();
+
+        EnemyGroundSlam slam = new GameObject("slam").AddComponent<EnemyGroundSlam>();
+        slam.radius = 2;
+        slam.SetDamage(enemy.transform, 100);
+
+        Assert.InRange(HeroHp(), 895, 905);
+        Assert.IsType<NullReferenceException>(Assert.Single(Host.Errors));
     }
 
     [Fact]

@@ -113,6 +113,7 @@ public class HeroControlTests
         GameObject prefab = Host.MakePrefab(c.ToString());
         prefab.AddComponent<Animator>();
         prefab.AddComponent<AudioSource>();
+        prefab.AddComponent<Rigidbody>();
         prefab.AddComponent<ActivePlayer>();
         prefab.AddComponent<PlayerHealth>();
         PlayerStatus ps = prefab.AddComponent<PlayerStatus>();

@@ -73,6 +73,7 @@ public class StageTests
         for (int i = 0; i < 4; i++) Add<SkinnedMeshRenderer>(h.transform, "part" + i).sharedMaterial = Mat();
         h.AddComponent<Animator>();
         h.AddComponent<AudioSource>();
+        h.AddComponent<Rigidbody>();
         h.AddComponent<CapsuleCollider>();
         PlayerHealth health = h.AddComponent<PlayerHealth>();
         health.invulnerableTime = 1;
