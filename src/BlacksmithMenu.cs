@@ -777,12 +777,12 @@ public class BlacksmithMenu : MonoBehaviour
       // lock.
       tempCost = cost = e.sellPrice * GetAppraiseCostModifier(e.rarity);
       btnAppraise.gameObject.SetActive(true);
-      GetAppraisalCost();
       // Lock choices carry over only while the same item stays selected.
       if (prevSelected != e)
       {
         ResetAppraisalLock();
       }
+      GetAppraisalCost();
       break;
     default:
       return;

@@ -165,6 +165,7 @@ public class DemonMarch : MonoBehaviour {
         PlayerPrefs.SetInt("marchWave", currentWave + 1);
 
         if (currentWave >= waves.Length) {
+            canSpawn = false;
             gm.StageClear();
         }
         else {

@@ -35,6 +35,12 @@ public class DialogueRoom : MonoBehaviour {
         instance = this;
     }
 
+    void OnDestroy()
+    {
+        if (instance == this)
+            instance = null;
+    }
+
     // Use this for initialization
     void Start () {
         fader.gameObject.SetActive(true);

@@ -454,12 +454,12 @@ public class EnemyHealth : MonoBehaviour
         // The XP popup is delayed so it appears after the damage numbers.
         Invoke("PopExp", 1f);
 
-        // inform the spawner
+        // inform the spawner; a clearOnDie boss has already cleared the stage in BossDie
         if (summonedUnit)
         {
             summoner.OneMinionKilled();
         }
-        else
+        else if (!status.clearOnDie)
         {
             MonsterSpawner.instance.OneDie();
         }
@@ -651,7 +651,6 @@ public class EnemyHealth : MonoBehaviour
         }
         yield return new WaitForSeconds(2f);
 
-        Disappear();
         if (status.clearOnDie)
         {
             manager.KillAllEnemy();

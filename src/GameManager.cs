@@ -863,6 +863,8 @@ public class GameManager : MonoBehaviour
     }
     public void Kill(Transform src) {
         ++killCount;
+        // A kill counts as its body goes, 2 s after the death; one after StageEndSeq sent the kills is sent alone.
+        if (win || lose) GameDataManager.instance.DemonSlain(1);
         if (dieFx) {
             Instantiate(dieFx, src.position + Vector3.up * 1.5f, dieFx.transform.rotation);
         }
@@ -925,7 +927,7 @@ public class GameManager : MonoBehaviour
             yield return new WaitForSeconds(1);
         }
 
-        ShowBonusGold();
+        if (!resultDone) ShowBonusGold();
 
         if (!resultDone) {
             SaveCombatData();

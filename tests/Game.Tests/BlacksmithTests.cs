@@ -304,6 +304,7 @@ public class BlacksmithTests
         Assert.Equal(1, GameDataManager.instance.stat_appraise);
 
         Tap(bs, 1);
+        Assert.Equal("2,500", Text(bs.upgradeInspector, "BtnAppraise/price/val"));
         bs.LockA();
         Assert.Equal("[00ff00]2,750[-]", Text(bs.upgradeInspector, "BtnAppraise/price/val"));
         bs.LockB();

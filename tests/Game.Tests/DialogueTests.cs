@@ -199,6 +199,7 @@ public class DialogueTests
     public void StageTalksPlayInTurnAndHoldTheGameWhileTheyRun()
     {
         Host.Reset();
+        new GameObject("Room").AddComponent<DialogueRoom>(); // the story scene played before
         Host.LoadScene("1-1-1");
         PlayerPrefs.SetString("selected", "alaster");
         DialogueDatabase db = World();
@@ -213,10 +214,11 @@ public class DialogueTests
         new GameObject("Room").AddComponent<RoomManager>().isEndlessFortress = true;
         GameDataManager.instance.conversation.GameScene(true);
         GameConversationListener talks = new GameObject("Talks").AddComponent<GameConversationListener>();
-        talks.begin = talks.spawn = talks.end = true;
+        talks.begin = talks.spawn = talks.end = talks.disableSkip = true;
         talks.LuaFunctions = new[] { "MaxFury", "SetHighlight" };
         ECDialogueUI ui = Shown();
 
+        Assert.False(ui.skipBtn.activeSelf);
         Assert.Equal(GAME_STATE.HOLD, game.state);
         Assert.Equal("S", ui.line.text);
         Next();

@@ -180,7 +180,7 @@ public class ModeTests
         Host.Run(1f);
         Assert.Equal(2f / 3f, gm.bossHpBar.GetComponent<HpBarFollow>().hpBar.value, 2);
         Hit(soldier);
-        Host.Run(4f);
+        Host.Run(2.7f); // the last soldier falls before the spawner finds the wave's pool empty
         Assert.Equal(2, Enemies().Length);
         Assert.All(Enemies(), e => Assert.Equal(50, e.GetComponent<EnemyStatus>().hp));
 

@@ -397,6 +397,7 @@ public class StageTests
 
         Assert.Equal(2, gdm.stageProgress);
         Assert.Equal(1, gdm.stat_stageClear);
+        Assert.Equal(3, gdm.stat_demonSlain);
         Assert.InRange(gdm.stageInfo[0].clearTime_normal, 8.5f, 9.5f);
         Assert.Contains("\"stageProgress\":2", PlayerPrefs.GetString("gamedata"));
 
@@ -506,7 +507,7 @@ public class StageTests
     }
 
     [Fact]
-    public void TheLastBossDropsGearAndAJewelIntoTheInventoryAndClearsTheStage()
+    public void TheLastBossDropsGearAndAJewelIntoTheInventoryAndClearsTheStageOnceAsOneKill()
     {
         Host.Reset();
         Build(new[] { new[] { 1 } });
@@ -540,10 +541,12 @@ public class StageTests
         Host.Run(6f);
 
         Kill(Enemies()[0]);
-        Host.Run(8f);
+        Host.Run(12f);
         Assert.Single(im.equipmentData);
         Assert.Contains(im.materialData, d => d.Contains("jewel_"));
         Assert.True(gm.win);
+        Assert.Equal(1, gdm.stat_stageClear);
+        Assert.Equal("1", Result("kill/val").GetComponent<UILabel>().text);
         Assert.Empty(Host.Errors);
     }
 
@@ -685,6 +688,7 @@ public class StageTests
 
         UICamera.Tap(Result("bonus").gameObject);
         Assert.Equal(gold + gold / 2, gdm.gold);
+        Host.Run(5f); // the skipped count-up runs on to its end
         Assert.False(Result("bonus").gameObject.activeSelf);
         Assert.Empty(Host.Errors);
     }
