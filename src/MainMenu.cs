@@ -74,6 +74,7 @@ public class MainMenu : MonoBehaviour {
 	// Back from a stage whose clear has a story, that story plays once.
 	void Start()
 	{
+		DailyQuest.instance.InitQuest();
 		if (PlayerPrefs.HasKey("stageEpilog") && GameDataManager.instance.ClearStoryAvailable(PlayerPrefs.GetInt("stageId")))
 		{
 			GameDataManager.instance.PlayConversation(PlayerPrefs.GetString("stageEpilog"), 0);

@@ -85,6 +85,7 @@ public class OneTimeOffer : MonoBehaviour
             {
                 offerButton.SetActive(false);
                 gameObject.SetActive(false);
+                yield break;
             }
 
             float playTime = gdm.timeCounter;

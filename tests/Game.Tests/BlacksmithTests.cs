@@ -52,6 +52,7 @@ public class BlacksmithTests
     {
         Host.Reset();
         InventoryGUI gui = InventoryTests.Menu();
+        GameDataManager.instance.stageProgress = 12;
         PlayerEquip equip = InventoryTests.Hero(gui);
         InventoryManager im = InventoryManager.instance;
         EquipmentSheet sheet = ScriptableObject.CreateInstance<EquipmentSheet>();
@@ -74,7 +75,6 @@ public class BlacksmithTests
         im.materialDatabase.database = mats;
         im.materialDatabase.Init();
         GameDataManager.instance.AddGold(100000);
-        GameDataManager.instance.stageProgress = 12;
 
         GameObject go = new GameObject("blacksmith");
         go.SetActive(false);
@@ -213,8 +213,7 @@ public class BlacksmithTests
     public void AChosenGemMakesTheUpgradeSureAndIsUsedUpTheLevelRisesAndTheDailyQuestCounts()
     {
         BlacksmithMenu bs = Smith();
-        PlayerPrefs.SetInt("task0", (int)QuestType.upgrade);
-        new GameObject("quests").AddComponent<DailyQuest>();
+        DailyQuest.instance.tasks[0] = QuestType.upgrade;
         InventoryManager.instance.AddItem("a30glove_e", ItemCategory.equip, 99);
         InventoryManager.instance.AddItem("dull_gem", ItemCategory.material, 1);
         Host.Frame();

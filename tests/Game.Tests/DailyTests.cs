@@ -194,13 +194,14 @@ public class DailyTests
         PlayerPrefs.SetInt("task0", (int)QuestType.bossSlay);
         PlayerPrefs.SetInt("task1", (int)QuestType.earn);
         PlayerPrefs.SetInt("task2", (int)QuestType.upgrade);
+        PlayerPrefs.SetInt("task2_progress", 5);
         Menu(12);
         QuestViewer v = Viewer();
         Host.Frame();
+        Assert.True(groupA.notifier.activeSelf);
 
         for (int i = 0; i < 12; i++) gdm.BossSlain(1);
         gdm.AddGold(60000);
-        for (int i = 0; i < 5; i++) gdm.UpSuccess();
         Assert.Equal(10, PlayerPrefs.GetInt("task0_progress"));
         Assert.Equal(50000, PlayerPrefs.GetInt("task1_progress"));
         Assert.True(groupA.notifier.activeSelf);

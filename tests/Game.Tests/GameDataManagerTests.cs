@@ -18,6 +18,7 @@ public class GameDataManagerTests
             gdm.expTable = Host.MakePrefab("EXPDataTable").AddComponent<EXPDataTable>();
             gdm.expTable.table = new[] { Row(100f), Row(200f), Row(400f) };
             gdm.consume = Host.MakePrefab("PlayerConsumable").AddComponent<PlayerConsumable>();
+            go.AddComponent<DailyQuest>();
         };
         Host.LoadScene("title");
         Host.Frame();

@@ -45,7 +45,7 @@ public class InventoryTests
         return i;
     }
 
-    // The data singletons as the first scene holds them: GameDataManager and InventoryManager
+    // The data singletons as the first scene holds them: GameDataManager, DailyQuest and InventoryManager
     // with its databases (gear, the ironbar material, the redpot potion).
     internal static void Data()
     {
@@ -69,6 +69,7 @@ public class InventoryTests
         im.materialDatabase.database = new List<Item> { Stock("ironbar", 10) };
         im.consumeDatabase = go.AddComponent<ItemDatabase>();
         im.consumeDatabase.database = new List<Item> { Stock("redpot", 20) };
+        go.AddComponent<DailyQuest>();
         go.SetActive(true);
     }
 

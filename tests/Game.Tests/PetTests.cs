@@ -30,6 +30,7 @@ public class PetTests
         c.id = c.m_name = "candy";
         c.stack = 99;
         im.materialDatabase.database = new List<Item> { c };
+        data.AddComponent<DailyQuest>();
         data.SetActive(true);
         return gdm;
     }

@@ -104,6 +104,14 @@ public class ShopTests
         Assert.False(offer.gameObject.activeSelf);
 
         PlayerPrefs.DeleteKey("offerEnd");
+        offer = LoadMenu(0f);
+        GameObject premium = Button(IAP_Products.premium);
+        Host.Frame();
+        StoreHost.paysOnce = "premium";
+        UICamera.Tap(premium);
+        Host.Run(1.1f);
+        Assert.False(offer.offerButton.activeSelf);
+
         PlayerPrefs.SetInt("premium", 1);
         offer = LoadMenu(0f);
         Host.Frame();

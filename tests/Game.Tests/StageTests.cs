@@ -156,6 +156,7 @@ public class StageTests
         data.AddComponent<DifficultyManager>();
         data.AddComponent<TimedBuff>();
         data.AddComponent<AdManager>();
+        data.AddComponent<DailyQuest>();
         DialogueDatabase db = ScriptableObject.CreateInstance<DialogueDatabase>();
         Conversation c = new Conversation { id = 1, Title = "alaster/1-0-5/0" };
         c.dialogueEntries.Add(new DialogueEntry { id = 0, conversationID = 1, isRoot = true, DialogueText = "Here they come.", userScript = "MaxFury()" });

@@ -246,6 +246,7 @@ public class StartFlowTests
     public void InTheMenuTheChoiceReloadsItWithLabelsAndDialogueInThatLanguageEnglishToo()
     {
         Host.Reset();
+        GameDataManagerTests.LoadTitle();
         DialogueDatabase english = ScriptableObject.CreateInstance<DialogueDatabase>();
         DialogueDatabase spanish = ScriptableObject.CreateInstance<DialogueDatabase>();
         Load("menu", () =>
