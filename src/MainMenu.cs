@@ -71,7 +71,8 @@ public class MainMenu : MonoBehaviour {
 		m_audio = gameObject.AddComponent<AudioSource>();
 	}
 
-	// Back from a stage whose clear has a story, that story plays once.
+	// Finished, unclaimed daily quests raise their badge; back from a stage whose clear has a story,
+	// that story plays once.
 	void Start()
 	{
 		DailyQuest.instance.InitQuest();
