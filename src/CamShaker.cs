@@ -50,8 +50,9 @@ public class CamShaker : MonoBehaviour
         else
         {
             // Stops shake from staying negative, so the next Shake call's floor comparison starts
-            // from zero.
+            // from zero, and puts the camera back on its saved position.
             shake = 0f;
+            camTransform.localPosition = originalPos;
         }
     }
     

@@ -40,9 +40,9 @@ public class CriticalFX : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// With timeBreak off, nothing below runs, so a running slow motion or shake timer is not
-		// counted down.
-		if (!timeBreak) {
+		// With timeBreak off and no slow motion or shake running, nothing below runs; a crit that
+		// turns timeBreak off still has its slow motion counted down and the time scale restored.
+		if (!timeBreak && !seqOn && !isShaking) {
 			return;
 		}
 		

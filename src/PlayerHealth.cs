@@ -190,8 +190,12 @@ public class PlayerHealth : MonoBehaviour
 		if (blockThreshold == 0) {
 			blockThreshold = 9999;
 		}
-		// A debuff limit of 0 makes DebuffStart reject every debuff.
+		// A debuff limit of 0 is replaced by 20, the limit of a hero without the guardian passive,
+		// so DebuffStart does not reject every debuff.
 		maxDebuffCount = Mathf.RoundToInt (status.guardian_debuffLimit);
+		if (maxDebuffCount == 0) {
+			maxDebuffCount = 20;
+		}
 
 		UpdateHpBarValue ();
 	}
@@ -254,10 +258,10 @@ public class PlayerHealth : MonoBehaviour
 
 				block = true;
 				GetComponent<CharacterControl> ().StartBuff ();
-				// If the damage is already above normal while health is above the low-health
-				// threshold, the counter buff is treated as active and only its timer restarts, so
+				// If the damage is already above normal, plus the low-health bonus while that is on,
+				// the counter buff is treated as active and only its timer restarts, so
 				// counterDmgAmp is not added a second time.
-				if (status.damage > normalDmg && hp > status.HLS_hp_threshold / 100f * maxHp) {
+				if (status.damage > normalDmg + (hls ? wotkDmgAmp : 0)) {
 					bufftime = 0;
 				} else {
 					bufftime = 0;
@@ -487,7 +491,7 @@ public class PlayerHealth : MonoBehaviour
 		// A successful counter slows time to 0.6 for 0.15 seconds.
 		GameManager.instance.SetTimeScale (0.6f, true);
 		GetComponent<CharacterControl> ().StartBuff ();
-		if (status.damage > normalDmg && hp > status.HLS_hp_threshold / 100f * maxHp) {
+		if (status.damage > normalDmg + (hls ? wotkDmgAmp : 0)) {
 			bufftime = 0;
 		} else {
 			bufftime = 0;
@@ -585,7 +589,10 @@ public class PlayerHealth : MonoBehaviour
 		BattleLog.instance.CreateLog ("[ffff00]Level Up![-]");
 		hp = maxHp = status.hp;
 		normalDmg = status.damage;
+		counterDmgAmp = normalDmg * 0.25f;
+		wotkDmgAmp = normalDmg * (status.HLS_buff_pct / 100f);
 		normalCrit = status.critical;
+		ampedCrit = normalCrit + 25;
 		hpBar.SetMaxVal ((int)maxHp);
 		UpdateHpBarValue ();
 	}
@@ -828,6 +835,9 @@ public class PlayerHealth : MonoBehaviour
 	public void Cleanser ()
 	{
 		Refresh ();
+		// A new cleanse replaces a running immunity: its effect goes and its 10 seconds start over.
+		Destroy (immunity);
+		immuneTime = 0;
 		immune = true;
 		immunity = Instantiate (immuneFx, Vector3.zero, immuneFx.transform.rotation) as GameObject;
 		immunity.GetComponent<FollowObject> ().SetTarget (ActivePlayer.instance.transform, Vector3.up * 1.8f);

@@ -844,7 +844,7 @@ public class PlayerStatus : MonoBehaviour
     private void UnlockSkillB()
     {
         attributes.skillB_lv = 1;
-        skillB.level = 1;
+        skillB = SetSkillAttributes(2);
 
         GetComponent<CharacterControl>().UnlockSkillB();
     }
@@ -852,7 +852,7 @@ public class PlayerStatus : MonoBehaviour
     private void UnlockSkillC()
     {
         attributes.skillC_lv = 1;
-        skillC.level = 1;
+        skillC = SetSkillAttributes(3);
 
         GetComponent<CharacterControl>().UnlockSkillC();
     }
@@ -860,7 +860,7 @@ public class PlayerStatus : MonoBehaviour
     private void UnlockSkillD()
     {
         attributes.skillD_lv = 1;
-        skillD.level = 1;
+        skillD = SetSkillAttributes(4);
 
         GetComponent<CharacterControl>().UnlockSkillD();
     }

@@ -24,7 +24,7 @@ public class SoulBeads : MonoBehaviour
     /// </summary>
     public void Draw (int amt)
     {
-        for(int i=0;i<beads.Length;i++)
+        for(int i=0;i<soul.Length;i++)
         {
             soul[i].SetActive(i < amt);
         }

@@ -48,10 +48,11 @@ public class SoulDreadChasm : MonoBehaviour
 			// Three hits per pulse, 0.1 s apart; only the third (i == 2) applies the curse.
 			for(int i = 0; i <= 2; i++){
 				try{
-					if (m_audio) {
+					// The first hit's sound and effect were played above, at the pulse's start.
+					if (m_audio && i > 0) {
 						m_audio.PlayOneShot(attackClip);
 					}
-					if (attackFx) {
+					if (attackFx && i > 0) {
 						Instantiate(attackFx, transform.position - Vector3.up * 2, attackFx.transform.rotation);
 					}
 					Collider[] victims = Physics.OverlapSphere (transform.position, radius, layermask);

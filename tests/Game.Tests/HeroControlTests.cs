@@ -96,14 +96,19 @@ public class HeroControlTests
         gm.soulControlUI = ControlUI(false);
         gm.fixedDpad = Make<VCAnalogJoystickBase>("fixed pad").gameObject;
         gm.dynamicDpad = Make<VCAnalogJoystickBase>("free pad").gameObject;
-        GameObject[] sockets = Array.ConvertAll(new int[10], i => new GameObject("socket"));
+        // One socket more than the ten souls a hero can hold, as SoulBeads allows.
+        GameObject[] sockets = Array.ConvertAll(new int[11], i => new GameObject("socket"));
         foreach (GameObject socket in sockets)
         {
             new GameObject("bead").transform.SetParent(socket.transform, false);
         }
         gm.soulBeads = Make<SoulBeads>("beads", b => b.beads = sockets).gameObject;
 
-        Make<HudManager>("hud", h => h.damageEnemy = h.cooldown = h.lowMp = h.healMp = Popup());
+        Make<HudManager>("hud", h =>
+        {
+            h.damageEnemy = h.cooldown = h.lowMp = h.healMp = Popup();
+            h.resist = Host.MakePrefab("resist").transform;
+        });
         Make<CriticalFX>("crit", f => f.disableFx = true);
         Make<CamShaker>("cam");
         Make<BattleLog>("log", b => b.logs = new TweenAlpha[0]);
@@ -240,13 +245,19 @@ public class HeroControlTests
             field.maxHit = 3;
             field.burnDamage = 0.2f;
             field.layermask = EnemyMask;
+            ps.critical = 100;
         }, out EnemyHealth enemy);
+        // A skill's crit slows time once and turns the time break off; the slow motion still ends.
+        CriticalFX.instance.disableFx = false;
+        CriticalFX.instance.timeBreak = true;
+        CriticalFX.instance.duration = 0.01f;
 
         Button(edna, "BtnSkillA").Press();
         Host.Run(1.2f);
         float afterField = enemy.hpPercent();
         Host.Run(1.5f);
 
+        Assert.Equal(GameManager.instance.baseTimeScale, Time.timeScale);
         Assert.True(afterField < 1f);
         Assert.True(enemy.hpPercent() < afterField);
         Assert.Equal("60/100", Mp());
@@ -297,6 +308,26 @@ public class HeroControlTests
     }
 
     [Fact]
+    public void AHeroWhoseGuardianDebuffLimitIsZeroIsStillParalyzed()
+    {
+        Host.Reset();
+        HeroControl louisa = Stage(Character.Louisa, (ps, p) =>
+        {
+            ps.guardian_debuffLimit = 0;
+            p.GetComponent<LouisaControl>().strikes[0] = SkillPrefab<LouisaAssassinate>(3);
+        }, out EnemyHealth enemy);
+        PlayerDebuff paralyze = Host.MakePrefab("paralyze").AddComponent<PlayerDebuff>();
+        paralyze.type = DebuffType.paralyze;
+        UnityEngine.Object.Instantiate(paralyze).InflictDebuff(louisa.transform, 0, 2);
+
+        Button(louisa, "BtnSkillA").Press();
+        Host.Run(0.2f);
+
+        Assert.Equal(1f, enemy.hpPercent());
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void ZeravSoulSnatchHurtsAndGathersASoulShownAsABead()
     {
         Host.Reset();
@@ -315,6 +346,8 @@ public class HeroControlTests
         GameObject[] beads = GameManager.instance.soulBeads.GetComponent<SoulBeads>().beads;
         Assert.True(beads[0].transform.Find("bead").gameObject.activeSelf);
         Assert.False(beads[1].transform.Find("bead").gameObject.activeSelf);
+        // Drawing the beads let the hit go on to its effect.
+        Assert.NotNull(GameObject.Find("soul fx(Clone)"));
         Assert.Empty(Host.Errors);
     }
 

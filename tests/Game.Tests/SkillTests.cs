@@ -11,6 +11,7 @@ public class SkillTests
         HeroControl alaster = HeroControlTests.Stage(Character.Alaster, (ps, p) =>
         {
             ps.skill.tier1.baseCooldown = 0;
+            ps.skill.tier2.deltaDamagModifier = 1;
             ps.skill.p1.baseAttributeB = 5;
             ps.skill.p2.baseAttributeA = 50;
             AlasterControl c = p.GetComponent<AlasterControl>();
@@ -39,6 +40,8 @@ public class SkillTests
 
         ActivePlayer.instance.GetExp(10);
         Assert.Equal(5, status.level);
+        // Unlocked at level 1, B deals its base damage modifier.
+        Assert.Equal(2f, status.skillB.damage);
         skillB.Press();
         Host.Run(0.2f);
         Assert.True(enemy.hpPercent() < 1f);

@@ -605,6 +605,8 @@ public class StageTests
         health.TakeDamage(enemy, 500);
         Assert.Equal("950/1000", hp.text);
         Host.Run(1.5f);
+        // The hit's camera shake has run out and left the camera where it was.
+        Assert.Equal(Vector3.zero, Camera.main.transform.localPosition);
         hero.SendMessage("OnGuard");
         health.TakeDamage(enemy, 500);
         Assert.Equal("950/1000", hp.text);
