@@ -137,7 +137,8 @@ public class EnemyAI_Biter : EnemyAI {
 	}
 
     /// <summary>
-    /// AttackEnd closes the lunge after one second unless contact cancels it first.
+    /// AttackEnd closes the lunge after one second, or at once on a hit, unless contact cancels
+    /// it first.
     /// </summary>
     void Attack () {
         ready = true;
@@ -268,7 +269,7 @@ public class EnemyAI_Biter : EnemyAI {
     public override void Hit () {
         if (IsInvoking("AttackEnd")) {
             CancelInvoke("AttackEnd");
-            ready = false;
+            AttackEnd();
         }
 
         // Each hit adds 0.2 s to the cooldown while it is under 0.8 s. For example, 0.5 becomes

@@ -266,7 +266,8 @@ public class EnemyAI_Bomber : EnemyAI {
     public override void EndFreeze() {
         base.EndFreeze();
         isFrozen = false;
-        status.health.SuperArmor(false);
+        // A lock still running keeps its armor.
+        status.health.SuperArmor(lockTarget);
         anim.speed = 1;
         canMove = true;
     }

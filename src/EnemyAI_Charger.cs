@@ -13,7 +13,7 @@ public class EnemyAI_Charger : EnemyAI {
     public XftWeapon.XWeaponTrail wepTrail2;
     public Transform hitFx;
 
-    GameObject readyFx;
+    public GameObject readyFx;
 
     GameManager manager;
     Transform target;
@@ -148,7 +148,7 @@ public class EnemyAI_Charger : EnemyAI {
                     chasing = false;
                     anim.SetFloat("speed", 0);
                 }
-                else
+                else if (canMove)
                 {
                     step = status.moveSpeed * Time.deltaTime;
                     anim.SetFloat("speed", 1);

@@ -44,8 +44,8 @@ public class EnemyAI_GiantMushroom : EnemyAI {
 
         Invoke("EnableMove", 1);
 
-        // Both coroutines run from spawn. AttackTimer never checks the game state, the pull or the
-        // distance to the hero.
+        // Both coroutines run from spawn. AttackTimer skips its turns while the game holds, and
+        // never checks the pull or the distance to the hero.
         StartCoroutine(FreeRoam());
         StartCoroutine(AttackTimer());
     }
@@ -106,7 +106,8 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         while (true)
         {
             yield return new WaitForSeconds(status.attackDelay);
-            StartCoroutine(AttackSequence());
+            if (manager.state != GAME_STATE.HOLD)
+                StartCoroutine(AttackSequence());
         }
     }
 
@@ -146,6 +147,7 @@ public class EnemyAI_GiantMushroom : EnemyAI {
         }
 
         Invoke("EnableMove", 2);
+        GetComponent<EnemyHealth>().SuperArmor(false);
     }
 
     IEnumerator AttackSequence()

@@ -259,9 +259,9 @@ public class EnemyAI_Hopper : EnemyAI {
 		if(isFrozen){
 			return;
 		}
-		// Being hit cancels every pending invoke, including NextHop and EnableHop of an elite
-		// chain.
-		CancelInvoke();
+		// Being hit cancels only the pending EnableMove; NextHop and EnableHop of an elite chain
+		// still run.
+		CancelInvoke("EnableMove");
 		DisableMove();
 		Invoke("EnableMove", 0.5f);
 	}

@@ -180,6 +180,9 @@ public class EnemyAI_Hunter : EnemyAI {
                 proj.GetComponent<EnemyProjectile>().Shoot(transform, status.damage * (UnityEngine.Random.Range(0.95f, 1.05f)));
 
                 // center         
+                proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation);
+                proj.GetComponent<EnemyProjectile>().Shoot(transform, status.damage * (UnityEngine.Random.Range(0.95f, 1.05f)));
+
                 proj = EZ_PoolManager.Spawn(projectile, caster.position, transform.rotation * Quaternion.Euler(Vector3.up * -7.5f));
                 proj.GetComponent<EnemyProjectile>().Shoot(transform, status.damage * (UnityEngine.Random.Range(0.95f, 1.05f)));
 

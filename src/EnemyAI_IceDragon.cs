@@ -103,6 +103,7 @@ public class EnemyAI_IceDragon: EnemyAI {
 
 	void DestinationReached(){
 		reached = true;
+		canMove = false;
 		anim.SetFloat("speed", 0f);
 		Invoke("EnableMove", 1);
 	}
@@ -119,6 +120,7 @@ public class EnemyAI_IceDragon: EnemyAI {
 	/// </summary>
 	void IceRainLaunch(){
 		Invoke("EnableMove", 1);
+		GetComponent<EnemyHealth>().SuperArmor(false);
 		GameObject go = Instantiate(iceRain, iceRainCaster.position, Quaternion.identity);
 		iTween.MoveTo(go, iTween.Hash("y", transform.position.y + 20, "time", 3, "easetype", iTween.EaseType.linear));
 		Invoke("IceRain", 3);

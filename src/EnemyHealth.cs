@@ -117,10 +117,12 @@ public class EnemyHealth : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        // Block timing and curse expiry run only for enemies that guard when blocking; with
-        // guardWhenBlock off, curses never time out here.
+        // Block timing runs only for enemies that guard when blocking; curses time out for all.
         if (!guardWhenBlock)
+        {
+            UpdateCurse();
             return;
+        }
 
         if (blocking)
         {
@@ -314,10 +316,10 @@ public class EnemyHealth : MonoBehaviour
                         GetComponent<EnemyAI>().Hit();
                 }
             }
-
-            // Every hit, guarded or not, turns the enemy's aggro toward the attacker.
-            GetComponent<EnemyAI>().SetTarget(source);
         }
+
+        // Every hit, guarded or not, turns the enemy's aggro toward the attacker.
+        GetComponent<EnemyAI>().SetTarget(source);
     }
     public void DebuffDamage(float damage, out bool dead)
     {
@@ -515,12 +517,11 @@ public class EnemyHealth : MonoBehaviour
             {
                 GetComponent<EnemyAI>().BerserkThresholdBreached();
                 furyAnim.enabled = true;
-                // The boss may have no BossSummon; the failure is swallowed, and
-                // manager.BerserkStart is skipped along with it.
+                manager.BerserkStart();
+                // The boss may have no BossSummon; the failure is swallowed.
                 try
                 {
                     GetComponent<BossSummon>().BerserkStart();
-                    manager.BerserkStart();
                 }
                 catch
                 {
@@ -695,6 +696,8 @@ public class EnemyHealth : MonoBehaviour
         canUseGuard = false;
         blockReady = false;
         guardCount = 0;
+        // A block still running ends with the forced guard; the caller gives movement back.
+        blocking = false;
     }
     public void ActivateShield(int shieldHp)
     {

@@ -91,6 +91,9 @@ public class EnemyProjectile : MonoBehaviour
         // The PlayerHealth lookup happens at the trigger, but damage waits until the end of the
         // frame.
         yield return new WaitForEndOfFrame();
+        // A second trigger of the same frame finds the collider already off and does nothing.
+        if (destroyOnCollide && !col.enabled)
+            yield break;
         if (destroyOnCollide)
             col.enabled = false;
         // Things hit that have no PlayerHealth throw here, and the error is swallowed, yet the hit
@@ -128,7 +131,8 @@ public class EnemyProjectile : MonoBehaviour
         }
         catch { }
 
-        if (hitFx)
+        // DestroyProjectile spawns the hit effect of a projectile that goes on impact.
+        if (hitFx && !destroyOnCollide)
         {
             EZ_Pooling.EZ_PoolManager.Spawn(hitFx, this.transform.position, this.transform.rotation);
         }

@@ -60,6 +60,9 @@ public class EnemyProjectile_DemonMarch : MonoBehaviour
     {
         PlayerHealth targetHealth = target.GetComponent<PlayerHealth>();
         yield return new WaitForEndOfFrame();
+        // A second trigger of the same frame finds the collider already off and does nothing.
+        if (destroyOnCollide && !col.enabled)
+            yield break;
         if (destroyOnCollide)
             col.enabled = false;
         // Colliders without PlayerHealth throw, and the error is swallowed here.
@@ -69,7 +72,8 @@ public class EnemyProjectile_DemonMarch : MonoBehaviour
         }
         catch { }
 
-        if (hitFx)
+        // DestroyProjectile spawns the hit effect of a projectile that goes on impact.
+        if (hitFx && !destroyOnCollide)
         {
             EZ_Pooling.EZ_PoolManager.Spawn(hitFx, this.transform.position, this.transform.rotation);
         }

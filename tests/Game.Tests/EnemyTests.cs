@@ -485,6 +485,23 @@ public class EnemyTests
     }
 
     [Fact]
+    public void BiterHitInItsLungeStopsItAndChasesAgainTwoSecondsLater()
+    {
+        Stage();
+        EnemyAI_Biter biter = Spawn<EnemyAI_Biter>(new Vector3(0, 0, 6));
+        Host.Run(2f);
+        biter.gameObject.SendMessage("Attack");
+        Hit(biter, 10);
+        ActivePlayer.instance.transform.position = new Vector3(0, 0, -10);
+        Vector3 held = biter.transform.position;
+        Host.Run(1.9f);
+        Assert.Equal(held, biter.transform.position);
+        Host.Run(0.5f);
+        Assert.True(biter.transform.position.z < held.z);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void BurnTicksOnAnEnemyAndAmplifiesHits()
     {
         Stage();
@@ -574,6 +591,7 @@ public class EnemyTests
         Until(() => anim.GetBool("spell"));
         Assert.False(anim.GetBool("attack"));
         mushroom.gameObject.SendMessage("PoisonBombs");
+        Assert.False(mushroom.GetComponent<EnemyHealth>().superarmor);
         Host.Run(0.6f);
         Assert.InRange(HeroHp(), 840, 860);
 
@@ -582,13 +600,46 @@ public class EnemyTests
         float[] turns = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<EnemyProjectile>(), e => (float)Math.Round((e.transform.eulerAngles.y - facing + 540) % 360 - 180, 1));
         Array.Sort(turns);
         Assert.Equal(new[] { -22.5f, -7.5f, 7.5f, 22.5f }, turns);
+
+        // While the game holds, the attack timer starts no attack.
+        GameManager.instance.state = GAME_STATE.HOLD;
+        Host.Run(0.4f);
+        anim.ResetTrigger("spell");
+        anim.ResetTrigger("attack");
+        Host.Run(1.5f);
+        Assert.False(anim.GetBool("spell") || anim.GetBool("attack"));
         Assert.Empty(Host.Errors);
     }
 
     [Fact]
-    public void HopperLeapsOntoTheHeroAndItsLandingShockwaveHitsAndStuns()
+    public void HuntersFiveWaySpreadFiresOneShotStraightAheadBetweenTwoPairs()
     {
         Stage();
+        Transform arrow = Prefab("arrow", p =>
+        {
+            p.AddComponent<SphereCollider>().isTrigger = true;
+            p.AddComponent<EnemyProjectile>();
+        });
+        EnemyAI_Hunter hunter = Spawn<EnemyAI_Hunter>(new Vector3(0, 0, 10), p =>
+        {
+            EnemyAI_Hunter ai = p.GetComponent<EnemyAI_Hunter>();
+            ai.isStatic = true;
+            ai.type = HunterShootType.FiveSpread;
+            ai.projectile = arrow;
+            ai.caster = p.transform;
+        });
+        Host.Frame();
+
+        hunter.gameObject.SendMessage("Attack");
+        float facing = hunter.transform.eulerAngles.y;
+        float[] turns = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<EnemyProjectile>(), e => (float)Math.Round((e.transform.eulerAngles.y - facing + 540) % 360 - 180, 1));
+        Array.Sort(turns);
+        Assert.Equal(new[] { -22.5f, -7.5f, 0f, 7.5f, 22.5f }, turns);
+        Assert.Empty(Host.Errors);
+    }
+
+    static HopperParentObj Hopper(bool elite)
+    {
         GameObject parent = Prefab("hopper", p =>
         {
             GameObject body = Enemy<EnemyAI_Hopper>(h =>
@@ -597,6 +648,7 @@ public class EnemyTests
                 ai.caster = h.transform;
                 ai.shockwave = Host.MakePrefab("shockwave");
                 ai.shockwaveRadius = 3;
+                ai.eliteHopper = elite;
             });
             body.transform.SetParent(p.transform, false);
             HopperParentObj hop = p.AddComponent<HopperParentObj>();
@@ -606,7 +658,14 @@ public class EnemyTests
         }).gameObject;
         Transform at = new GameObject("at").transform;
         at.position = new Vector3(0, 0, 10);
-        HopperParentObj hopper = MonsterSpawner.instance.SpawnEnemy(parent, at).GetComponent<HopperParentObj>();
+        return MonsterSpawner.instance.SpawnEnemy(parent, at).GetComponent<HopperParentObj>();
+    }
+
+    [Fact]
+    public void HopperLeapsOntoTheHeroAndItsLandingShockwaveHitsAndStuns()
+    {
+        Stage();
+        HopperParentObj hopper = Hopper(false);
         EnemyAI_Hopper body = hopper.transform.GetChild(0).GetComponent<EnemyAI_Hopper>();
         Animator anim = body.GetComponent<Animator>();
 
@@ -624,6 +683,27 @@ public class EnemyTests
         Assert.True(ActivePlayer.instance.GetComponent<PlayerHealth>().stunned);
         Assert.NotNull(GameObject.Find("shockwave(Clone)"));
         Assert.Null(GameObject.Find("warning(Clone)"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void EliteHopperHitAfterItsFourHopChainStillHopsAgain()
+    {
+        Stage();
+        HopperParentObj hopper = Hopper(true);
+        ActivePlayer.instance.GetComponent<PlayerHealth>().stun = Host.MakePrefab("stunned");
+        ActivePlayer.instance.gameObject.AddComponent<CharacterControl>();
+        EnemyAI_Hopper body = hopper.transform.GetChild(0).GetComponent<EnemyAI_Hopper>();
+        Animator anim = body.GetComponent<Animator>();
+        for (int i = 0; i < 4; i++)
+        {
+            Until(() => anim.GetBool("hop"));
+            body.gameObject.SendMessage("Hop");
+            Until(() => !hopper.isHopping);
+        }
+
+        Hit(body, 10);
+        Until(() => anim.GetBool("hop"));
         Assert.Empty(Host.Errors);
     }
 
@@ -648,6 +728,7 @@ public class EnemyTests
 
         Until(() => dragon.GetComponent<Animator>().GetBool("spell"));
         dragon.gameObject.SendMessage("IceRainLaunch");
+        Assert.False(dragon.GetComponent<EnemyHealth>().superarmor);
         Host.Run(2.9f);
         Assert.Null(UnityEngine.Object.FindObjectOfType<MageSpell>());
         Host.Run(0.2f);
@@ -658,6 +739,26 @@ public class EnemyTests
         // All six strike together; the first leaves the hero invulnerable to the rest.
         Host.Run(0.5f);
         Assert.InRange(HeroHp(), 895, 905);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void IceDragonRestsAtEachWanderPointThenHeadsStraightForTheNext()
+    {
+        Stage();
+        EnemyAI_IceDragon dragon = Spawn<EnemyAI_IceDragon>(new Vector3(0, 0, 10), p => p.GetComponent<EnemyStatus>().attackDelay = 60);
+        Animator anim = dragon.GetComponent<Animator>();
+        Until(() => anim.GetFloat("speed") == 1);
+        Until(() => anim.GetFloat("speed") == 0);
+        Vector3 rest = dragon.transform.position;
+        Host.Run(0.9f);
+        Assert.Equal(rest, dragon.transform.position);
+        Until(() => dragon.transform.position != rest);
+        Vector3 from = dragon.transform.position;
+        Host.Run(0.2f);
+        Vector3 way = (dragon.transform.position - from).normalized;
+        Host.Run(0.2f);
+        Assert.True(Vector3.Dot(way, (dragon.transform.position - from).normalized) > 0.999f);
         Assert.Empty(Host.Errors);
     }
 
@@ -759,6 +860,26 @@ public class EnemyTests
         Host.Run(0.1f);
         Assert.False(spawned.gameObject.activeSelf);
         Assert.Equal(n + 1, debuffs());
+        // Its next spawn lasts its own lifetime.
+        Assert.Same(spawned, EZ_Pooling.EZ_PoolManager.Spawn(pond, new Vector3(0, 0, 5), Quaternion.identity));
+        Host.Run(4.9f);
+        Assert.True(spawned.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void ASoulCurseRunsOutOnAnEnemyThatDoesNotGuard()
+    {
+        Stage();
+        HpBarManager.instance.cursePrefab = Prefab("curse", p => p.AddComponent<SoulCurse>().stacks = new GameObject[0]).gameObject;
+        EnemyHealth health = Spawn<EnemyAI_Basic>(new Vector3(0, 0, 10), p => p.GetComponent<EnemyHealth>().guardWhenBlock = false).GetComponent<EnemyHealth>();
+        Host.Frame();
+        health.ApplyCurse(2, 5);
+        Host.Run(1.9f);
+        Assert.NotNull(health.curse);
+        Host.Run(0.2f);
+        Assert.Null(health.curse);
+        Assert.Null(UnityEngine.Object.FindObjectOfType<SoulCurse>());
         Assert.Empty(Host.Errors);
     }
 }
