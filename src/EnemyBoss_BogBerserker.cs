@@ -242,7 +242,7 @@ public class EnemyBoss_BogBerserker : EnemyAI
         Instantiate(groundAtkFx, leapAttackRef.position, Quaternion.identity);
         float dmg = Random.Range(0.95f * status.damage, 1.05f * status.damage);
         Collider[] col = Physics.OverlapSphere(
-            groundAttackRef.position,
+            leapAttackRef.position,
             attackRadius,
             1 << LayerMask.NameToLayer("Hero")
         );

@@ -423,6 +423,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
             {
                 teleportCount = 0;
                 trackTarget = false;
+                anim.ResetTrigger("teleport");
                 anim.SetTrigger("teleportMid");
                 Disappear();
             }

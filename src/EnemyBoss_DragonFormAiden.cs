@@ -402,8 +402,10 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
 
     public override void FiftyThresholdBreached()
     {
-        // Cancels pending EnableAttack calls so a laser timer cannot restart attacks in flight.
+        // Cancels pending EnableAttack calls and a running slam chain so neither can restart
+        // attacks in flight.
         CancelInvoke();
+        StopAllCoroutines();
         canAttack = false;
         col.enabled = false;
         // Any active debuff object is removed before flying.
@@ -417,6 +419,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
     public override void UltQuarterThresholdBreached()
     {
         CancelInvoke();
+        StopAllCoroutines();
         canAttack = false;
         col.enabled = false;
         if (health.debuff)

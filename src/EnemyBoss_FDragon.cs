@@ -49,10 +49,7 @@ public class EnemyBoss_FDragon : EnemyAI {
 
 	void EnableAttack ()
 	{
-		// If the boss is frozen when this fires, canAttack stays false. EndFreeze does not set it
-		// back, so attacks stay off until something else sets it.
-		if (isFrozen)
-			return;
+		// Set even while frozen: Update holds the countdown until the freeze ends.
 		canAttack = true;
 	}
 

@@ -193,6 +193,8 @@ public class EnemyBoss_SoulCollector : EnemyAI
 
     public void Shoot(int index)
     {
+        // A frozen boss fires nothing; a Soul Terror's volleys that fall in the freeze are lost.
+        if (isFrozen) return;
         // clips[2] must exist; it is played for every volley.
         m_audio.PlayOneShot(clips[2]);
         switch (index)

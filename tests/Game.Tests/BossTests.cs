@@ -161,7 +161,13 @@ public class BossTests
             ai.blastCaster.localPosition = new Vector3(0, 0, 1.5f);
         });
 
-        Host.Run(5.5f);
+        // Frozen from 0.5 s to 2.5 s, over the moment the dragon's attacks are turned on.
+        Host.Run(0.5f);
+        Freeze ice = EnemyTests.Child(dragon.gameObject, "ice").AddComponent<Freeze>();
+        ice.duration = 2;
+        Host.Run(1f);
+        Assert.True(dragon.isFrozen);
+        Host.Run(4f);
         Assert.True(dragon.GetComponent<Animator>().GetBool("shoot"));
         dragon.gameObject.SendMessage("DragonBlast");
         Host.Run(0.6f);
@@ -183,7 +189,8 @@ public class BossTests
         {
             Boss(p, "Bog Berserker");
             EnemyBoss_BogBerserker b = p.GetComponent<EnemyBoss_BogBerserker>();
-            b.groundAttackRef = b.leapAttackRef = p.transform;
+            b.groundAttackRef = p.transform;
+            b.leapAttackRef = EnemyTests.Child(p, "leap").transform;
             b.slashFx = b.groundAtkFx = b.groundImpact = fx;
             b.attackRadius = 2;
             b.minions = new[] { EnemyTests.Enemy<EnemyAI_Hunter>() };
@@ -218,6 +225,15 @@ public class BossTests
         Assert.False(anim.GetBool("jump"));
         EnemyTests.Hit(boss, 500);
         Assert.True(anim.GetBool("jump"));
+
+        // The leap lands on a hero away from the boss's basic attack point, once the hero's hit
+        // blink is over.
+        Host.Frame();
+        ActivePlayer.instance.transform.position = new Vector3(0, 0, -10);
+        boss.leapAttackRef.position = ActivePlayer.instance.transform.position;
+        int lost = HeroHpLost();
+        boss.gameObject.SendMessage("LeapAttack");
+        Assert.InRange(HeroHpLost() - lost, 94, 106);
         Assert.Empty(Host.Errors);
     }
 
@@ -380,7 +396,8 @@ public class BossTests
             tail.transform.localPosition = new Vector3(0, 0, 10);
             tail.AddComponent<SphereCollider>().isTrigger = true;
             tail.AddComponent<CrimsonWyvernColCheck>().part = CwBodyPart.tail;
-            b.laserPos = p.transform;
+            b.laserPos = b.leftSlamPos = p.transform;
+            b.groundSlam = EnemyTests.Prefab("slam", s => s.AddComponent<EnemyGroundSlam>()).gameObject;
             b.lazor = EnemyTests.Prefab("laser", l =>
             {
                 l.AddComponent<SphereCollider>().radius = 12;
@@ -402,9 +419,12 @@ public class BossTests
         Host.Run(1f);
         Assert.InRange(EnemyTests.HeroHp(), 390, 410);
 
+        // Half health is crossed while a ground slam chain still runs; the boss stays airborne.
+        boss.gameObject.SendMessage("StompLeft");
         EnemyTests.Hit(boss, 3000);
         EnemyTests.Hit(boss, 3000);
         Assert.True(anim.GetBool("fly"));
+        Host.Run(3.5f);
         Assert.False(boss.GetComponent<Collider>().enabled);
         boss.gameObject.SendMessage("ToFlyMode");
         Host.Frame();
@@ -477,6 +497,7 @@ public class BossTests
         Host.Run(2.8f);
         Assert.InRange(EnemyTests.HeroHp(), 790, 810);
         Assert.True(anim.GetBool("teleportMid"));
+        Assert.False(anim.GetBool("teleport"));
         boss.gameObject.SendMessage("TeleportMiddle");
         Assert.Equal(MonsterSpawner.instance.spawnPos[21].position, boss.transform.position);
         boss.gameObject.SendMessage("TeleportMiddleDone");
