@@ -14,8 +14,8 @@ public class CutsceneBGM : MonoBehaviour {
     void Awake()
     {
         // The first instance persists; any later copy in a new scene destroys itself so only one
-        // music source plays.
-        if (instance == null)
+        // music source plays, unless the one kept is deleted as this scene loads.
+        if (instance == null || instance.destroyOnNextScene)
         {
             instance = this;
             DontDestroyOnLoad(this);

@@ -393,15 +393,16 @@ public class GameManager : MonoBehaviour
                     activePetGO = Instantiate(pet_Fairy, spawnPosition, Quaternion.identity) as GameObject;
                     img_dn.spriteName = img_up.spriteName = "Pet_Fairy";
                     break;
-                // An unknown pet name hides the ult button, but activePetGO is still read on the
-                // next line.
+                // An unknown pet name hides the ult button and spawns no pet, as with no pet.
                 default:
                     pet_ult_btn.gameObject.SetActive(false);
                     break;
             }
-            activePet = activePetGO.GetComponent<PetStatus>();
-            activePet.InitStatus(activeChr);
-            StartCoroutine(InitPreparedUlt());
+            if (activePetGO) {
+                activePet = activePetGO.GetComponent<PetStatus>();
+                activePet.InitStatus(activeChr);
+                StartCoroutine(InitPreparedUlt());
+            }
         } else {
             activePet = null;
             pet_ult_btn.gameObject.SetActive(false);

@@ -33,7 +33,7 @@ public class GameUtility {
         t -= cm;
         // Taking ten per second means the floor is the value rounded up to the next multiple of
         // ten million, and the seconds are the shortfall divided by ten.
-        double f = Mathf.Floor((float)t / 10000000)+1;
+        double f = System.Math.Floor(t / 10000000)+1;
         double s = ((f*10000000)-t)/10;
         if (s < 0) {
             wasCheated = true;

@@ -9,8 +9,9 @@ public class MapStage : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// Stages beyond the saved progress are hidden, so they cannot be clicked.
-		if(GameDataManager.instance.GetStageProgress() < stageNumber){
+		// Stages beyond the next unplayed one (progress + 1, as MapSelector picks it) are hidden,
+		// so they cannot be clicked.
+		if(GameDataManager.instance.GetStageProgress() + 1 < stageNumber){
 			gameObject.SetActive(false);
 			return;
 		}

@@ -63,7 +63,8 @@ public class Prologue_World : MonoBehaviour {
     bool isAnimating;
 
     /// <summary>
-    /// Starts as true so clicks are ignored until the first background has finished changing.
+    /// Starts as true so clicks are ignored until the first subtitle block starts, after its
+    /// background, if it has one, has finished changing.
     /// </summary>
     private bool isChangingBg = true;
 
@@ -125,8 +126,8 @@ public class Prologue_World : MonoBehaviour {
                     yield return new WaitForSeconds(0.5f);
                     background.mainTexture = lines[i].background;
                     black.PlayForward();
-                    isChangingBg = false;
                 }
+                isChangingBg = false;
                 for(int j = 0; j < lines[i].lines.Length; j++) {
 
                     isTyping = true;

@@ -137,6 +137,18 @@ public class FortressTests
         Assert.Empty(Host.Errors);
     }
 
+    [Fact]
+    public void AHighFloorRecordOfAFewSecondsShowsItsOwnFloorAndTime()
+    {
+        Host.Reset();
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + port);
+        GameDataManagerTests.LoadTitle().fortres_zerav = GameUtility.GetChallengeScore(27, 1, Character.Soul);
+        MenuFortres m = Menu();
+        Host.Frame();
+        Assert.Equal("F27", m.record_zerav[0].text);
+        Assert.Equal("00:01", m.record_zerav[1].text);
+    }
+
     // StageTests' stage made a fortress: 25 spawn points in a row, base hp 100 growing 20 % a block.
     static EndlessFortress Fortress()
     {

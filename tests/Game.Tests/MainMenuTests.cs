@@ -228,6 +228,33 @@ public class MainMenuTests
     }
 
     [Fact]
+    public void TheStageMapOfANewGameShowsAndFocusesTheFirstStage()
+    {
+        Host.Reset();
+        GameDataManagerTests.LoadTitle();
+        GameObject root = Panel("Map", true);
+        MapStage[] stages = new MapStage[3];
+        for (int i = 0; i < 3; i++)
+        {
+            stages[i] = Panel("Stage" + (i + 1), true, root).AddComponent<MapStage>();
+            stages[i].gameObject.AddComponent<UICenterOnClick>();
+            stages[i].stageNumber = i + 1;
+            stages[i].stageName = "Stage " + (i + 1);
+            stages[i].selectNotif = Panel("Notif", false, stages[i].gameObject);
+        }
+        MapSelector selector = new GameObject("Selector").AddComponent<MapSelector>();
+        selector.mapRoot = root;
+        selector.maxStage = 3;
+        selector.stageName = new GameObject("Name").AddComponent<UILabel>();
+        selector.stageName.gameObject.AddComponent<TypewriterEffect>();
+        Host.Frame();
+
+        Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(stages, s => s.gameObject.activeSelf));
+        Assert.True(stages[0].selectNotif.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void DefenceTooltipShowsWhileHovered()
     {
         LoadMenu();

@@ -226,6 +226,18 @@ public class PetTests
     }
 
     [Fact]
+    public void AnUnknownSavedPetNameStartsTheStageWithoutAPet()
+    {
+        Host.Reset();
+        new StageTests().Build(new[] { new[] { 1 } }, pet: "wolf");
+        Host.Run(1f);
+        Assert.Equal(GAME_STATE.PLAYING, GameManager.instance.state);
+        Assert.Null(GameManager.instance.activePet);
+        Assert.False(GameManager.instance.pet_ult_btn.gameObject.activeSelf);
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
     public void AStageClearTakesHungerFromTheChosenPetDownToZeroAndTheDailyResetEmptiesAll()
     {
         GameDataManager gdm = Data();

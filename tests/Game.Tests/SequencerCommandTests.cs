@@ -72,10 +72,13 @@ public class SequencerCommandTests
         Assert.Equal(1f, music.volume);
         Assert.Equal("Farewell.", ui.line.text);
         Assert.True(music);
+        Host.Scenes["prolog_02"] = () => new GameObject("Music").AddComponent<CutsceneBGM>();
         Host.LoadScene("prolog_02");
         Host.Frame();
 
         Assert.False(music);
+        Assert.True(CutsceneBGM.instance);
+        Assert.Single(Object.FindObjectsOfType<CutsceneBGM>());
         Assert.Empty(Host.Errors);
     }
 

@@ -39,9 +39,9 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
         private void Done()
         {
-            // Snaps alpha to the exact end value; a state of 1 leaves it at 1, and 0 leaves it at
-            // 0.
-            flash.alpha = (int)state;
+            // Snaps alpha to the exact end value; a state of 1 leaves it at 1, and any other state
+            // at 0.
+            flash.alpha = state == 1 ? 1 : 0;
             Stop();
         }
     }
