@@ -1996,8 +1996,9 @@ public class BlacksmithMenu : MonoBehaviour
   public void Dismantle()
   {
     // Epic gear and gear at +5 or higher ask for confirmation first. Everything else is dismantled
-    // at once.
-    if(selected.rarity == Rarity.epic || selected.enhanceLevel >= 5)
+    // at once. The inventory piece at selectedIndex is checked, since tapping worn gear changes
+    // selected.
+    if(eq[selectedIndex].rarity == Rarity.epic || eq[selectedIndex].enhanceLevel >= 5)
     {
       DismantlePrompt();
     }
@@ -2152,6 +2153,7 @@ public class BlacksmithMenu : MonoBehaviour
     bulkDismantleNotif.SetActive(false);
     GetItemNotification.instance.Show(false);
     InspectDismantleNull();
+    btnDismantle.gameObject.SetActive(false);
   }
 
   /// <summary>

@@ -165,6 +165,7 @@ public class DailyBButtons : MonoBehaviour {
 
         CheckAvailability();
         SetEntryLabel();
+        progress.gameObject.SetActive(isAvailable);
     }
 
     void SetEntryLabel()

@@ -68,6 +68,7 @@ public class DailyBooster : MonoBehaviour {
         PlayerPrefs.DeleteKey("dailyBoosterQuota");
         activateBtn.SetActive(true);
         info.gameObject.SetActive(false);
+        notifier.SetActive(true);
         group.AddNotif(2);
     }
 }

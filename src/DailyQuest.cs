@@ -97,6 +97,8 @@ public class DailyQuest : MonoBehaviour {
         // Adds amount to the matching task and clamps it at its limit. Types not in today's set,
         // or already cleared, are dropped.
         if (allCleared) return;
+        // Checked again here, since the persistent quest object's Start runs only once.
+        if (!isQuestUnlocked) isQuestUnlocked = GameDataManager.instance.GetStageProgress() >= 12;
         if (!isQuestUnlocked) return;
 
         int index = -1;
@@ -285,8 +287,8 @@ public class DailyQuest : MonoBehaviour {
     }
 
     /// <summary>
-    /// Rebuilds cleared flags from saved progress, marking tasks that reached their limit but were
-    /// not claimed, and raises one notice if any exist.
+    /// Rebuilds cleared flags from saved progress, marking every task that reached its limit, and
+    /// raises one notice if any of them is not claimed yet.
     /// </summary>
     public void InitQuest()
     {
@@ -306,6 +308,10 @@ public class DailyQuest : MonoBehaviour {
             {
                 this.cleared[i] = true;
                 cleared++;
+            }
+            else if (_complete)
+            {
+                this.cleared[i] = true;
             }
         }
 

@@ -52,9 +52,10 @@ public class InventoryManager : MonoBehaviour {
 			instance = this;
 			DontDestroyOnLoad(this);
 		}else{
-			// A duplicate is destroyed, but the rest of Awake still runs on it, so database Init
-			// and LoadInventoryData also run for that copy.
+			// A duplicate is destroyed and stops here, so it neither re-inits the shared databases
+			// nor loads the saved amounts over the live ones.
 			Destroy(gameObject);
+			return;
 		}
 
 		// Database Init runs before loading because LoadInventoryData looks items up by id and
@@ -1088,8 +1089,8 @@ public class InventoryManager : MonoBehaviour {
 		{
 			case ItemCategory.equip:
 				equipmentData.RemoveAt(index);
-				// Removing one entry always drops the count below 60.
-				equipmentFull = false;
+				// Returned equipment can push the count past 60, so the flag follows the count.
+				equipmentFull = equipmentData.Count >= 60;
 				break;
 			case ItemCategory.material:
 				// Removing from the middle shifts later indices, so matDic or conDic must be

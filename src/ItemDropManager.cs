@@ -197,7 +197,7 @@ public class ItemDropManager : MonoBehaviour
             objPos = sourceObj.position;
         }
 
-        float rand = UnityEngine.Random.Range(0, 100);
+        float rand = UnityEngine.Random.Range(0f, 100f);
         // Only the common band uses r. It picks one of the two common material slots at random.
         int r = UnityEngine.Random.Range(0, 2);
         if (isDemonMarch)
@@ -625,7 +625,7 @@ public class ItemDropManager : MonoBehaviour
         else
         {
             //Get soul - 1
-            Transform c = EZ_PoolManager.Spawn(GetSoulObject(), objPos, Quaternion.identity);
+            Transform c = EZ_PoolManager.Spawn(GetSoulObject(id), objPos, Quaternion.identity);
             c.GetComponent<DropItem>().SpawnItem(1, id.ToString());
         }
     }
@@ -725,7 +725,7 @@ public class ItemDropManager : MonoBehaviour
             }
         }
 
-        float rarityRand = UnityEngine.Random.Range(0, 100);
+        float rarityRand = UnityEngine.Random.Range(0f, 100f);
         string rarityCode = "_c";
 
         // Boss rush gives 90% common, about 9.9% rare and 0.1% epic. Other modes give 95% common,
@@ -763,14 +763,14 @@ public class ItemDropManager : MonoBehaviour
         g.GetComponent<DropItem>().SpawnItem(0, gearId);
     }
     /// <summary>
-    /// This returns null when the stage has no soul material. Callers must check for that before
+    /// This returns null when the material is not a soul. Callers must check for that before
     /// spawning.
     /// </summary>
-    Transform GetSoulObject()
+    Transform GetSoulObject(CraftMaterials soul)
     {
         Transform s;
 
-        switch (loots[2])
+        switch (soul)
         {
             case CraftMaterials.voids:
                 s = voidSoul;
@@ -815,10 +815,9 @@ public class ItemDropManager : MonoBehaviour
 
         try
         {
-            // GetSoulObject follows the stage's own soul, not the random soul in mat, so the pouch
-            // prefab and the material name can differ. A null prefab is absorbed by the empty
-            // catch.
-            Transform c = EZ_PoolManager.Spawn(type == 0 ? commonPouch : GetSoulObject(), objPos, Quaternion.identity);
+            // The soul pouch is the prefab of the random soul in mat. A null prefab is absorbed by
+            // the empty catch.
+            Transform c = EZ_PoolManager.Spawn(type == 0 ? commonPouch : GetSoulObject(mat), objPos, Quaternion.identity);
             c.GetComponent<DropItem>().SpawnItem(1, mat.ToString());
         }
         catch { }

@@ -237,6 +237,7 @@ public class MenuFortres : MonoBehaviour
     {
         if (string.IsNullOrEmpty(src))
         {
+            loadingNotif.SetActive(false);
             return;
         }
         string[] lines = src.Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
@@ -244,6 +245,7 @@ public class MenuFortres : MonoBehaviour
         int lineCount = lines.Length;
         if (lineCount <= 0)
         {
+            loadingNotif.SetActive(false);
             return;
         }
 
@@ -406,6 +408,7 @@ public class MenuFortres : MonoBehaviour
         {
             Destroy(items[i].gameObject);
         }
+        tableItems.Clear();
         loadingNotif.SetActive(true);
         StartCoroutine(GetScores());
     }
@@ -473,7 +476,7 @@ public class MenuFortres : MonoBehaviour
 
     private void BuildMyScore(int rank, string username, double score)
     {
-        if (score >= 999999999)
+        if (score >= 999999999999)
         {
             my_rank.text = "-";
             my_username.text = "banned";

@@ -78,6 +78,7 @@ public class PlayTimeCounter : MonoBehaviour
     public void Reset()
     {
         time = 0;
+        nextThreshold = 1f;
         PlayerPrefs.SetFloat("playtime", 0f);
     }
 }

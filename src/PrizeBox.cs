@@ -91,6 +91,7 @@ public class PrizeBox : MonoBehaviour
                         if(interval <= 0)
                         {
                             canAdvance = true;
+                            PlayerPrefs.SetInt("adBoxReady", 1);
                         }
 
                         if (adsReadyNotif.activeSelf)
@@ -210,12 +211,13 @@ public class PrizeBox : MonoBehaviour
         }
         else
         {
-            // Claims reward index 0, then returns the button to its ad-advance text for the next
-            // cycle.
+            // Claims reward index 0, then returns the button to its ad-advance text and shows the
+            // instant-unlock button again for the next cycle.
             NiobiumStudios.DailyRewardsCore<NiobiumStudios.TimedRewards>.instance.ClaimReward(0);
             canClaim = false;
 
             readyNotif.SetActive(false);
+            instantBtn.SetActive(true);
             claimTxt.text = "Advance 1 Hour (Ads)";
 
             MouseOrbit.instance.GoToPrizeBox();

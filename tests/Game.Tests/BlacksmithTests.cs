@@ -352,6 +352,7 @@ public class BlacksmithTests
         im.AddItem("a30glove_e", ItemCategory.equip, -1);
         im.AddItem("a30armor_c", ItemCategory.equip, -1);
         bs.OpenDismantle();
+        Tap(bs, 2);
         bs.DismantleAllCommon();
         Assert.Equal("Dismantle all Common gears?\n([ffff00]1,000 G[-])", Text(bs.bulkDismantleNotif.transform, "Sprite/Label"));
         bs.ProceedBulkDismantle();
@@ -363,6 +364,7 @@ public class BlacksmithTests
         Assert.InRange(Amount("goldbar"), 6, 12);
         Assert.True(popup.popup.activeSelf);
         Assert.False(bs.bulkDismantleNotif.activeSelf);
+        Assert.False(Shown(bs.dismantleInspector, "BtnDismantle"));
         Assert.Equal(2, GameDataManager.instance.stat_dismantle);
         Assert.Empty(Host.Errors);
     }

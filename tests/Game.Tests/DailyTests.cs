@@ -364,6 +364,7 @@ public class DailyTests
         Host.Frame();
         Assert.Equal("Ready to Claim!", p.textInfo.text);
         Assert.True(p.readyNotif.activeSelf);
+        Assert.False(p.instantBtn.activeSelf);
         Assert.True(UICamera.Tap(p.buttonClaim.gameObject));
         Host.Run(2.1f);
 
@@ -375,6 +376,7 @@ public class DailyTests
         Assert.True(gdm.ruby >= 4 && gdm.gold >= 12000);
         Assert.NotEmpty(InventoryManager.instance.materialData);
         Assert.Matches("^(01:59:..|02:00:00)$", p.textInfo.text);
+        Assert.True(p.instantBtn.activeSelf);
         Assert.Empty(Host.Errors);
     }
 

@@ -134,6 +134,14 @@ public class FortressTests
         Assert.Equal("Renamed", PlayerPrefs.GetString("lbName"));
         Assert.Equal("#1 Renamed F5 03:20 menu_alaster", Rows(m)[0]);
         Assert.Equal(3, Rows(m).Length);
+
+        // A run past floor 100 is below the table's ban mark, so it is no ban for the player's own rank.
+        gdm.fortres_louisa = GameUtility.GetChallengeScore(120, 9000, Character.Louisa);
+        m.ConfirmChangeName();
+        Until(() => m.my_floor.text != "F5");
+        Assert.Equal("#1 Renamed F120 150:00 menu_louisa", Rows(m)[0]);
+        Assert.Equal("#1", m.my_rank.text);
+        Assert.Equal("F120", m.my_floor.text);
         Assert.Empty(Host.Errors);
     }
 

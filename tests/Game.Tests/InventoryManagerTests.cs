@@ -106,4 +106,28 @@ public class InventoryManagerTests
         Assert.Equal(3, Amount(Assert.Single(im.materialData)));
         Assert.Equal(2, im.consumeDatabase.GetItem("medred").amount);
     }
+
+    [Fact]
+    public void TheSceneLoadedAgainKeepsTheLiveAmountsOfTheSharedDatabases()
+    {
+        Host.Reset();
+        InventoryManager im = LoadTitle();
+        im.AddItem("ironbar", ItemCategory.material, 3);
+        Host.Run(2.1f);
+        im.AddItem("ironbar", ItemCategory.material, 4);
+        ItemDatabase materials = im.materialDatabase;
+        Host.Scenes["title"] = () =>
+        {
+            GameObject copy = new GameObject("InventoryManager");
+            copy.SetActive(false);
+            copy.AddComponent<InventoryManager>().materialDatabase = materials;
+            copy.SetActive(true);
+        };
+        Host.LoadScene("title");
+        Host.Frame();
+
+        Assert.Same(im, InventoryManager.instance);
+        Assert.Equal(7, materials.GetItem("ironbar").amount);
+        Assert.Equal(7, Amount(Assert.Single(im.materialData)));
+    }
 }

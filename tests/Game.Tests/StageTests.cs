@@ -552,6 +552,27 @@ public class StageTests
     }
 
     [Fact]
+    public void KillsDropSoulsAndJewelsFromTheirNarrowBandsInAStageAndInTheMarch()
+    {
+        foreach (string scene in new[] { "1-0-5", "march" })
+        {
+            Host.Reset();
+            Build(new[] { new[] { 1 } });
+            // The stage's objects carried into a scene of that name, as the march scene holds them too.
+            foreach (Transform t in Object.FindObjectsOfType<Transform>()) Object.DontDestroyOnLoad(t);
+            Host.LoadScene(scene);
+            ItemDropManager drops = ItemDropManager.instance;
+            drops.galeSoul = drops.glacialSoul = drops.infernoSoul = drops.voidSoul;
+            Host.Frame();
+
+            for (int i = 0; i < 3000; i++) drops.MonsterDrop(drops.transform, 10);
+            DropItem[] items = Object.FindObjectsOfType<DropItem>();
+            Assert.Contains(items, d => System.Array.IndexOf(new[] { "voids", "wind", "water", "fire" }, d.itemId) >= 0);
+            Assert.Contains(items, d => d.itemId != null && d.itemId.StartsWith("jewel_"));
+        }
+    }
+
+    [Fact]
     public void AChaptersLastStageClearedFirstPlaysItsClearStoryOnceBackInTheMenu()
     {
         Host.Reset();
