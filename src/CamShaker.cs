@@ -36,6 +36,8 @@ public class CamShaker : MonoBehaviour
             // base once shake runs out.
             camTransform.localPosition = originalPos + Random.insideUnitSphere * shakeAmount;
             shake -= Time.deltaTime * decreaseFactor;
+            if (shake <= 0)
+                camTransform.localPosition = originalPos;
             if (shakeAmount > 0)
                 {
                     shakeAmount -= Time.deltaTime * 0.3f;
@@ -50,9 +52,8 @@ public class CamShaker : MonoBehaviour
         else
         {
             // Stops shake from staying negative, so the next Shake call's floor comparison starts
-            // from zero, and puts the camera back on its saved position.
+            // from zero.
             shake = 0f;
-            camTransform.localPosition = originalPos;
         }
     }
     

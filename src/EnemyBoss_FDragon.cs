@@ -49,7 +49,13 @@ public class EnemyBoss_FDragon : EnemyAI {
 
 	void EnableAttack ()
 	{
-		// Set even while frozen: Update holds the countdown until the freeze ends.
+		// If the boss is frozen when this fires, it tries again a second later, so attacks do not
+		// stay off for the rest of the fight.
+		if (isFrozen)
+		{
+			Invoke ("EnableAttack", 1f);
+			return;
+		}
 		canAttack = true;
 	}
 

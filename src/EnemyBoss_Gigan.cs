@@ -116,7 +116,7 @@ public class EnemyBoss_Gigan : EnemyAI
                     chasing = false;
                     anim.SetFloat("speed", 0);
                 }
-                else
+                else if (canMove)
                 {
                     step = status.moveSpeed * Time.deltaTime;
                     anim.SetFloat("speed", 1);

@@ -31,15 +31,15 @@ public class MapSelector : MonoBehaviour
 		MapStage[] maps = mapRoot.GetComponentsInChildren<MapStage>();
 		foreach(MapStage map in maps)
 		{
-			// For example, with progress 2 and maxStage 5, stage 3 is picked; with progress 4 or
-			// more, stage 5 is picked.
-			if(progress+1 >= maxStage){
+			// Progress is the furthest stage reached (a clear sets it to the next stage), so with
+			// progress 2 and maxStage 5, stage 2 is picked; with progress 5 or more, stage 5.
+			if(progress >= maxStage){
 				if(map.stageNumber == maxStage){
 					current = map;
 					break;				
 				}
 			} else {
-				if(map.stageNumber == progress+1){
+				if(map.stageNumber == progress){
 					current = map;
 					break;
 				}

@@ -9,9 +9,8 @@ public class MapStage : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// Stages beyond the next unplayed one (progress + 1, as MapSelector picks it) are hidden,
-		// so they cannot be clicked.
-		if(GameDataManager.instance.GetStageProgress() + 1 < stageNumber){
+		// Stages beyond the saved progress are hidden, so they cannot be clicked.
+		if(GameDataManager.instance.GetStageProgress() < stageNumber){
 			gameObject.SetActive(false);
 			return;
 		}

@@ -70,7 +70,7 @@ public class PlayerSword : MonoBehaviour
             // The int overload excludes 100, so rand is 0 to 99 and a crit value of 100 or more
             // always crits.
             float rand = Random.Range(0, 100);
-            bool crit = (rand < status.critical) ? true : false;
+            bool crit = (rand <= status.critical) ? true : false;
 
             if (isFinalAtk)
             {

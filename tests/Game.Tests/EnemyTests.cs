@@ -596,10 +596,7 @@ public class EnemyTests
         Assert.InRange(HeroHp(), 840, 860);
 
         mushroom.gameObject.SendMessage("Attack");
-        float facing = mushroom.transform.eulerAngles.y;
-        float[] turns = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<EnemyProjectile>(), e => (float)Math.Round((e.transform.eulerAngles.y - facing + 540) % 360 - 180, 1));
-        Array.Sort(turns);
-        Assert.Equal(new[] { -22.5f, -7.5f, 7.5f, 22.5f }, turns);
+        Assert.Equal(new[] { -22.5f, -7.5f, 7.5f, 22.5f }, Turns(mushroom));
 
         // While the game holds, the attack timer starts no attack.
         GameManager.instance.state = GAME_STATE.HOLD;
@@ -631,11 +628,17 @@ public class EnemyTests
         Host.Frame();
 
         hunter.gameObject.SendMessage("Attack");
-        float facing = hunter.transform.eulerAngles.y;
+        Assert.Equal(new[] { -22.5f, -7.5f, 0f, 7.5f, 22.5f }, Turns(hunter));
+        Assert.Empty(Host.Errors);
+    }
+
+    // The turn of each live projectile from the shooter's facing, in degrees, smallest first.
+    static float[] Turns(Component shooter)
+    {
+        float facing = shooter.transform.eulerAngles.y;
         float[] turns = Array.ConvertAll(UnityEngine.Object.FindObjectsOfType<EnemyProjectile>(), e => (float)Math.Round((e.transform.eulerAngles.y - facing + 540) % 360 - 180, 1));
         Array.Sort(turns);
-        Assert.Equal(new[] { -22.5f, -7.5f, 0f, 7.5f, 22.5f }, turns);
-        Assert.Empty(Host.Errors);
+        return turns;
     }
 
     static HopperParentObj Hopper(bool elite)

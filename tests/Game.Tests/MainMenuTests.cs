@@ -228,10 +228,11 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void TheStageMapOfANewGameShowsAndFocusesTheFirstStage()
+    public void TheStageMapShowsTheStagesReachedAndFocusesTheFurthest()
     {
         Host.Reset();
-        GameDataManagerTests.LoadTitle();
+        // Stage 1 cleared: stage 2 is reached and not yet played.
+        GameDataManagerTests.LoadTitle().stageProgress = 2;
         GameObject root = Panel("Map", true);
         MapStage[] stages = new MapStage[3];
         for (int i = 0; i < 3; i++)
@@ -249,8 +250,8 @@ public class MainMenuTests
         selector.stageName.gameObject.AddComponent<TypewriterEffect>();
         Host.Frame();
 
-        Assert.Equal(new[] { true, false, false }, System.Array.ConvertAll(stages, s => s.gameObject.activeSelf));
-        Assert.True(stages[0].selectNotif.activeSelf);
+        Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(stages, s => s.gameObject.activeSelf));
+        Assert.True(stages[1].selectNotif.activeSelf);
         Assert.Empty(Host.Errors);
     }
 
