@@ -131,8 +131,8 @@ public class EnemyBoss_Treasure : EnemyAI
         stage++;
         if (levelUpFx) Instantiate(levelUpFx, transform.position, levelUpFx.transform.rotation);
         CamShaker.instance.EarthQuake(.5f, 2f);
-        // Re-arms Dead for the next stage; it also blocks repeat calls while this stage is
-        // handled.
+        // Re-arms Dead for the next stage. Until InitStatus restores health, hits find it at zero
+        // and deal none, so Dead is not reached again meanwhile.
         deadAdy = false;
         StartCoroutine(InitStatus());
     }
