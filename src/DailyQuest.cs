@@ -304,14 +304,10 @@ public class DailyQuest : MonoBehaviour {
             bool _complete = (_progress >= _amtLimit);
             bool _claimed = PlayerPrefs.GetInt("task" + i + "_claimed") == 1;
 
-            if (!_claimed && _complete)
+            if (_complete)
             {
                 this.cleared[i] = true;
-                cleared++;
-            }
-            else if (_complete)
-            {
-                this.cleared[i] = true;
+                if (!_claimed) cleared++;
             }
         }
 
