@@ -284,8 +284,7 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI {
     /// </summary>
     public void Hold (string time) {
         DisableContinue();
-        int i = int.Parse(time);
-        Invoke("EnableContinue", i);
+        Invoke("EnableContinue", int.Parse(time));
     }
     public void StopConversation () {
         DialogueManager.StopConversation();
@@ -317,9 +316,8 @@ public class ECDialogueUI : MonoBehaviour, IDialogueUI {
     /// smoothly with no jump.
     /// </summary>
     public void SetBlockerOpacity (float targetOpacity, float tweenTime) {
-        float opacity = blockerAlpha.alpha;
         iTween.ValueTo(gameObject,
-            iTween.Hash("from", opacity, "to", targetOpacity, "time", tweenTime, "onupdate", "UpdateTransparency")
+            iTween.Hash("from", blockerAlpha.alpha, "to", targetOpacity, "time", tweenTime, "onupdate", "UpdateTransparency")
         );
     }
     void UpdateTransparency (float val) {
