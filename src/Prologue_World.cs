@@ -105,7 +105,7 @@ public class Prologue_World : MonoBehaviour {
 
         // A hero already stored in preferences means the story has been seen before, so it goes
         // straight to the start scene.
-        bool alreadyPlay = String.IsNullOrEmpty(PlayerPrefs.GetString("selected")) ? false : true;
+        bool alreadyPlay = !String.IsNullOrEmpty(PlayerPrefs.GetString("selected"));
         if(alreadyPlay) {
             SceneManager.LoadScene("start");
         } else {

@@ -12,7 +12,7 @@ public class SpeechManager : MonoBehaviour
 
 		// Speech bubbles are only shown when the stored setting equals 1, and this is read once at
 		// Awake.
-		usespeech = PlayerPrefs.GetInt("useSpeech") == 1 ? true : false;
+		usespeech = PlayerPrefs.GetInt("useSpeech") == 1;
 	}
 
 	public void PopSpeech(Transform source, string text, float duration)
