@@ -15,7 +15,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
             // Find returns null for an unknown name, so the name must match an active object in
             // the scene.
             target = GameObject.Find(GetParameterAs<string>(0, string.Empty)).transform;
-            CombatCamera.instance.TransferTarget(ActivePlayer.instance.transform,target.transform);
+            CombatCamera.instance.TransferTarget(ActivePlayer.instance.transform,target);
 
             Stop();
         }

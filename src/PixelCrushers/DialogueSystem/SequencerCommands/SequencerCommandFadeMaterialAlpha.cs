@@ -34,7 +34,7 @@ namespace PixelCrushers.DialogueSystem.SequencerCommands
 
             else
             {
-                targetMat = actor.transform.FindChild(childName).GetComponent<Renderer>().material;
+                targetMat = actor.FindChild(childName).GetComponent<Renderer>().material;
             }
 
 
