@@ -73,7 +73,7 @@ public class AlasterHurricane : MonoBehaviour {
 			float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 			// The integer Range returns 0..99, so crit 30 gives 31 chances in 100 (0 through 30).
 			float critRdm = Random.Range (0, 100);
-			bool critHit = (critRdm <= critical) ? true : false;
+			bool critHit = critRdm <= critical;
 
 			// A customRange of zero falls back to a radius of 3.
 			float range = (customRange == 0) ? 3 : customRange;

@@ -26,7 +26,7 @@ public class AlasterPowerStomp : MonoBehaviour {
 			float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 			// Integer Range gives 0..99, so a crit chance at or above 99 always crits.
 			float critRdm = Random.Range (0, 100);
-			bool critHit = (critRdm <= critical) ? true : false;
+			bool critHit = critRdm <= critical;
 
 			Collider[] victims = Physics.OverlapSphere (transform.position, 8f, layerMask);
 			foreach (var item in victims) {

@@ -41,7 +41,7 @@ public class AlasterShieldBlow : MonoBehaviour {
 	{
 		float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 		float critRdm = Random.Range (0, 100);
-		bool critHit = (critRdm <= critical) ? true : false;
+		bool critHit = critRdm <= critical;
 
 		Collider[] victims = Physics.OverlapSphere (transform.position, 4f, layerMask);
 		foreach (var item in victims) {

@@ -86,7 +86,7 @@ public class AlasterShieldRush : MonoBehaviour {
 			bool dead;
 			float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 			float critRdm = Random.Range (0, 100);
-			bool critHit = (critRdm <= critical) ? true : false;
+			bool critHit = critRdm <= critical;
 
 			if (other.gameObject.CompareTag ("bullet")) {
 				other.gameObject.GetComponent<EnemyProjectile> ().DestroyProjectile ();
@@ -109,7 +109,7 @@ public class AlasterShieldRush : MonoBehaviour {
 				//Hit Sfx
 				if(hitSound != null) m_audio.PlayOneShot(hitSound);
 				if(hitFx != null){
-					GameObject fx = (GameObject)Instantiate(hitFx, hit.position + Vector3.up*3, hitFx.transform.rotation);
+					GameObject fx = Instantiate(hitFx, hit.position + Vector3.up*3, hitFx.transform.rotation);
 					if(randomRotFx) fx.GetComponent<ParticleSystem>().startRotation = Random.Range(0,180);
 				}
 

@@ -32,7 +32,7 @@ public class EdnaBurningField : MonoBehaviour {
 			float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 			float critRdm = Random.Range (0, 100);
 			// Integer Range gives 0..99, so critical 0 still crits when 0 is drawn.
-			bool critHit = (critRdm <= critical) ? true : false;
+			bool critHit = critRdm <= critical;
 			// An exception skips the rest of that tick's victims but the loop keeps going.
 			try {
 				Collider[] victims = Physics.OverlapSphere (transform.position, radius, layermask);

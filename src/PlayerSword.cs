@@ -70,7 +70,7 @@ public class PlayerSword : MonoBehaviour
             // The int overload excludes 100, so rand is 0 to 99 and a crit value of 100 or more
             // always crits.
             float rand = Random.Range(0, 100);
-            bool crit = (rand <= status.critical) ? true : false;
+            bool crit = rand <= status.critical;
 
             if (isFinalAtk)
             {
@@ -114,7 +114,7 @@ public class PlayerSword : MonoBehaviour
                     // exclusive.
                     if(Random.Range(0, 100) < lifesteal)
                     {
-                        status.health.Heal(Random.Range(3, 5));;
+                        status.health.Heal(Random.Range(3, 5));
                     }
 
                     if(Random.Range(0, 100) < status.manasteal)

@@ -112,6 +112,6 @@ public class SkillButtonEdna : MonoBehaviour
 
     public bool IsReady()
     {
-        return (level > 0) ? true : false;
+        return level > 0;
     }
 }

@@ -61,7 +61,7 @@ public class SoulSoulEruption : MonoBehaviour
 			float finDmg = Random.Range (0.95f * damage, 1.05f * damage);
 			// Integer overload, so critRdm is 0 to 99; a crit value of 100 or more always crits.
 			float critRdm = Random.Range (0, 100);
-			bool critHit = critRdm <= critical ? true : false;
+			bool critHit = critRdm <= critical;
 			Collider[] victims = Physics.OverlapSphere (transform.position, radius, layerMask);
 			foreach (Collider vic in victims) {
 				if (vic.CompareTag ("Enemy")) {
@@ -91,7 +91,7 @@ public class SoulSoulEruption : MonoBehaviour
 		yield return new WaitForSeconds (0.6f);
 		float finalDmg = Random.Range (0.95f * damage, 1.05f * damage);
 		float crRdm = Random.Range (0, 100);
-		bool crHit = crRdm <= critical ? true : false;
+		bool crHit = crRdm <= critical;
 		Collider[] finalvictims = Physics.OverlapSphere (transform.position, finalRadius, layerMask);
 		foreach (Collider vic in finalvictims) {
 			if (vic.CompareTag ("Enemy")) {

@@ -49,7 +49,7 @@ public class SoulSoulSnatch : MonoBehaviour
 			float critRdm = Random.Range (0, 100);
 			// Crit roll is an integer 0 to 99 compared inclusively, so crit 10 gives an 11 in 100
 			// chance.
-			bool critHit = critRdm <= critical ? true : false;
+			bool critHit = critRdm <= critical;
 			try{
 				Transform target = other.transform;
 				if (target.CompareTag ("Enemy")) {

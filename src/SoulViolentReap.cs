@@ -88,11 +88,11 @@ public class SoulViolentReap : MonoBehaviour
 		for(int i = 0; i < maxHit; i++){
 			float dmg = Random.Range (0.95f * damage, 1.05f * damage);
 			float critRdm = Random.Range (0, 100);
-			bool critHit = critRdm <= critical ? true : false;
+			bool critHit = critRdm <= critical;
 			Collider[] victims = Physics.OverlapSphere (transform.position, radius, layerMask);
 			foreach (Collider vic in victims) {
 				if (vic.CompareTag ("Enemy")) {
-					bool final = radius == 9 ? true : false;
+					bool final = radius == 9;
 					vic.GetComponent<EnemyHealth> ().TakeDamage (source, dmg, critHit, 0.5f, final, out bool dead);
 					if(critHit){
 						HudManager.instance.CritFx( vic.transform, true, AttackType.slash );
