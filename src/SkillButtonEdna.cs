@@ -14,7 +14,7 @@ public class SkillButtonEdna : MonoBehaviour
     UISprite icon;
     UILabel label;
     float cooldown;
-    float tempCd;
+    float fullCooldown;
     public float remainingTime;
 
 	// Use this for initialization
@@ -48,7 +48,7 @@ public class SkillButtonEdna : MonoBehaviour
             level += 1;
             label.text = level.ToString();
             // The cooldown goes back to the Init value, undoing the short 0.5 s set by ResetCdUse.
-            remainingTime = cooldown = tempCd;
+            remainingTime = cooldown = fullCooldown;
             button.enabled = true;
             icon.color = Color.clear;
             if (readyFx) readyFx.SetActive(true);
@@ -96,7 +96,7 @@ public class SkillButtonEdna : MonoBehaviour
         level = 1;
         label.text = level.ToString();
         button.enabled = true;
-        tempCd = cooldown = remainingTime = time;
+        fullCooldown = cooldown = remainingTime = time;
         sprite.fillAmount = 0f;
     }
 

@@ -116,9 +116,9 @@ public class SoulViolentReap : MonoBehaviour
 					m_audio.PlayOneShot (hitSound);
 				}
 				if( hitFx ){
-					Transform x = EZ_PoolManager.Spawn(hitFx, vic.transform.position + Vector3.up * 3, hitFx.transform.rotation);
+					Transform fx = EZ_PoolManager.Spawn(hitFx, vic.transform.position + Vector3.up * 3, hitFx.transform.rotation);
 					// Random start rotation of 0 to 180 varies each pooled effect.
-					x.GetComponent<ParticleSystem>().startRotation = Random.Range(0, 180);
+					fx.GetComponent<ParticleSystem>().startRotation = Random.Range(0, 180);
 				}
 			}
 			if(victims.Length > 0){
