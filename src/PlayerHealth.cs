@@ -80,7 +80,7 @@ public class PlayerHealth : MonoBehaviour
 
 	DemonMarch dmarch;
 
-	bool freez;
+	bool frozen;
 	float regenMod;
 
 	#endregion
@@ -559,7 +559,7 @@ public class PlayerHealth : MonoBehaviour
 	{
 		// A life orb picks one of two results at random: health capped at 1% of max hp, or mana
 		// capped at mp/200.
-		bool hpHeal = (UnityEngine.Random.Range (0, 2) == 0) ? true : false;
+		bool hpHeal = UnityEngine.Random.Range (0, 2) == 0;
 		float healCap;
 		if (hpHeal) {
 			healCap = maxHp / 100;
@@ -633,7 +633,7 @@ public class PlayerHealth : MonoBehaviour
 				HudManager.instance.PopResist (transform, 3);
 				if (stunned) {
 					stunned = true;
-					stunFx = Instantiate (stun, new Vector3 (transform.position.x, transform.position.y + 4, transform.position.z), Quaternion.identity) as GameObject;
+					stunFx = Instantiate (stun, new Vector3 (transform.position.x, transform.position.y + 4, transform.position.z), Quaternion.identity);
 					GetComponent<CharacterControl> ().Stunned (true);
 					GetComponent<Animator> ().SetTrigger ("stun");
 				}
@@ -641,7 +641,7 @@ public class PlayerHealth : MonoBehaviour
 				stunned = true;
 				stuntime = 0;
 				stunduration = duration;
-				stunFx = Instantiate (stun, new Vector3 (transform.position.x, transform.position.y + 4, transform.position.z), Quaternion.identity) as GameObject;
+				stunFx = Instantiate (stun, new Vector3 (transform.position.x, transform.position.y + 4, transform.position.z), Quaternion.identity);
 				GetComponent<CharacterControl> ().Stunned (true);
 				GetComponent<Animator> ().SetTrigger ("stun");
 			}
@@ -715,7 +715,7 @@ public class PlayerHealth : MonoBehaviour
 		if (success) {
 			debuffs.Add (source);
 			if (type == DebuffType.freeze) {
-				freez = true;
+				frozen = true;
 			}
 		}
 	}
@@ -752,18 +752,18 @@ public class PlayerHealth : MonoBehaviour
 			}
 		}
 
-		int count2 = 0;
+		int slowingDebuffs = 0;
 		foreach (Transform t in debuffs) {
 			PlayerDebuff pdb = t.GetComponent<PlayerDebuff> ();
 			if (pdb.type == DebuffType.freeze || pdb.type == DebuffType.poison) {
-				count2++;
+				slowingDebuffs++;
 			}
 		}
-		if (count2 == 0) {
+		if (slowingDebuffs == 0) {
 			GetComponent<Animator> ().SetFloat ("aspdMod", normalAspdMod);
 			GetComponent<Animator> ().SetFloat ("mspdMod", normalMspdMod);
 			status.moveSpeed = status.normalSpd;
-			freez = false;
+			frozen = false;
 		}
 	}
 
@@ -771,7 +771,7 @@ public class PlayerHealth : MonoBehaviour
 	{
 		gameObject.layer = 8;
 		invulnerable = false;
-		freez = false;
+		frozen = false;
 
 		if (debuffs.Count > 0) {
 			foreach (Transform item in debuffs) {
@@ -822,7 +822,7 @@ public class PlayerHealth : MonoBehaviour
 	/// </summary>
 	public void SprintEnd ()
 	{
-		if (!freez) {
+		if (!frozen) {
 			status.moveSpeed = (status.furyActivated) ? status.normalSpd + 2 : status.normalSpd;
 			GetComponent<Animator> ().SetFloat ("mspdMod", 0.8f);
 		} else {
@@ -839,7 +839,7 @@ public class PlayerHealth : MonoBehaviour
 		Destroy (immunity);
 		immuneTime = 0;
 		immune = true;
-		immunity = Instantiate (immuneFx, Vector3.zero, immuneFx.transform.rotation) as GameObject;
+		immunity = Instantiate (immuneFx, Vector3.zero, immuneFx.transform.rotation);
 		immunity.GetComponent<FollowObject> ().SetTarget (ActivePlayer.instance.transform, Vector3.up * 1.8f);
 	}
 
