@@ -270,7 +270,7 @@ public class PlayerStatus : MonoBehaviour
         // points per second; frenzy 0 gives 5 per second. This must run after
         // SetCharacterProperties, because frenzy only gets its value from equipment there.
         float frenzyEffect = 20f + (20f * frenzy / 100f); //20s base duration w/ +20% each effect
-        furyDepletion = 100f / frenzyEffect;
+        furyDepletion = maxFury / frenzyEffect;
 
         //load initial stats
         try
@@ -488,7 +488,7 @@ public class PlayerStatus : MonoBehaviour
         //instantiate levelup effect
         if (levelUpFx)
         {
-            GameObject go = Instantiate(levelUpFx, transform.position, levelUpFx.transform.rotation) as GameObject;
+            GameObject go = Instantiate(levelUpFx, transform.position, levelUpFx.transform.rotation);
             go.GetComponent<FollowObject>().SetTarget(transform);
         }
 
@@ -724,22 +724,22 @@ public class PlayerStatus : MonoBehaviour
     {
         // Recovery is a share of max MP; 20% of 500 restores 100. The popup shows the full amount
         // even when the bar is capped.
-        float num = (pct / 100f) * mp;
+        float amount = (pct / 100f) * mp;
 
-        if (currentMp + num >= mp)
+        if (currentMp + amount >= mp)
         {
             currentMp = mp;
         }
         else
         {
-            currentMp += (num);
+            currentMp += amount;
         }
-        HudManager.instance.PopHealMP(transform, 0f, num);
+        HudManager.instance.PopHealMP(transform, 0f, amount);
 
         //instantiate mana effect
         if (mpRecoverFx)
         {
-            GameObject go = Instantiate(mpRecoverFx, transform.position, mpRecoverFx.transform.rotation) as GameObject;
+            GameObject go = Instantiate(mpRecoverFx, transform.position, mpRecoverFx.transform.rotation);
             go.GetComponent<FollowObject>().SetTarget(transform);
         }
 
@@ -761,7 +761,7 @@ public class PlayerStatus : MonoBehaviour
         //instantiate mana effect
         if (useFx && mpRecoverFx)
         {
-            GameObject go = Instantiate(mpRecoverFx, transform.position, mpRecoverFx.transform.rotation) as GameObject;
+            GameObject go = Instantiate(mpRecoverFx, transform.position, mpRecoverFx.transform.rotation);
             go.GetComponent<FollowObject>().SetTarget(transform);
         }
 
@@ -1133,8 +1133,7 @@ public class PlayerStatus : MonoBehaviour
     /// </summary>
     public SkillData SetSkillAttributes(int tier)
     {
-        SkillData s;
-        s = new SkillData();
+        SkillData s = new SkillData();
         SkillDatabase.Skill db = skill.tier1;
 
         switch (tier)
@@ -1769,12 +1768,12 @@ public class PlayerStatus : MonoBehaviour
 
         if (isFlameWyvern)
         {
-            GameObject wyvern = Instantiate(flameWyvern, spawnPos, transform.rotation) as GameObject;
+            GameObject wyvern = Instantiate(flameWyvern, spawnPos, transform.rotation);
             wyvern.GetComponent<Player_WyvernLord>().CommenceAttack(this);
         }
         else
         {
-            GameObject wyvern = Instantiate(voidWyvern, spawnPos, transform.rotation) as GameObject;
+            GameObject wyvern = Instantiate(voidWyvern, spawnPos, transform.rotation);
             wyvern.GetComponent<Player_WyvernLord>().CommenceAttack(this);
         }
     }
