@@ -125,8 +125,7 @@ public class CombatCamera : MonoBehaviour {
 	}
 
 	public void AdjustOffsetY (float newOffsetY) {
-		Vector3 newY = new Vector3(posOffset.x,newOffsetY,posOffset.z);
-		posOffset = newY;
+		posOffset = new Vector3(posOffset.x,newOffsetY,posOffset.z);
 	}
 	
 	public void BossDead (Transform source, Transform newTarget, bool useTween, float time) {

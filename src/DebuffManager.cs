@@ -20,7 +20,7 @@ public class DebuffManager : MonoBehaviour
         switch (type)
         {
             case Debuff.burn:
-                GameObject burnGo = Instantiate(debuf, Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject burnGo = Instantiate(debuf, Vector3.zero, Quaternion.identity);
                 burnGo.GetComponent<DebuffScript>().StartBurn(target, duration, amount);
                 break;
         }

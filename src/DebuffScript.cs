@@ -13,7 +13,7 @@ public class DebuffScript : MonoBehaviour {
 
 	EnemyStatus enemy_stat;
 	EnemyHealth enemy_hp;
-	Renderer targetMat;
+	Renderer targetRenderer;
 
 	float extendedDuration;
 	float conversionMod;
@@ -34,7 +34,7 @@ public class DebuffScript : MonoBehaviour {
 					CancelInvoke ();
 					enemy_hp.debuff = null;
 
-					targetMat.material.color = Color.white;
+					targetRenderer.material.color = Color.white;
 					Destroy (gameObject);
 				}
 			}
@@ -64,9 +64,9 @@ public class DebuffScript : MonoBehaviour {
 			m_duration = duration + ((extendedDuration / 100f) * duration);
         }
 
-        targetMat = m_target.FindChild("body").GetComponent<Renderer>();
+        targetRenderer = m_target.FindChild("body").GetComponent<Renderer>();
 
-        targetMat.material.color = Color.red;
+        targetRenderer.material.color = Color.red;
         // Damage ticks start after 0.5 seconds and repeat each second.
         InvokeRepeating("Damage", 0.5f, 1f);
 	}

@@ -27,12 +27,12 @@ public class FollowObject : MonoBehaviour {
         }
     }
 
-    public void SetTarget(Transform x) {
-        target = x;
+    public void SetTarget(Transform newTarget) {
+        target = newTarget;
     }
 
-    public void SetTarget(Transform x, Vector3 ofs) {
-        target = x;
+    public void SetTarget(Transform newTarget, Vector3 ofs) {
+        target = newTarget;
         offset = ofs;
     }
 

@@ -57,8 +57,7 @@ public class PlayerConsumable : MonoBehaviour
             stringB = string.Empty;
         }
 
-        string d = JsonUtility.ToJson(this);
-        PlayerPrefs.SetString("consumable", d);
+        PlayerPrefs.SetString("consumable", JsonUtility.ToJson(this));
     }
 
     public void ChangeItem(ConsumeSlot slot, Item newItem, int amount)
@@ -93,7 +92,7 @@ public class PlayerConsumable : MonoBehaviour
             amountA--;
             if (amountA == 0)
             {
-                stringA = string.Empty;;
+                stringA = string.Empty;
             }
         }
         else
