@@ -24,8 +24,7 @@ public class AnimationEventListener : MonoBehaviour {
     }
 
     void DestroyChildCollider() {
-        // If there is no "collider" child, or it has no EdnaPyroWave, the exception is swallowed
-        // and nothing happens.
+        // If there is no "collider" child, the exception is swallowed and nothing happens.
         try {
             Destroy(transform.FindChild("collider").gameObject);
         }

@@ -10,7 +10,7 @@ public class LouisaControl : HeroControl {
 
 	protected override void Cast(int num, float damage, float critical)
 	{
-		// Her strikes roll their crit once for every hit.
+		// A strike rolls its crit once, and every hit it lands shares that roll.
 		bool crit = Random.Range(0, 100) <= critical;
 		Instantiate(strikes[num - 1], transform.position, transform.rotation).SetDamage(transform, damage, crit);
 	}

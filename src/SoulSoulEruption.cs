@@ -32,7 +32,7 @@ public class SoulSoulEruption : MonoBehaviour
 		if( !timeBreak ){ return;}
 		if(hitting){
 			count += Time.deltaTime;
-			// count accumulates unscaled-by-design Time.deltaTime, so the slowdown lasts longer in
+			// count accumulates the scaled Time.deltaTime, so the slowdown lasts longer in
 			// real time than duration.
 			if(count >= duration){
 				manager.SetTimeScale ( manager.baseTimeScale, true );
