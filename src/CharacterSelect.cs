@@ -45,7 +45,7 @@ public class CharacterSelect : MonoBehaviour
     bool isLouisaUnlocked;
     bool isSoulUnlocked;
 
-    UILabel text;
+    UILabel sviewLabel;
     public AnalyticsTracker analyticsTracker;
 
     void Start()
@@ -65,7 +65,7 @@ public class CharacterSelect : MonoBehaviour
         hi_louisa = b_louisa.transform.Find("hi").gameObject;
         hi_soul = b_soul.transform.Find("hi").gameObject;
 
-        text = sview.transform.GetChild(0).GetComponent<UILabel>();
+        sviewLabel = sview.transform.GetChild(0).GetComponent<UILabel>();
         l_louisa = b_louisa.transform.Find("Label").GetComponent<UILabel>();
         l_soul = b_soul.transform.Find("Label").GetComponent<UILabel>();
 
@@ -74,8 +74,7 @@ public class CharacterSelect : MonoBehaviour
         {
             // Stage progress of 17 or more unlocks Louisa for good, and the flag is saved so she
             // stays unlocked.
-            int therapydone = GameDataManager.instance.stageProgress;
-            if (therapydone >= 17)
+            if (GameDataManager.instance.stageProgress >= 17)
             {
                 isLouisaUnlocked = true;
                 PlayerPrefs.SetInt("louisaUnlock", 1);
@@ -86,8 +85,7 @@ public class CharacterSelect : MonoBehaviour
         // progress is below 17.
         if(!isLouisaUnlocked)
         {
-            int temp = PlayerPrefs.GetInt("louisaUnlock");
-            if (temp == 1)
+            if (PlayerPrefs.GetInt("louisaUnlock") == 1)
             {
                 isLouisaUnlocked = true;
             }
@@ -103,9 +101,8 @@ public class CharacterSelect : MonoBehaviour
 
         if (!isSoulUnlocked)
         {
-            int therapydone = GameDataManager.instance.stageProgress;
             // Zerav ("soul") unlocks at stage progress 34 and is saved in the same way as Louisa.
-            if (therapydone >= 34)
+            if (GameDataManager.instance.stageProgress >= 34)
             {
                 isSoulUnlocked = true;
                 PlayerPrefs.SetInt("soulUnlock", 1);
@@ -114,8 +111,7 @@ public class CharacterSelect : MonoBehaviour
 
         if (!isSoulUnlocked)
         {
-            int temp = PlayerPrefs.GetInt("soulUnlock");
-            if (temp == 1)
+            if (PlayerPrefs.GetInt("soulUnlock") == 1)
             {
                 isSoulUnlocked = true;
             }
@@ -340,7 +336,6 @@ public class CharacterSelect : MonoBehaviour
         // Saves even a locked pick if the confirm button was left active; the button state is what
         // guards this.
         PlayerPrefs.SetString("selected", selected);
-        GameDataManager gdm = GameDataManager.instance;
         // Hides the models before the fade so they don't pop through while the scene changes.
         m_alaster.SetActive(false);
         m_edna.SetActive(false);
