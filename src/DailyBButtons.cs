@@ -109,8 +109,7 @@ public class DailyBButtons : MonoBehaviour {
             // giving no reward.
             case DailyB.chaotic:
                 entry = PlayerPrefs.GetInt("entry_chaos");
-                int chaos = entry > 0 ? 0 : 1;
-                PlayerPrefs.SetInt("chaosNoReward", chaos);
+                PlayerPrefs.SetInt("chaosNoReward", entry > 0 ? 0 : 1);
                 isAvailable = true;
                 break;
         }

@@ -292,8 +292,7 @@ public class DailyQuest : MonoBehaviour {
     /// </summary>
     public void InitQuest()
     {
-        // This local counter hides the field; the field is reached through this.cleared.
-        int cleared = 0;
+        int unclaimed = 0;
 
         // 진행상황 체크
         for (int i = 0; i < tasks.Length; i++)
@@ -306,12 +305,12 @@ public class DailyQuest : MonoBehaviour {
 
             if (_complete)
             {
-                this.cleared[i] = true;
-                if (!_claimed) cleared++;
+                cleared[i] = true;
+                if (!_claimed) unclaimed++;
             }
         }
 
-        if(cleared > 0)
+        if(unclaimed > 0)
         {
             MainMenu.instance.dailyGroupA.GetComponent<DailyGroupNotif>().AddNotif(1);
             MainMenu.instance.dqViewer.notifier.SetActive(true);
