@@ -70,15 +70,13 @@ public class MenuSetting : MonoBehaviour
         // The cached flag is flipped rather than read from the toggle, so each call must match
         // exactly one toggle change, or the flag and saved value drift from what is shown.
         fixedPad = !fixedPad;
-        int toggle = fixedPad ? 1 : 0;
-        PlayerPrefs.SetInt("fixedpad", toggle);
+        PlayerPrefs.SetInt("fixedpad", fixedPad ? 1 : 0);
     }
 
     public void ToggleSound()
     {
         soundOn = !soundOn;
-        int toggle = soundOn ? 1 : 0;
-        PlayerPrefs.SetInt("usesound", toggle);
+        PlayerPrefs.SetInt("usesound", soundOn ? 1 : 0);
         if (soundOn)
         {
             // AudioListener.volume is the global master level, so turning sound off also silences
@@ -95,8 +93,7 @@ public class MenuSetting : MonoBehaviour
 	public void ToggleBgm ()
 	{
         bgmOn = !bgmOn;
-        int toggle = bgmOn ? 1 : 0;
-        PlayerPrefs.SetInt("usebgm", toggle);
+        PlayerPrefs.SetInt("usebgm", bgmOn ? 1 : 0);
         if (bgmOn)
         {
             // Expects the first child of MainCamSound.instance to carry the music AudioSource.
@@ -111,21 +108,18 @@ public class MenuSetting : MonoBehaviour
     public void ToggleLock()
     {
         lockOn = !lockOn;
-        int toggle = lockOn ? 1 : 0;
-        PlayerPrefs.SetInt("autotarget", toggle);
+        PlayerPrefs.SetInt("autotarget", lockOn ? 1 : 0);
     }
 
     public void ToggleOverride ()
 	{
         overrideOn = !overrideOn;
-        int toggle = overrideOn ? 1 : 0;
-        PlayerPrefs.SetInt("overrideMovement", toggle);
+        PlayerPrefs.SetInt("overrideMovement", overrideOn ? 1 : 0);
     }
 
     public void ToggleLowPower()
     {
         lowpowerOn = !lowpowerOn;
-        int toggle = lowpowerOn ? 1 : 0;
-        PlayerPrefs.SetInt("lowpower", toggle);
+        PlayerPrefs.SetInt("lowpower", lowpowerOn ? 1 : 0);
     }
 }
