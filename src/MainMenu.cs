@@ -184,7 +184,7 @@ public class MainMenu : MonoBehaviour {
 			case Difficulty.hell: best = gdm.GetHellBestTime(id); break;
 			case Difficulty.abyss: best = gdm.GetAbyssBestTime(id); break;
 		}
-		System.TimeSpan ts = System.TimeSpan.FromSeconds((double)best);
+		System.TimeSpan ts = System.TimeSpan.FromSeconds(best);
 		bestTime.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
 	}
 	#endregion
