@@ -22,7 +22,7 @@ public class MouseOrbit : MonoBehaviour
 
 	bool isHover = false;
 	bool playerFocus = false;
-	bool set = false;
+	bool anglesSaved = false;
 
 	float savedX;
 	float savedY;
@@ -52,7 +52,7 @@ public class MouseOrbit : MonoBehaviour
 	public AudioClip toPlayer;
 	AudioSource m_audio;
 
-	Transform temp_target;
+	Transform originalTarget;
 	bool disabled = false;
 	bool returning = false;
 
@@ -71,7 +71,7 @@ public class MouseOrbit : MonoBehaviour
 
 		playerFocus = true;
 		// Kept so ReturnTarget can undo ChangeTarget.
-		temp_target = target;
+		originalTarget = target;
 	}
 
 	void LateUpdate () 
@@ -97,9 +97,7 @@ public class MouseOrbit : MonoBehaviour
 				rotationXAxis -= velocityY;
 				rotationXAxis = ClampAngle(rotationXAxis, yMinLimit, yMaxLimit);
 
-				Quaternion fromRotation = Quaternion.Euler(rotationXAxis, rotationYAxis, 0);
-
-				Quaternion rotation = fromRotation;
+				Quaternion rotation = Quaternion.Euler(rotationXAxis, rotationYAxis, 0);
 				// Each scroll unit moves the camera 5 units, kept within distanceMin..distanceMax.
 				distance = Mathf.Clamp(distance - Input.GetAxis("Mouse ScrollWheel") * 5f, distanceMin, distanceMax);
 
@@ -117,10 +115,10 @@ public class MouseOrbit : MonoBehaviour
 				// Runs once, on the first orbit frame. SetOriginal later restores these angles, so
 				// after a visit the orbit restarts from its starting view rather than where the
 				// player left it.
-				if (!set) {
+				if (!anglesSaved) {
 					savedX = rotationXAxis;
 					savedY = rotationYAxis;
-					set = true;
+					anglesSaved = true;
 				}
 			}
 		}
@@ -322,7 +320,7 @@ public class MouseOrbit : MonoBehaviour
 	}
 
 	public void ReturnTarget () {
-		target = temp_target;
+		target = originalTarget;
 	}
 
 	public void DisableOrbit () {
