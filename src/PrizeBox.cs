@@ -277,28 +277,28 @@ public class PrizeBox : MonoBehaviour
             // Bands of the 0–99 roll: 0 costume (1%), 1–3 relic shards (3%), 4–7 soul material
             // (4%), 8–10 tier-2 gems (3%), 12–14 epic jewels (3%), 15–17 rubies (3%). Everything
             // else, including 11, goes to common rewards (83%).
-            float a = Rand();
-            if (a >= 0f && a < 1f)
+            float roll = Rand();
+            if (roll >= 0f && roll < 1f)
             {
                 GetCostume();
             }
-            else if (a >= 1f && a < 4f)
+            else if (roll >= 1f && roll < 4f)
             {
                 GetRelicShard();
             }
-            else if(a >= 4f && a < 8f) 
+            else if(roll >= 4f && roll < 8f) 
             {
                 GetSoulSpecial();
             }
-            else if(a >= 8f && a < 11f)
+            else if(roll >= 8f && roll < 11f)
             {
                 GetSapphire(2);
             }
-            else if (a >= 12f && a < 15f)
+            else if (roll >= 12f && roll < 15f)
             {
                 GetEpicJewel();
             }
-            else if (a >= 15f && a < 18f)
+            else if (roll >= 15f && roll < 18f)
             {
                 GetRuby();
             }
@@ -316,29 +316,29 @@ public class PrizeBox : MonoBehaviour
         // Bands: 0–4 rare gear, 5–14 common gear, 35–54 materials, 55–59 tier-2 gems, 65–79
         // potions, 80–89 tier-1 gems. The gaps 15–34 and 60–64, plus 90–99, fall through to gold,
         // 35% in all.
-        float a = Rand();
+        float roll = Rand();
 
-        if (a >= 0f && a < 5f)
+        if (roll >= 0f && roll < 5f)
         {
             GetGear(Rarity.rare);
         }
-        else if (a >= 5f && a < 15f)
+        else if (roll >= 5f && roll < 15f)
         {
             GetGear(Rarity.common);
         }
-        else if (a >= 35f && a < 55f)
+        else if (roll >= 35f && roll < 55f)
         {
             GetMaterials();
         }
-        else if (a >= 55f && a < 60f)
+        else if (roll >= 55f && roll < 60f)
         {
             GetSapphire(1);
         }
-        else if (a >= 65f && a < 80f)
+        else if (roll >= 65f && roll < 80f)
         {
             GetConsumables();
         }
-        else if (a >= 80f && a < 90f)
+        else if (roll >= 80f && roll < 90f)
         {
             GetSapphire(0);
         }
@@ -353,34 +353,32 @@ public class PrizeBox : MonoBehaviour
         var gdm = GameDataManager.instance;
         // Stage progress 0–10 maps to 1, 11–21 to 2, 22–32 to 3 and 33 and up to 4. No other value
         // is returned, so callers' default branches are not reached through this.
-        int count = gdm.GetStageProgress();
+        int progress = gdm.GetStageProgress();
 
-        int a = 1;
+        int index = 1;
 
-        if (count < 11)
+        if (progress < 11)
         {
-            a = 1; //voids
+            index = 1; //voids
         }
-        else if (count >= 11 && count < 22)
+        else if (progress >= 11 && progress < 22)
         {
-            a = 2; //wind
+            index = 2; //wind
         }
-        else if (count >= 22 && count < 33)
+        else if (progress >= 22 && progress < 33)
         {
-            a = 3; //water
+            index = 3; //water
         }
         else
         {
-            a = 4; //fire
+            index = 4; //fire
         }
 
-        return a;
+        return index;
     }
 
     string GetCostumeName(string character, int id)
     {
-        string name;
-
         string part1 = string.Empty;
         string part2 = string.Empty;
 
@@ -425,8 +423,7 @@ public class PrizeBox : MonoBehaviour
                 break;
         }
 
-        name = part1 + part2;
-        return name;
+        return part1 + part2;
     }
 
     void GetCostume()
@@ -847,10 +844,10 @@ public class PrizeBox : MonoBehaviour
 
     void GetSoulSpecial()
     {
-        int gdm = GetProgressIndex();
+        int progress = GetProgressIndex();
         CraftMaterials spec;
 
-        switch (gdm)
+        switch (progress)
         {
             case 1:
                 spec = CraftMaterials.voids;
@@ -931,18 +928,18 @@ public class PrizeBox : MonoBehaviour
         string s = string.Empty;
         var rInt = Random.Range(0, 2);
         // rInt is 0 or 1, so the health and other potion are equally likely.
-        var hp = rInt == 0 ? true : false;
+        var hp = rInt == 0;
 
         switch (tier)
         {
             case 1:
-                s = hp == true ? "meat" : "apple";
+                s = hp ? "meat" : "apple";
                 break;
             case 2:
-                s = hp == true ? "medred" : "medblue";
+                s = hp ? "medred" : "medblue";
                 break;
             case 3:
-                s = hp == true ? "maxred" : "maxblue";
+                s = hp ? "maxred" : "maxblue";
                 break;
             default:
                 break;
@@ -1031,7 +1028,6 @@ public class PrizeBox : MonoBehaviour
     {
         // One ruby per started ten minutes: 25.5 minutes gives 2 + 1 = 3, and under ten minutes
         // still costs 1.
-        int hasilakhir = (int)Mathf.FloorToInt(minute / 10);
-        return hasilakhir + 1;
+        return Mathf.FloorToInt(minute / 10) + 1;
     }
 }
