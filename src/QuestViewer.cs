@@ -232,14 +232,10 @@ public class QuestViewer : MonoBehaviour
 
     private string GetQuestProgression(QuestType type, int taskId)
     {
-        string desc = string.Empty;
-
         int currentAmt = PlayerPrefs.GetInt("task" + taskId + "_progress");
 
         // Example: progress 3 with a limit of 5 shows "(3/5)".
-        desc = "(" + currentAmt + "/" + dq.GetAmtLimit(type) + ")";
-
-        return desc;
+        return "(" + currentAmt + "/" + dq.GetAmtLimit(type) + ")";
     }
 
     /// <summary>
