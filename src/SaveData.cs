@@ -299,8 +299,6 @@ public class SaveData : MonoBehaviour
 	/// </summary>
 	public string ConvertFromByte(byte[] source)
 	{
-		string str = Encoding.ASCII.GetString(source);
-
-		return str;
+		return Encoding.ASCII.GetString(source);
 	}
 }
