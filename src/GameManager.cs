@@ -160,7 +160,7 @@ public class GameManager : MonoBehaviour
 
     private GameObject fury;
     private bool isFuryReady;
-    private int index;
+    private int clearedStageIndex;
 
     public GameObject dieFx;
     private bool resultDone;
@@ -196,7 +196,7 @@ public class GameManager : MonoBehaviour
             dailyBoost = stock >= 0;
         }
 
-        lowPower = PlayerPrefs.GetInt("lowpower") == 1 ? true : false;
+        lowPower = PlayerPrefs.GetInt("lowpower") == 1;
 
         doubleLoot = PlayerPrefs.GetInt("double_loot") == 1 ? true : false;
         // A stored purchase wins; otherwise the timed buff decides, so either one turns on double
@@ -299,7 +299,7 @@ public class GameManager : MonoBehaviour
             selectedPet = PlayerPrefs.GetString("selectedPet");
             // The fixed pad is the default the first time the game runs, and that choice is saved.
             if (!PlayerPrefs.HasKey("fixedpad")) PlayerPrefs.SetInt("fixedpad", 1);
-            fixedPad = PlayerPrefs.GetInt("fixedpad") == 1 ? true : false;
+            fixedPad = PlayerPrefs.GetInt("fixedpad") == 1;
 
             if (!room.isEndlessFortress) {
                 Spawn(stage.roomData[0].playerSpawn);
@@ -576,8 +576,7 @@ public class GameManager : MonoBehaviour
         }
     }
     public void StageClear() {
-        bool endless = RoomManager.instance.isEndlessFortress;
-        if (!endless) {
+        if (!RoomManager.instance.isEndlessFortress) {
             win = true;
             
             // If the player already lost, the win is noted but the stage is not saved as cleared,
@@ -612,16 +611,16 @@ public class GameManager : MonoBehaviour
     private void SendClearData() {
         clearTime = timeLoaded;
         // SEND MAP Clear DATA
-        index = stage.stageIndex;
+        clearedStageIndex = stage.stageIndex;
 
         // set into current progress
-        if (currentStageProgress == index && stage.hasClearDialog) {
+        if (currentStageProgress == clearedStageIndex && stage.hasClearDialog) {
             PlayerPrefs.SetString("stageEpilog", room.clearDialogSuffix + Application.loadedLevelName);
         } else {
             PlayerPrefs.DeleteKey("stageEpilog");
         }
         
-        GameDataManager.instance.StageClear(index, DifficultyManager.instance.difficulty, clearTime, RoomManager.instance.isTutorial, RoomManager.instance.isBossRush);
+        GameDataManager.instance.StageClear(clearedStageIndex, DifficultyManager.instance.difficulty, clearTime, RoomManager.instance.isTutorial, RoomManager.instance.isBossRush);
     }
 
     IEnumerator RoomClearSeq() {
@@ -730,8 +729,7 @@ public class GameManager : MonoBehaviour
         GameDataManager.instance.conversation.GameScene(false);
         yield return new WaitForSeconds(1f);
 
-        string thisLv = Application.loadedLevelName;
-        PlayerPrefs.SetString("loadLevel", thisLv);
+        PlayerPrefs.SetString("loadLevel", Application.loadedLevelName);
         Application.LoadLevel("load");
     }
     IEnumerator NextNoLoading() {
@@ -938,7 +936,7 @@ public class GameManager : MonoBehaviour
                 m_next.SetActive(true);
             } else {
                 if (!string.IsNullOrEmpty(RoomManager.instance.nextStageId) && win) {
-                    if (currentStageProgress == index) {
+                    if (currentStageProgress == clearedStageIndex) {
                         m_menu.SetActive(false);
                         m_next.SetActive(true);
                         m_retry.SetActive(false);
@@ -951,7 +949,7 @@ public class GameManager : MonoBehaviour
                     m_next.SetActive(false);
                 }
             }
-            if (currentStageProgress == index && win)
+            if (currentStageProgress == clearedStageIndex && win)
                 m_retry.SetActive(false);
             // After the game is cleared, every result offers menu and retry and never next,
             // whatever the rules above chose.
@@ -1005,7 +1003,7 @@ public class GameManager : MonoBehaviour
 
         iTween.Stop(gameObject);
 
-        TimeSpan ts = TimeSpan.FromSeconds((double)clearTime);
+        TimeSpan ts = TimeSpan.FromSeconds(clearTime);
         m_time.text = string.Format("{0:D2}:{1:D2}", ts.Minutes, ts.Seconds);
         m_kill.text = killCount.ToString();
         m_exp.text = string.Format("{0:0,0}", (int)expEarned);
@@ -1020,7 +1018,7 @@ public class GameManager : MonoBehaviour
             m_next.SetActive(true);
         } else {
             if (!string.IsNullOrEmpty(RoomManager.instance.nextStageId) && win) {
-                if (currentStageProgress == index) {
+                if (currentStageProgress == clearedStageIndex) {
                     m_menu.SetActive(false);
                     m_next.SetActive(true);
                     m_retry.SetActive(false);
@@ -1034,7 +1032,7 @@ public class GameManager : MonoBehaviour
             }
         }
 
-        if (currentStageProgress == index && win)
+        if (currentStageProgress == clearedStageIndex && win)
             m_retry.SetActive(false);
         if (PlayerPrefs.GetInt("gameclear") == 1) {
             m_menu.SetActive(true);
