@@ -4,26 +4,26 @@ public class GameUtility {
 
     public static float GetLevelPoint(int level) {
         // Returns 2.3 times the level: level 10 gives 23.
-        return (float)level * 1.3f + level;
+        return level * 1.3f + level;
     }
 
     public static double GetChallengeScore(int floor, int seconds, Character character) {
-        double stf = (double)floor;
+        double score = floor;
         double cmod = 0;
         // Floor times ten to the seventh, minus ten per second, plus the character digit 1 to 4:
         // floor 3, 120 s, Louisa gives 29998803.
         for (int i = 0; i < 7; i++) {
-            stf *= 10;
+            score *= 10;
         }
-        stf -= (seconds*10);
+        score -= (seconds*10);
         switch (character) {
             case Character.Edna: cmod = 1; break;
             case Character.Alaster: cmod = 2; break;
             case Character.Louisa: cmod = 3; break;
             case Character.Soul: cmod = 4; break;
         }
-        stf  += cmod;
-        return stf;
+        score  += cmod;
+        return score;
     }
 
     public static void ExtractChallengeScore(double score, out int floor, out int seconds, out Character character) {

@@ -87,35 +87,35 @@ public class MenuFortres : MonoBehaviour
 
     private void SetPersonalScore(Character character)
     {
-        double seconds = 0;
+        double score = 0;
         UILabel[] fields = null;
 
         switch (character)
         {
             case Character.Alaster:
-                seconds = gdm.fortres_alaster;
+                score = gdm.fortres_alaster;
                 fields = record_alaster;
                 break;
             case Character.Edna:
-                seconds = gdm.fortres_edna;
+                score = gdm.fortres_edna;
                 fields = record_edna;
                 break;
             case Character.Louisa:
-                seconds = gdm.fortres_louisa;
+                score = gdm.fortres_louisa;
                 fields = record_louisa;
                 break;
             case Character.Soul:
-                seconds = gdm.fortres_zerav;
+                score = gdm.fortres_zerav;
                 fields = record_zerav;
                 break;
         }
 
-        if (seconds > 0)
+        if (score > 0)
         {
             int floor;
             int time;
             Character __unused__;
-            GameUtility.ExtractChallengeScore(seconds, out floor, out time, out __unused__);
+            GameUtility.ExtractChallengeScore(score, out floor, out time, out __unused__);
             TimeSpan t = TimeSpan.FromSeconds(time);
             string timeText = string.Format("{0:D2}:{1:D2}", (int)t.TotalMinutes, t.Seconds);
             fields[0].text = "F" + floor;
@@ -154,8 +154,8 @@ public class MenuFortres : MonoBehaviour
         int floor;
         int time;
         Character __unused__;
-        double load100 = double.Parse(PlayerPrefs.GetString("fortress"));
-        GameUtility.ExtractChallengeScore(load100, out floor, out time, out __unused__);
+        double score = double.Parse(PlayerPrefs.GetString("fortress"));
+        GameUtility.ExtractChallengeScore(score, out floor, out time, out __unused__);
         TimeSpan t = TimeSpan.FromSeconds(time);
         string timeText = string.Format("{0:D2}:{1:D2}", (int)t.TotalMinutes, t.Seconds);
         PostScore(false);
@@ -217,8 +217,7 @@ public class MenuFortres : MonoBehaviour
 
         WWW www2 = new WWW(dreamloWebserviceURL + publicCode + "/pipe-get/" + id);
         yield return www2;
-        string personal = www2.text;
-        ParsePersonal(personal);
+        ParsePersonal(www2.text);
     }
 
     IEnumerator AddScoreAfterRename(string p_id, double p_score, string p_name)
@@ -249,7 +248,7 @@ public class MenuFortres : MonoBehaviour
             return;
         }
 
-        List<Score> l = new List<Score>();
+        List<Score> scores = new List<Score>();
         for (int i = 0; i < lineCount; i++)
         {
             string[] cols = lines[i].Split('|');
@@ -277,10 +276,10 @@ public class MenuFortres : MonoBehaviour
             {
                 s.dateString = cols[4];
             }
-            l.Add(s);
+            scores.Add(s);
         }
 
-        BuildLeaderboard(l);
+        BuildLeaderboard(scores);
     }
 
     private void ParsePersonal(string src)
@@ -455,8 +454,7 @@ public class MenuFortres : MonoBehaviour
 
         for (int i = 0; i < clear.Count; i++)
         {
-            double totalscore = clear[i].score;
-            GameUtility.ExtractChallengeScore(totalscore, out floor, out time, out character);
+            GameUtility.ExtractChallengeScore(clear[i].score, out floor, out time, out character);
             TimeSpan t = TimeSpan.FromSeconds(time);
             string timeText = string.Format("{0:D2}:{1:D2}", (int)t.TotalMinutes, t.Seconds);
 
