@@ -103,20 +103,20 @@ public class DropItem : MonoBehaviour {
 
     private void DefineGetter () {
         // Select where this item will get pulled to
-        Transform g1 = null;
+        Transform pet = null;
         if(ActivePet.instance) {
-            g1 = ActivePet.instance.transform;
+            pet = ActivePet.instance.transform;
         }
-        Transform g2 = ActivePlayer.instance.transform;
+        Transform player = ActivePlayer.instance.transform;
 
         // With a pet present the range grows to 200, so the item is pulled from almost anywhere;
         // the player is the target in both cases.
-        if(g1 == null) {
+        if(pet == null) {
             pullDistance = 6f;
-            getter = g2;
+            getter = player;
         } else {
             pullDistance = 200f;
-            getter = g2;
+            getter = player;
         }
     }
 
@@ -138,8 +138,8 @@ public class DropItem : MonoBehaviour {
             amount = 1;
         }
         value = UnityEngine.Random.Range(-100, 100);
-        float ez = UnityEngine.Random.Range(-100, 100);
-        rb.AddForce(new Vector3(value,500,ez));
+        float forceZ = UnityEngine.Random.Range(-100, 100);
+        rb.AddForce(new Vector3(value,500,forceZ));
         
         if(instapick) {
             colEnabled = true;
@@ -156,9 +156,9 @@ public class DropItem : MonoBehaviour {
         amount = value;
         itemId = id;
 
-        float v = UnityEngine.Random.Range(-100,100);
-        float ee = UnityEngine.Random.Range(-100,100);
-        GetComponent<Rigidbody>().AddForce(new Vector3(v,500,ee));
+        float forceX = UnityEngine.Random.Range(-100,100);
+        float forceZ = UnityEngine.Random.Range(-100,100);
+        GetComponent<Rigidbody>().AddForce(new Vector3(forceX,500,forceZ));
         
         if(shadow) {
             shad = EZ_PoolManager.Spawn(shadow, new Vector3(transform.position.x, 0.01f, transform.position.z), shadow.transform.rotation);

@@ -26,13 +26,13 @@ public class MonsterSpawner : MonoBehaviour
         for (int i = 0; i < wave.burst.Length; i++)
         {
             Transform pos = spawnPos[wave.burst[i].spawnPosNumber - 1];
-            GameObject a = Instantiate(wave.burst[i].enemyPrefab, pos.position, pos.rotation);
+            GameObject spawned = Instantiate(wave.burst[i].enemyPrefab, pos.position, pos.rotation);
 
             // An enemy without EnemyStatus still gets the spawn effect. Only a final boss skips
             // it.
             try
             {
-                if (!a.GetComponent<EnemyStatus>().finalBoss)
+                if (!spawned.GetComponent<EnemyStatus>().finalBoss)
                 {
                     EZ_PoolManager.Spawn(spawnFx, pos.position, spawnFx.transform.rotation);
                 }
@@ -54,9 +54,9 @@ public class MonsterSpawner : MonoBehaviour
         } while (spawnPos[rand] == null);
 
         Transform pos = spawnPos[rand];
-        GameObject a = Instantiate(enemy, pos.position, pos.rotation);
+        GameObject spawned = Instantiate(enemy, pos.position, pos.rotation);
 
-        if(!a.GetComponent<EnemyStatus>().finalBoss)
+        if(!spawned.GetComponent<EnemyStatus>().finalBoss)
         {
             EZ_PoolManager.Spawn(spawnFx, pos.position, spawnFx.transform.rotation);
         }
@@ -64,11 +64,11 @@ public class MonsterSpawner : MonoBehaviour
 
     public Transform SpawnEnemy(GameObject enemy, Transform spawn)
     {
-        GameObject a = Instantiate(enemy, spawn.position, spawn.rotation);
+        GameObject spawned = Instantiate(enemy, spawn.position, spawn.rotation);
 
         EZ_PoolManager.Spawn(spawnFx, spawn.position, spawnFx.transform.rotation);
 
-        return a.transform;
+        return spawned.transform;
     }
 
     public void OneDie()

@@ -22,9 +22,9 @@ public class RadarIcon : MonoBehaviour
         }
     }
 
-    public void SetTarget(Transform x, Transform _center)
+    public void SetTarget(Transform _target, Transform _center)
     {
-        target = x;
+        target = _target;
         center = _center;
     }
 

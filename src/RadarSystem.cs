@@ -15,12 +15,12 @@ public class RadarSystem : MonoBehaviour
 
     public void CreateIcon(Transform target, RadarType type, out RadarIcon radar)
     {
-        GameObject icon = type == RadarType.portal ? portal : enemy;
+        GameObject prefab = type == RadarType.portal ? portal : enemy;
 
-        GameObject i = Instantiate(icon, Vector3.zero, Quaternion.identity);
+        GameObject icon = Instantiate(prefab, Vector3.zero, Quaternion.identity);
         // Every icon is centred on the active player at the moment it is created.
-        i.GetComponent<RadarIcon>().SetTarget(target, ActivePlayer.instance.transform);
+        icon.GetComponent<RadarIcon>().SetTarget(target, ActivePlayer.instance.transform);
 
-        radar = i.GetComponent<RadarIcon>();
+        radar = icon.GetComponent<RadarIcon>();
     }
 }
