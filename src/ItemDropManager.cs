@@ -202,10 +202,10 @@ public class ItemDropManager : MonoBehaviour
         int r = UnityEngine.Random.Range(0, 2);
         if (isDemonMarch)
         {
-            if(rand < 30)
+            if(rand < chance)
             {
                 SpawnGold(value);
-            }else if(rand >= 30 && rand < normalLoot)
+            }else if(rand >= chance && rand < normalLoot)
             {
                 SpawnMarchItem(0); //Common
             }else if (rand >= normalLoot && rand < rubyLoot)
@@ -231,7 +231,7 @@ public class ItemDropManager : MonoBehaviour
             }
             else
             {
-                if (rand < 30)
+                if (rand < chance)
                 {
                     SpawnGold(value);
                 }
@@ -243,11 +243,11 @@ public class ItemDropManager : MonoBehaviour
         }
         else
         {
-            if (rand < 30)
+            if (rand < chance)
             {
                 SpawnGold(value);
             }
-            else if (rand >= 30 && rand < normalLoot) //Common
+            else if (rand >= chance && rand < normalLoot) //Common
             {
                 //Material 1
                 if(loots[0] != CraftMaterials.none)
@@ -596,10 +596,10 @@ public class ItemDropManager : MonoBehaviour
 
         // The multiplier runs from 0.5 to 1.4, and rate maps it linearly to 0..100. For example,
         // 0.95 gives 50.
-        float finalGold = UnityEngine.Random.Range(0.5f, 1.4f);
-        float rate = (finalGold - 0.5f) / 0.9f;
+        float goldMultiplier = UnityEngine.Random.Range(0.5f, 1.4f);
+        float rate = (goldMultiplier - 0.5f) / 0.9f;
         Transform g = EZ_PoolManager.Spawn(gold, objPos, Quaternion.identity);
-        g.GetComponent<DropItem>().Spawn((value * finalGold), rate * 100);
+        g.GetComponent<DropItem>().Spawn((value * goldMultiplier), rate * 100);
     }
     void SpawnRuby()
     {
@@ -681,7 +681,7 @@ public class ItemDropManager : MonoBehaviour
         }
 
         Transform j = EZ_PoolManager.Spawn(jewels, objPos, Quaternion.identity);
-        j.GetComponent<DropItem>().SpawnItem(1, jewelName.ToString());
+        j.GetComponent<DropItem>().SpawnItem(1, jewelName);
     }
     void SpawnGear(int level)
     {
