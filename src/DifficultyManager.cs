@@ -42,9 +42,8 @@ public class DifficultyManager : MonoBehaviour
 
     public void ForceDifficulty(Difficulty dif)
     {
-        int diff = (int)dif;
         difficulty = dif;
-        PlayerPrefs.SetInt("difficulty", diff);
+        PlayerPrefs.SetInt("difficulty", (int)dif);
     }
 
 }

@@ -64,8 +64,7 @@ public class HpBarFollow : MonoBehaviour {
             iTween.Stop(gameObject);
             // Tween from the value shown now, not the last target, so hits that come mid-tween
             // carry on smoothly.
-            float temp = current;
-            iTween.ValueTo(gameObject, iTween.Hash("from", temp, "to", percent, "time", 0.5f, "easetype", iTween.EaseType.easeOutExpo, "onupdate", "UpdateValue"));
+            iTween.ValueTo(gameObject, iTween.Hash("from", current, "to", percent, "time", 0.5f, "easetype", iTween.EaseType.easeOutExpo, "onupdate", "UpdateValue"));
             
         }
         catch {

@@ -17,7 +17,7 @@ public class LoadingTips : MonoBehaviour {
         // chosen language must not be empty.
         switch (PlayerPrefs.GetString("lang")) {
             case "sp":
-                this.label.text = this.tipsSp[Random.Range(0, this.tipsSp.Length)];
+                label.text = tipsSp[Random.Range(0, tipsSp.Length)];
                 break;
             case "br":
                 label.text = tipsBr[Random.Range(0, tipsBr.Length)];

@@ -17,7 +17,7 @@ public class MainCamSound : MonoBehaviour {
         if (!PlayerPrefs.HasKey("usesound")) {
             PlayerPrefs.SetInt("usesound", 1);
         }
-        sound = PlayerPrefs.GetInt("usesound") == 1 ? true : false;
+        sound = PlayerPrefs.GetInt("usesound") == 1;
         if (sound) {
             // AudioListener.volume mutes every source, not just the music.
             AudioListener.volume = 1;
@@ -34,7 +34,7 @@ public class MainCamSound : MonoBehaviour {
             if (!PlayerPrefs.HasKey("usebgm")) {
                 PlayerPrefs.SetInt("usebgm", 1);
             }
-            bgm = PlayerPrefs.GetInt("usebgm") == 1 ? true : false;
+            bgm = PlayerPrefs.GetInt("usebgm") == 1;
             if (bgm) {
                 m_audio.volume = normalVol;
             } else {

@@ -365,8 +365,7 @@ public class RoomManager : MonoBehaviour
 	{
 		// The int overload excludes the upper bound, so r is 0 or 1.
 		int r = Random.Range(0, 2);
-		int ret = (r == 0) ? a : b;
-		return ret;
+		return (r == 0) ? a : b;
 	}
 	public int EnemyCount(){
 		return enemyCount;
