@@ -32,12 +32,12 @@ public class BoguWarlockIcicleShower : MonoBehaviour {
         // Ten bursts 0.51 s apart, each just after the 0.5 s drop of its icicle, about 5.6 s in
         // all counting the last wait.
         for (int i = 0; i < 10; i++) {
-            GameObject ice = Instantiate(iceDrop, transform.position, Quaternion.identity) as GameObject;
+            GameObject ice = Instantiate(iceDrop, transform.position, Quaternion.identity);
             iTween.MoveTo(ice, iTween.Hash("y", 0, "time", 0.5f, "easetype", iTween.EaseType.linear));
             Destroy(ice, 0.5f);
             // The burst lands where the parent is now, so a moving target can get ahead of the
             // strikes because of the lerp lag.
-            GameObject burst = Instantiate(iceBurst, parent.position, Quaternion.identity) as GameObject;
+            GameObject burst = Instantiate(iceBurst, parent.position, Quaternion.identity);
             burst.GetComponent<MageSpell>().Set(projSource, dmg);
             yield return new WaitForSeconds(0.51f);
         }

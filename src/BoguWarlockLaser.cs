@@ -41,7 +41,7 @@ public class BoguWarlockLaser : MonoBehaviour {
             if (!ph.block && !ph.guard) {
                 if (debuff && t.CompareTag("Hero")) {
                     if (!(ph.block || ph.guard)) {
-                        GameObject d = Instantiate(debuff, Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject d = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                         d.GetComponent<PlayerDebuff>().InflictDebuff(t, damage, debuffDuration);
                     }
 

@@ -64,7 +64,7 @@ public class BoguWarlockProjectile : MonoBehaviour {
                 case DebuffType.freeze: orbType = orbPrefab[1]; break;
                 case DebuffType.none: orbType = orbPrefab[2]; break;
             }
-            GameObject orb = Instantiate(orbType, orbPos[i].position, Quaternion.identity) as GameObject;
+            GameObject orb = Instantiate(orbType, orbPos[i].position, Quaternion.identity);
             orb.transform.parent = orbPos[i];
         }
     }
@@ -94,13 +94,13 @@ public class BoguWarlockProjectile : MonoBehaviour {
                     }
                 }
                 if (burnCount > 0 && target.CompareTag("Hero")) {                    
-                    GameObject d = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject d = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity);
                     // Repeated debuffs of one kind stack their duration: two burns give twice
                     // debuffDuration in one effect.
                     d.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * burnCount);
                 }
                 if (freezeCount > 0 && target.CompareTag("Hero")) {
-                    GameObject d = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject d = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity);
                     d.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * freezeCount);
                 }
 

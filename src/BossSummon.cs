@@ -27,11 +27,11 @@ public class BossSummon : MonoBehaviour {
         for(int i = 0; i < spawnPos.Length; i++) {
             int idx = Random.Range(0, randomSummonedUnit.Length);
             // The entries in spawnPos count from 1, so entry 1 means the spawner's spawnPos[0].
-            GameObject obj = (GameObject)(Instantiate(randomSummonedUnit[idx], spawner.spawnPos[spawnPos[i] - 1].position, Quaternion.identity));
+            GameObject unit = Instantiate(randomSummonedUnit[idx], spawner.spawnPos[spawnPos[i] - 1].position, Quaternion.identity);
 
             EZ_PoolManager.Spawn(spawnFx, spawner.spawnPos[spawnPos[i] - 1].position, spawnFx.transform.rotation);
 
-            obj.GetComponent<EnemyHealth>().SummonUnit(GetComponent<EnemyAI>());
+            unit.GetComponent<EnemyHealth>().SummonUnit(GetComponent<EnemyAI>());
         }
     }
 

@@ -46,8 +46,8 @@ public class ElementalBurst : MonoBehaviour {
 
     void OnTriggerEnter (Collider other) {
         if (debuff && other.CompareTag("Hero")) {
-            GameObject x = Instantiate(debuff,Vector3.zero,Quaternion.identity) as GameObject;
-            x.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0, 3);
+            GameObject newDebuff = Instantiate(debuff,Vector3.zero,Quaternion.identity);
+            newDebuff.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0, 3);
         }
     }
 }

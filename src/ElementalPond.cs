@@ -15,8 +15,8 @@ public class ElementalPond : MonoBehaviour {
 
     void OnTriggerEnter (Collider other) {
         if (debuff && other.CompareTag("Hero")) {
-            GameObject x = Instantiate(debuff,Vector3.zero,Quaternion.identity) as GameObject;
-            x.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0, 3);
+            GameObject newDebuff = Instantiate(debuff,Vector3.zero,Quaternion.identity);
+            newDebuff.GetComponent<PlayerDebuff>().InflictDebuff(other.transform, 0, 3);
             // A single touch both debuffs the hero and returns the pond to the pool; its timer goes
             // with it, so it cannot despawn the pond's next spawn.
             CancelInvoke("DelayDestroy");

@@ -161,12 +161,12 @@ public class EnemyAI_Basic : EnemyAI
 		try
 		{
 			
-		PlayerHealth himhealth = ((Collider)players[0]).transform.GetComponent<PlayerHealth>();
-		himhealth.TakeDamage(transform,damage);
+		PlayerHealth heroHealth = players[0].transform.GetComponent<PlayerHealth>();
+		heroHealth.TakeDamage(transform,damage);
        
 		
 		// Block or guard only prevents the debuff. The stun below is applied in every case.
-		if(himhealth.block || himhealth.guard)
+		if(heroHealth.block || heroHealth.guard)
 		{
 			
 		}
@@ -174,16 +174,16 @@ public class EnemyAI_Basic : EnemyAI
 		{
 			if(debuff)
 			{
-			GameObject newDebuff = (GameObject)Instantiate(debuff, Vector3.zero,Quaternion.identity);
-			newDebuff.GetComponent<PlayerDebuff>().InflictDebuff(((Collider)players[0]).transform ,damage, debuffDuration);
+			GameObject newDebuff = Instantiate(debuff, Vector3.zero,Quaternion.identity);
+			newDebuff.GetComponent<PlayerDebuff>().InflictDebuff(players[0].transform ,damage, debuffDuration);
 			}
 				
 		}
-		((Collider)players[0]).transform.GetComponent<PlayerHealth>().Stun(stunduration);
+		players[0].transform.GetComponent<PlayerHealth>().Stun(stunduration);
 		if(hitFx)
 			{
 			
-			EZ_PoolManager.Spawn (hitFx, ((Collider)players[0]).transform.position + Vector3.up * 2  , Quaternion.identity);
+			EZ_PoolManager.Spawn (hitFx, players[0].transform.position + Vector3.up * 2  , Quaternion.identity);
 			}
 		}
 		catch

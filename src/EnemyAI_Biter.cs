@@ -203,8 +203,8 @@ public class EnemyAI_Biter : EnemyAI {
             try {
                 target.GetComponent<PlayerHealth>().TakeDamage(transform, status.damage);
                 if (debuff) {
-                    GameObject x = Instantiate(debuff,Vector3.zero,Quaternion.identity) as GameObject;
-                    x.GetComponent<PlayerDebuff>().InflictDebuff(target.transform, status.damage, debuffDuration);
+                    GameObject newDebuff = Instantiate(debuff,Vector3.zero,Quaternion.identity);
+                    newDebuff.GetComponent<PlayerDebuff>().InflictDebuff(target.transform, status.damage, debuffDuration);
                 }
             }
             catch {}

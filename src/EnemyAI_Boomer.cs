@@ -113,10 +113,10 @@ public class EnemyAI_Boomer : EnemyAI {
 
     void Attack () {
         weapon.SetActive(false);
-        GameObject x = Instantiate(projectile, caster.position, transform.rotation) as GameObject;
+        GameObject boomerang = Instantiate(projectile, caster.position, transform.rotation);
         // The aim point is the hero's position raised by the caster's world height. Damage varies
         // by ±5%.
-        x.GetComponent<EnemyBoomerang>().Shoot(transform, Random.Range(0.95f,1.05f) * status.damage, target.position + Vector3.up * caster.transform.position.y);
+        boomerang.GetComponent<EnemyBoomerang>().Shoot(transform, Random.Range(0.95f,1.05f) * status.damage, target.position + Vector3.up * caster.transform.position.y);
     }
 
     IEnumerator AttackSequence () {

@@ -171,7 +171,7 @@ public class EnemyAI_Mage : EnemyAI
         // Spells are placed at the target's x and z, just above ground level.
         Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
 
-        GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation) as GameObject;
+        GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
         bullet.GetComponent<MageSpell>().Set(transform, status.damage);
 
         Invoke("EnableMove", 2);
@@ -246,7 +246,7 @@ public class EnemyAI_Mage : EnemyAI
 
             Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
 
-            GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation) as GameObject;
+            GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
             bullet.GetComponent<MageSpell>().Set(transform, status.damage);
 
             // Four casts take about 2.2 seconds; when enraged, six casts take about 3.3 seconds.

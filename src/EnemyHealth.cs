@@ -556,7 +556,7 @@ public class EnemyHealth : MonoBehaviour
 
     private void LaunchObject()
     {
-        GameObject tempObject = Instantiate(launchObject, deactivateObject.transform.position, deactivateObject.transform.rotation) as GameObject;
+        GameObject tempObject = Instantiate(launchObject, deactivateObject.transform.position, deactivateObject.transform.rotation);
         Rigidbody rbody = tempObject.GetComponent<Rigidbody>();
         float xval = Random.Range(-100, 100);
         float zval = Random.Range(250, 300);

@@ -27,7 +27,7 @@ public class MageSpell : MonoBehaviour
         src = source;
         dmg = damage;
         if (warningPrefab) {
-            warning = Instantiate(warningPrefab, transform.position, transform.rotation) as GameObject;
+            warning = Instantiate(warningPrefab, transform.position, transform.rotation);
         }
         Invoke("Attack", delay);
     }
@@ -49,7 +49,7 @@ public class MageSpell : MonoBehaviour
                 }
                 else {
                     if (debuff) {
-                        GameObject d = Instantiate(debuff, Vector3.zero, Quaternion.identity) as GameObject;
+                        GameObject d = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                         d.GetComponent<PlayerDebuff>().InflictDebuff(hitColliders[0].transform, dmg, debuffDuration);
                     }
 
