@@ -34,7 +34,7 @@ public class EnemyAI_Bomber : EnemyAI {
 
     private bool pulled;
 
-    private float initialAtkTime;
+    private float atkInterval;
     
     private Vector3 newPosition;
     private bool reached = true;
@@ -45,7 +45,7 @@ public class EnemyAI_Bomber : EnemyAI {
     void Start () {
         // The integer Random.Range excludes its upper bound, so the first attack comes after 1 or
         // 2 s.
-        initialAtkTime = Random.Range(1,3);
+        atkInterval = Random.Range(1,3);
         manager = GameManager.instance;
         spawner = MonsterSpawner.instance;
         status = GetComponent<EnemyStatus>();
@@ -96,7 +96,7 @@ public class EnemyAI_Bomber : EnemyAI {
             atkTime += Time.deltaTime;
             // After the first attack the interval is attackDelay times 0.8 to 1.1. For example, 2
             // s gives 1.6 to 2.2 s.
-            if (atkTime >= initialAtkTime) {
+            if (atkTime >= atkInterval) {
                 atkTime = 0;
                 StartCoroutine(AttackSequence());
             }
@@ -167,7 +167,7 @@ public class EnemyAI_Bomber : EnemyAI {
     }
 
     IEnumerator AttackSequence () {
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
 
         // A pending EnableMove is dropped, so no new wander point is chosen during the wind-up.
         if (IsInvoking("EnableMove")) {

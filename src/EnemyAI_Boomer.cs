@@ -31,12 +31,12 @@ public class EnemyAI_Boomer : EnemyAI {
     
     private Vector3 newPosition;
 
-    private float initialAtkTime;
+    private float atkInterval;
 
     // Use this for initialization
     void Start () {
         // The integer Random.Range gives a first attack after 1 or 2 s.
-        initialAtkTime = Random.Range(1,3);
+        atkInterval = Random.Range(1,3);
         manager = GameManager.instance;
         spawner = MonsterSpawner.instance;
         status = GetComponent<EnemyStatus>();
@@ -76,7 +76,7 @@ public class EnemyAI_Boomer : EnemyAI {
             Walk();
 
             atkTime += Time.deltaTime;
-            if (atkTime >= initialAtkTime) {
+            if (atkTime >= atkInterval) {
                 atkTime = 0;
                 StartCoroutine(AttackSequence());
             }
@@ -120,7 +120,7 @@ public class EnemyAI_Boomer : EnemyAI {
     }
 
     IEnumerator AttackSequence () {
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
         // Drops any pending EnableMove so it stands still through the throw.
         CancelInvoke();
         status.GetReady();

@@ -31,7 +31,7 @@ public class EnemyAI_Hopper : EnemyAI {
 
 	private HopperParentObj hopper;
 
-	private float initialAtkTime = 0;
+	private float atkInterval = 0;
 	private float atkTime = 0;
 
 	private bool multiHop;
@@ -46,7 +46,7 @@ public class EnemyAI_Hopper : EnemyAI {
 	void Start () {
 		// The first attack lands after a random 1 to 5 whole seconds, since the int overload of
 		// Range excludes 6; later attacks use status.attackDelay.
-		initialAtkTime = UnityEngine.Random.Range(1, 6);
+		atkInterval = UnityEngine.Random.Range(1, 6);
 		hopper = transform.parent.GetComponent<HopperParentObj>();
 
 		manager = GameManager.instance;
@@ -99,9 +99,9 @@ public class EnemyAI_Hopper : EnemyAI {
 			}
 			atkTime += Time.deltaTime;
 			// multiHop blocks a new sequence from starting while an elite chain is still running.
-			if(atkTime >= initialAtkTime && !multiHop){
+			if(atkTime >= atkInterval && !multiHop){
 				atkTime = 0f;
-				initialAtkTime = status.attackDelay;
+				atkInterval = status.attackDelay;
 				if(eliteHopper){
 					if(canHop){
 						StartCoroutine(AttackSequence());
@@ -148,7 +148,7 @@ public class EnemyAI_Hopper : EnemyAI {
 	IEnumerator AttackSequence(){
 		// Elite re-enable delay is attackDelay scaled by 0.8 to 1.1, e.g. 2 s becomes 1.6 to 2.2
 		// s.
-		initialAtkTime = status.attackDelay * UnityEngine.Random.Range(0.8f, 1.1f);
+		atkInterval = status.attackDelay * UnityEngine.Random.Range(0.8f, 1.1f);
 		if(eliteHopper){
 			canHop = false;
 		}
@@ -207,9 +207,9 @@ public class EnemyAI_Hopper : EnemyAI {
 				GetComponent<EnemyHealth>().SuperArmor(false);
 				eliteHopCount = 0;
 				Invoke("EnableMove", 1);
-				// Elite cannot start another sequence until initialAtkTime after the chain ends,
+				// Elite cannot start another sequence until atkInterval after the chain ends,
 				// on top of the atkTime wait.
-				Invoke("EnableHop", initialAtkTime);
+				Invoke("EnableHop", atkInterval);
 			}
 		}
 	}

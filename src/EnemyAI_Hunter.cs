@@ -31,13 +31,13 @@ public class EnemyAI_Hunter : EnemyAI {
     private float releaseDistance;
     private bool pulled;
     private Vector3 newPosition;
-    private float initialAtkTime;
+    private float atkInterval;
     private bool isAttacking;
 
     void Start() {
         // The int overload excludes its upper bound, so the first attack comes after 1 or 2
         // seconds; AttackSequence later replaces this with a delay based on attackDelay.
-        initialAtkTime   = UnityEngine.Random.Range(1, 3);
+        atkInterval      = UnityEngine.Random.Range(1, 3);
         manager          = GameManager.instance;
         spawner          = MonsterSpawner.instance;
         status           = GetComponent<EnemyStatus>();
@@ -104,7 +104,7 @@ public class EnemyAI_Hunter : EnemyAI {
             Walk();
 
             atkTime += Time.deltaTime;
-            if (atkTime >= initialAtkTime) {
+            if (atkTime >= atkInterval) {
                 atkTime = 0;
                 StartCoroutine(AttackSequence());
             }
@@ -233,7 +233,7 @@ public class EnemyAI_Hunter : EnemyAI {
 
     IEnumerator AttackSequence() {
         // Each attack rolls the next delay, e.g. attackDelay 2 gives 1.6 to 2.2 seconds.
-        initialAtkTime = status.attackDelay * UnityEngine.Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * UnityEngine.Random.Range(0.8f, 1.1f);
         // A pending EnableMove would set canMove again and make the hunter walk during its
         // wind-up.
         if (IsInvoking("EnableMove")) {

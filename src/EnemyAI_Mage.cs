@@ -32,14 +32,14 @@ public class EnemyAI_Mage : EnemyAI
     int attackIdx = 1;
 
     Vector3 newPosition;
-    float initialAtkTime;
+    float atkInterval;
     int disasterCount = 4;
 
     private void Start()
     {
         // With integer arguments the upper bound is exclusive, so the first attack comes after
         // exactly 1 or 2 seconds.
-        initialAtkTime = Random.Range(1, 3);
+        atkInterval = Random.Range(1, 3);
         manager = GameManager.instance;
         spawner = MonsterSpawner.instance;
         status = GetComponent<EnemyStatus>();
@@ -108,7 +108,7 @@ public class EnemyAI_Mage : EnemyAI
         atkTime += Time.deltaTime;
 
 
-        if (atkTime >= initialAtkTime)
+        if (atkTime >= atkInterval)
         {
             atkTime = 0;
             StartCoroutine(AttackSequence());
@@ -189,7 +189,7 @@ public class EnemyAI_Mage : EnemyAI
     IEnumerator AttackSequence()
     {
         // Later delays are randomized around attackDelay; a delay of 5 gives 4 to 5.5 seconds.
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
 
         // Invoke does not replace an earlier call, so a pending EnableMove is cancelled to keep it
         // from resuming movement during the attack.
@@ -255,7 +255,7 @@ public class EnemyAI_Mage : EnemyAI
 
         // The timer is reset again after the barrage, so the next attack delay counts from its
         // end.
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
         anim.SetBool("ult", false);
 
         if (IsInvoking("EnableMove")) { CancelInvoke("EnableMove"); }
