@@ -161,9 +161,9 @@ public class EnemyAI_Bomber : EnemyAI {
             pos = transform.position + transform.forward * Random.Range(5,25);
         }
             
-        Transform x = EZ_PoolManager.Spawn(projectile,caster.position, transform.rotation);
+        Transform bomb = EZ_PoolManager.Spawn(projectile,caster.position, transform.rotation);
         // Damage varies by ±5%; for example, 100 gives 95 to 105.
-        x.GetComponent<EnemyBomb>().Shoot(transform, Random.Range(0.95f,1.05f) * status.damage, pos);
+        bomb.GetComponent<EnemyBomb>().Shoot(transform, Random.Range(0.95f,1.05f) * status.damage, pos);
     }
 
     IEnumerator AttackSequence () {

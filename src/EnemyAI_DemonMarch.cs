@@ -157,8 +157,8 @@ public class EnemyAI_DemonMarch : EnemyAI {
             {
                 if (check[0].CompareTag("Hero"))
                 {
-                    PlayerHealth stats = check[0].transform.GetComponent<PlayerHealth>();
-                    stats.TakeDamage(transform, dmg);
+                    PlayerHealth heroHealth = check[0].transform.GetComponent<PlayerHealth>();
+                    heroHealth.TakeDamage(transform, dmg);
 
                     Vector3 spawnPos = transform.position + Vector3.up * 2 + transform.forward * 2;
                     damagePos.position = spawnPos;

@@ -171,8 +171,8 @@ public class EnemyAI_Fighter : EnemyAI {
 
         try
         {
-            PlayerHealth stats = check[0].transform.GetComponent<PlayerHealth>();
-            stats.TakeDamage(transform, dmg);
+            PlayerHealth heroHealth = check[0].transform.GetComponent<PlayerHealth>();
+            heroHealth.TakeDamage(transform, dmg);
 
             Instantiate(hitFx, check[0].transform.position + Vector3.up * 3, Quaternion.identity);
         }
@@ -220,8 +220,8 @@ public class EnemyAI_Fighter : EnemyAI {
                 {
                     try
                     {
-                        PlayerHealth stats = check[0].transform.GetComponent<PlayerHealth>();
-                        stats.TakeDamage(transform, dmg);
+                        PlayerHealth heroHealth = check[0].transform.GetComponent<PlayerHealth>();
+                        heroHealth.TakeDamage(transform, dmg);
 
                         Instantiate(hitFx, check[0].transform.position + Vector3.up * 3, Quaternion.identity);
                     }

@@ -115,7 +115,7 @@ public class EnemyAI_IceDragon: EnemyAI {
 	}
 
 	/// <summary>
-	/// Probably driven by the spell animation: movement resumes after 1 s and the rain lands 3 s
+	/// Driven by the spell animation: movement resumes after 1 s and the rain lands 3 s
 	/// after the visual starts rising.
 	/// </summary>
 	void IceRainLaunch(){

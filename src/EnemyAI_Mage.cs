@@ -165,11 +165,8 @@ public class EnemyAI_Mage : EnemyAI
 
     void Attack()
     {
-        float randomX = target.position.x;
-        float randomZ = target.position.z;
-
         // Spells are placed at the target's x and z, just above ground level.
-        Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
+        Vector3 targetPos = new Vector3(target.position.x, 0.01f, target.position.z);
 
         GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
         bullet.GetComponent<MageSpell>().Set(transform, status.damage);
@@ -241,10 +238,7 @@ public class EnemyAI_Mage : EnemyAI
     {
         for (int i = 0; i < disasterCount; i++)
         {
-            float randomX = target.position.x;
-            float randomZ = target.position.z;
-
-            Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
+            Vector3 targetPos = new Vector3(target.position.x, 0.01f, target.position.z);
 
             GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
             bullet.GetComponent<MageSpell>().Set(transform, status.damage);
