@@ -319,20 +319,20 @@ public class EnemyBoss_BogBerserker : EnemyAI
             return;
         MonsterSpawner ms = MonsterSpawner.instance;
         // Fixed indices into the spawner's spawnPos. Each gets a random minion, repeats allowed.
-        int[] _i = new int[5] { 5, 6, 13, 14, 22 }; //spawn points
+        int[] spawnPoints = new int[5] { 5, 6, 13, 14, 22 }; //spawn points
 
         for (int i = 0; i < 5; i++)
         {
-            int left = Random.Range(0, minions.Length);
+            int pick = Random.Range(0, minions.Length);
             GameObject minion = Instantiate(
-                minions[left],
-                ms.spawnPos[_i[i]].position,
+                minions[pick],
+                ms.spawnPos[spawnPoints[i]].position,
                 Quaternion.identity
             );
             minion.GetComponent<EnemyHealth>().SummonUnit(this);
             EZ_PoolManager.Spawn(
                 spawnFx,
-                ms.spawnPos[_i[i]].position,
+                ms.spawnPos[spawnPoints[i]].position,
                 spawnFx.transform.rotation
             );
         }

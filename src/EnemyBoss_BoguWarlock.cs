@@ -238,8 +238,8 @@ public class EnemyBoss_BoguWarlock : EnemyAI
         }
         CamShaker.instance.EarthQuake(0.5f, 2f);
         Destroy(atk, 4f);
-        // Flame ends its skill phase after 2 s while the laser object lives 4 s. Ice never calls
-        // SpecialAttackEnd here, so that call must come from elsewhere.
+        // Flame ends its skill phase after 2 s while the laser object lives 4 s. Ice's icicle
+        // shower calls SpecialAttackEnd itself.
         Invoke("SpecialAttackEnd", 2f);
     }
     
@@ -469,8 +469,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
     private void TeleportMiddle()
     {
         // Spawn point 21 is used as the arena middle; the spawner must have at least 22 points.
-        Vector3 pos = spawner.spawnPos[21].position;
-        transform.position = pos;
+        transform.position = spawner.spawnPos[21].position;
         transform.eulerAngles = Vector3.up * 180f;
         Appear();
     }
@@ -579,7 +578,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
     {
         // The count is saved first because the loop rebuilds orbCount from 0 to use it as the slot
         // index.
-        int orbs = orbCount;
+        int keptCount = orbCount;
         foreach (GameObject obj in spawnedOrbs)
         {
             Destroy(obj);
@@ -587,7 +586,7 @@ public class EnemyBoss_BoguWarlock : EnemyAI
         spawnedOrbs.Clear();
         orbCount = 0;
 
-        for (int i = 0; i < orbs; i++)
+        for (int i = 0; i < keptCount; i++)
         {
             // Only the first three prefabs are ever chosen.
             int rnd = Random.Range(0, 3);

@@ -300,7 +300,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
     {
         m_audio.PlayOneShot(breathSfx);
         CamShaker.instance.EarthQuake(0.5f, 4f);
-        GameObject atk = Instantiate(fireBreath, head);
+        Instantiate(fireBreath, head);
         StartCoroutine(FireGround());
     }
 

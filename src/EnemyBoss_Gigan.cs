@@ -196,11 +196,11 @@ public class EnemyBoss_Gigan : EnemyAI
     {
         // Each axis is shifted by up to three units, e.g. a player at x = 10 gets the spell
         // anywhere from x = 7 to 13.
-        float temp_1 = target.position.x - Random.Range(-1f, 1f) * 3;
-        float temp_3 = target.position.z - Random.Range(-1f, 1f) * 3;
+        float spellX = target.position.x - Random.Range(-1f, 1f) * 3;
+        float spellZ = target.position.z - Random.Range(-1f, 1f) * 3;
 
-        Vector3 des = new Vector3(temp_1, 0.01f, temp_3);
-        bullet = Instantiate(boom, des, boom.transform.rotation);
+        Vector3 spellPos = new Vector3(spellX, 0.01f, spellZ);
+        bullet = Instantiate(boom, spellPos, boom.transform.rotation);
         bullet.GetComponent<MageSpell>().Set(transform, status.damage);
 
         GetComponent<EnemyHealth>().SuperArmor(false);
@@ -212,14 +212,14 @@ public class EnemyBoss_Gigan : EnemyAI
     {
         isSummoning = false;
         //Find the spawn 
-        MonsterSpawner temp = MonsterSpawner.instance;
+        MonsterSpawner spawner = MonsterSpawner.instance;
         // These fixed indices require spawnPos to hold at least fifteen entries.
-        int[] hi = new int[] { 5, 6, 13, 14 };
+        int[] spawnPoints = new int[] { 5, 6, 13, 14 };
         for (int i = 0; i < 4; i++)
         {
-            GameObject clone = Instantiate(attackUnit, temp.spawnPos[hi[i]].position, Quaternion.identity);
+            GameObject clone = Instantiate(attackUnit, spawner.spawnPos[spawnPoints[i]].position, Quaternion.identity);
             clone.GetComponent<EnemyHealth>().SummonUnit(this);
-            Instantiate(spawnFx, temp.spawnPos[hi[i]].position, spawnFx.transform.rotation);
+            Instantiate(spawnFx, spawner.spawnPos[spawnPoints[i]].position, spawnFx.transform.rotation);
         }
 
         // Each minion reports its death through OneMinionKilled, and the forced guard lasts until

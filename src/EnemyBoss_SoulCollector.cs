@@ -264,8 +264,7 @@ public class EnemyBoss_SoulCollector : EnemyAI
         Quaternion q = Quaternion.LookRotation(dir);
         // Slerp by rotationSpeed times deltaTime gives a smooth turn; a large rotationSpeed times
         // a slow frame can go past 1 and snap straight to the target.
-        Vector3 edr = Quaternion.Slerp(transform.rotation, q, rotationSpeed * Time.deltaTime).eulerAngles;
-        transform.eulerAngles = edr;
+        transform.eulerAngles = Quaternion.Slerp(transform.rotation, q, rotationSpeed * Time.deltaTime).eulerAngles;
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class EnemyBoss_Treasure : EnemyAI
 
     int stage;
     bool die;
-    bool deadAdy;
+    bool deadAlready;
 
     void Start()
     {
@@ -117,8 +117,8 @@ public class EnemyBoss_Treasure : EnemyAI
         {
             try
             {
-                PlayerHealth attempt = hit[0].GetComponent<PlayerHealth>();
-                attempt.TakeDamage(transform, status.damage);
+                PlayerHealth heroHealth = hit[0].GetComponent<PlayerHealth>();
+                heroHealth.TakeDamage(transform, status.damage);
             }
             catch { }
         }
@@ -133,7 +133,7 @@ public class EnemyBoss_Treasure : EnemyAI
         CamShaker.instance.EarthQuake(.5f, 2f);
         // Re-arms Dead for the next stage. Until InitStatus restores health, hits find it at zero
         // and deal none, so Dead is not reached again meanwhile.
-        deadAdy = false;
+        deadAlready = false;
         StartCoroutine(InitStatus());
     }
 
@@ -146,8 +146,8 @@ public class EnemyBoss_Treasure : EnemyAI
 
     public override void Dead()
     {
-        if (deadAdy) return;
-        deadAdy = true;
+        if (deadAlready) return;
+        deadAlready = true;
         // Loot comes from the stage being cleared, before the stage index is raised.
         ItemDropManager.instance.TreasureBossDrop(baseStat[stage].maxGold, baseStat[stage].ruby, transform);
 
