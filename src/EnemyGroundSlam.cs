@@ -29,14 +29,14 @@ public class EnemyGroundSlam : MonoBehaviour
             {
                 try
                 {
-                    PlayerHealth attempt = t.GetComponent<PlayerHealth>();
-                    attempt.TakeDamage(source, damage);
+                    PlayerHealth heroHealth = t.GetComponent<PlayerHealth>();
+                    heroHealth.TakeDamage(source, damage);
                     // apply debuff to player only
                     if (debuff && t.CompareTag("Hero"))
                     {
                         // A blocking, guarding or immune hero still takes the damage call above
                         // but gets no debuff.
-                        if (attempt.block || attempt.guard || attempt.immune) continue;
+                        if (heroHealth.block || heroHealth.guard || heroHealth.immune) continue;
                         // A new debuff object is made for each hero that is hit.
                         GameObject g = Instantiate(debuff, Vector3.zero, Quaternion.identity);
                         g.GetComponent<PlayerDebuff>().InflictDebuff(t.transform, damage, debuffDuration);

@@ -85,8 +85,8 @@ public class EnemyHealth : MonoBehaviour
 
         if (alwaysSuperArmor && superarmorShield)
         {
-            GameObject tmp = Instantiate(superarmorShield, transform.position + Vector3.up * 2, superarmorShield.transform.rotation);
-            tmp.GetComponent<FollowObject>().SetTarget(transform, Vector3.up * 2);
+            GameObject shield = Instantiate(superarmorShield, transform.position + Vector3.up * 2, superarmorShield.transform.rotation);
+            shield.GetComponent<FollowObject>().SetTarget(transform, Vector3.up * 2);
         }
 
         // Burn amplification is a fraction of incoming damage: an EF_burn_amplify of 25 gives
@@ -144,7 +144,7 @@ public class EnemyHealth : MonoBehaviour
             {
                 blockReady = true;
                 refreshTime = 0;
-                gCount = 0;
+                guardHits = 0;
             }
         }
         UpdateCurse();
@@ -186,11 +186,11 @@ public class EnemyHealth : MonoBehaviour
         }
 
         // While the guard is ready, a hit only counts toward breaking it and deals no health
-        // damage; the shield breaks on the hit where gCount reaches guardCount.
+        // damage; the shield breaks on the hit where guardHits reaches guardCount.
         if (canUseGuard && blockReady)
         {
-            gCount++;
-            if (gCount < guardCount)
+            guardHits++;
+            if (guardHits < guardCount)
             {
                 if (guardWhenBlock)
                 {
@@ -258,9 +258,9 @@ public class EnemyHealth : MonoBehaviour
                 if (protection > 90)
                     protection = 90;
                 float dmgstat = (damage * ((100 - protection) / 100));
-                // A supportBuff of 0 multiplies damage by 1.2, and a critical multiplies it again
+                // No support buff multiplies damage by 1.2, and a critical multiplies it again
                 // by 1.4, in that order.
-                if ((int)manager.supportBuff == 0)
+                if (manager.supportBuff == SUPPORT_BUFF.none)
                     dmgstat = dmgstat * 1.2f;
                 if (critical)
                 {
@@ -383,7 +383,7 @@ public class EnemyHealth : MonoBehaviour
         
     }
     bool blocking;
-    float gCount;
+    float guardHits;
     float blockTime;
     float refreshTime;
     public bool guardWhenBlock = true;
@@ -558,13 +558,11 @@ public class EnemyHealth : MonoBehaviour
     {
         GameObject tempObject = Instantiate(launchObject, deactivateObject.transform.position, deactivateObject.transform.rotation);
         Rigidbody rbody = tempObject.GetComponent<Rigidbody>();
-        float xval = Random.Range(-100, 100);
-        float zval = Random.Range(250, 300);
-        float yval = Random.Range(0, 150);
+        float zForce = Random.Range(-100, 100);
+        float yForce = Random.Range(250, 300);
+        float xForce = Random.Range(0, 150);
 
-        // The random x value goes into z and y into x, so the sideways spread lies on z and the
-        // push lands on x.
-        rbody.AddForce(new Vector3(yval, zval, xval));
+        rbody.AddForce(new Vector3(xForce, yForce, zForce));
         rbody.AddTorque(new Vector3(100, 200, 200));
     }
     private void EnableCollider()

@@ -210,13 +210,13 @@ public class EnemyStatus : MonoBehaviour {
 	
 	// anti-stun reactions 
 	public void QuickAntiPull() {
-		StartCoroutine (QAP ());
+		StartCoroutine (QuickAntiPullRoutine ());
 	}
 	/// <summary>
 	/// Makes the enemy immune to pulls for two seconds. Calling it again before that ends lets the
 	/// earlier timer clear the flag early.
 	/// </summary>
-	IEnumerator QAP() {
+	IEnumerator QuickAntiPullRoutine() {
 		antipull = true;
 		yield return new WaitForSeconds (2f);
 		antipull = false;
