@@ -44,14 +44,14 @@ public class BoguWarlockProjectile : MonoBehaviour {
         }
     }
 
-    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debufTime) {
+    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debuffTime) {
         projSource = source;
         damage = dmg;
         
         traveling = true;
         col.enabled = true;
         stunduration = stunTime;
-        debuffDuration = debufTime;
+        debuffDuration = debuffTime;
         debuff = debuffs;
        
 
@@ -119,8 +119,8 @@ public class BoguWarlockProjectile : MonoBehaviour {
         Destroy(this.gameObject);
     }
 
-    public void SetLockedTarget(Transform x) {
-        lockedTarget = x;
+    public void SetLockedTarget(Transform newTarget) {
+        lockedTarget = newTarget;
         iTween.LookTo(gameObject,iTween.Hash("looktarget", lockedTarget, "axis", "y", "time", turnRate));
     }
 }

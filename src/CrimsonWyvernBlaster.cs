@@ -6,8 +6,8 @@ using UnityEngine;
 public class CrimsonWyvernBlaster : MonoBehaviour {
 
     public float lifetime;
-    private float count;
-    private float count2;
+    private float lifeTimer;
+    private float swapTimer;
     private bool activ;
     private Collider col;
     public float customSpawTime;
@@ -29,16 +29,16 @@ public class CrimsonWyvernBlaster : MonoBehaviour {
 
     private void Update () {
         if(!activ) return;
-        count += Time.deltaTime;
+        lifeTimer += Time.deltaTime;
         // When the lifetime runs out the flicker stops, and the collider keeps whichever state it
         // was in.
-        if(count >= lifetime) {
+        if(lifeTimer >= lifetime) {
             activ = false;
         }
-        count2 += Time.deltaTime;
-        if(count2 >= swapTime) {
+        swapTimer += Time.deltaTime;
+        if(swapTimer >= swapTime) {
             col.enabled = !col.enabled;
-            count2 = 0;
+            swapTimer = 0;
         }
     }
 

@@ -6,8 +6,8 @@ public class ElementalBurst : MonoBehaviour {
 
     public GameObject debuff;
 
-    private float count;
-    private float count2;
+    private float lifeTimer;
+    private float swapTimer;
     private bool activ;
     private Collider col;
 
@@ -28,19 +28,19 @@ public class ElementalBurst : MonoBehaviour {
 	void Update () {
         if (!activ) return;
 
-        count += Time.deltaTime;
-        if (count >= lifetime)
+        lifeTimer += Time.deltaTime;
+        if (lifeTimer >= lifetime)
         {
             // After lifetime the flipping stops and the collider stays in whichever state it last
             // had.
             activ = false;
         }
 
-        count2 += Time.deltaTime;
-        if (count2 >= swapTime)
+        swapTimer += Time.deltaTime;
+        if (swapTimer >= swapTime)
         {
             col.enabled = !col.enabled;
-            count2 = 0;
+            swapTimer = 0;
         }
     }
 

@@ -178,9 +178,9 @@ public class EnemyProjectile : MonoBehaviour
         else
             Destroy(gameObject);
     }
-    public void SetLockedTarget(Transform x)
+    public void SetLockedTarget(Transform newTarget)
     {
-        lockedTarget = x;
+        lockedTarget = newTarget;
         // Turns only around the y axis, over turnRate seconds.
         iTween.LookTo(gameObject, iTween.Hash("looktarget", lockedTarget, "axis", "y", "time", turnRate));
     }
