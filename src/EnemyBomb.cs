@@ -43,7 +43,7 @@ public class EnemyBomb : MonoBehaviour {
         if (hitFx) {
             Instantiate(hitFx, transform.position, transform.rotation);
         }
-        // The axe stays in place for destroyTime after landing before it is removed.
+        // The bomb stays in place for destroyTime after landing before it is removed.
         Destroy(gameObject, destroyTime);
     }
 }

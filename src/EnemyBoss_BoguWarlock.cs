@@ -698,8 +698,8 @@ public class EnemyBoss_BoguWarlock : EnemyAI
 
     public override void Freeze(Freeze src)
     {
-        // The base handles immunity first; the state and animator change only when it does not
-        // apply.
+        // The base only records the freezer; the state and animator change only when the boss is
+        // not immune.
         base.Freeze(src);
         if (freezeImmunity)
         {

@@ -106,7 +106,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
 
         // The countdown runs only while canAttack is set; each attack's end (slam chain, blast,
         // laser, landing) sets it again.
-        if (canAttack == true)
+        if (canAttack)
         {
             waitForNextAttack -= Time.deltaTime;
             if (waitForNextAttack <= 0.0f)

@@ -556,8 +556,8 @@ public class EnemyHealth : MonoBehaviour
 
     private void LaunchObject()
     {
-        GameObject tempObject = Instantiate(launchObject, deactivateObject.transform.position, deactivateObject.transform.rotation);
-        Rigidbody rbody = tempObject.GetComponent<Rigidbody>();
+        GameObject launched = Instantiate(launchObject, deactivateObject.transform.position, deactivateObject.transform.rotation);
+        Rigidbody rbody = launched.GetComponent<Rigidbody>();
         float zForce = Random.Range(-100, 100);
         float yForce = Random.Range(250, 300);
         float xForce = Random.Range(0, 150);

@@ -48,8 +48,7 @@ public class SoulCollectorScythe : MonoBehaviour
 	
 	void OnTriggerEnter(Collider other)
 	{
-        string tag = other.transform.tag;
-        if (tag == "Hero")
+        if (other.transform.tag == "Hero")
         {
             // Damage varies by plus or minus 5 percent of the enemy damage stat.
             float dmg = Random.Range(0.95f * status.damage, 1.05f * status.damage);
