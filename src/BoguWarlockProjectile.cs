@@ -44,14 +44,14 @@ public class BoguWarlockProjectile : MonoBehaviour {
         }
     }
 
-    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debufTime) {
+    public void Shoot(Transform source, float dmg, float stunTime, List<DebuffType> debuffs, float debuffTime) {
         projSource = source;
         damage = dmg;
         
         traveling = true;
         col.enabled = true;
         stunduration = stunTime;
-        debuffDuration = debufTime;
+        debuffDuration = debuffTime;
         debuff = debuffs;
        
 
@@ -64,7 +64,7 @@ public class BoguWarlockProjectile : MonoBehaviour {
                 case DebuffType.freeze: orbType = orbPrefab[1]; break;
                 case DebuffType.none: orbType = orbPrefab[2]; break;
             }
-            GameObject orb = Instantiate(orbType, orbPos[i].position, Quaternion.identity) as GameObject;
+            GameObject orb = Instantiate(orbType, orbPos[i].position, Quaternion.identity);
             orb.transform.parent = orbPos[i];
         }
     }
@@ -94,13 +94,13 @@ public class BoguWarlockProjectile : MonoBehaviour {
                     }
                 }
                 if (burnCount > 0 && target.CompareTag("Hero")) {                    
-                    GameObject d = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject d = Instantiate(debuffList[0], Vector3.zero, Quaternion.identity);
                     // Repeated debuffs of one kind stack their duration: two burns give twice
                     // debuffDuration in one effect.
                     d.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * burnCount);
                 }
                 if (freezeCount > 0 && target.CompareTag("Hero")) {
-                    GameObject d = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject d = Instantiate(debuffList[1], Vector3.zero, Quaternion.identity);
                     d.GetComponent<PlayerDebuff>().InflictDebuff(target, damage, debuffDuration * freezeCount);
                 }
 
@@ -119,8 +119,8 @@ public class BoguWarlockProjectile : MonoBehaviour {
         Destroy(this.gameObject);
     }
 
-    public void SetLockedTarget(Transform x) {
-        lockedTarget = x;
+    public void SetLockedTarget(Transform newTarget) {
+        lockedTarget = newTarget;
         iTween.LookTo(gameObject,iTween.Hash("looktarget", lockedTarget, "axis", "y", "time", turnRate));
     }
 }

@@ -32,14 +32,14 @@ public class EnemyAI_Mage : EnemyAI
     int attackIdx = 1;
 
     Vector3 newPosition;
-    float initialAtkTime;
+    float atkInterval;
     int disasterCount = 4;
 
     private void Start()
     {
         // With integer arguments the upper bound is exclusive, so the first attack comes after
         // exactly 1 or 2 seconds.
-        initialAtkTime = Random.Range(1, 3);
+        atkInterval = Random.Range(1, 3);
         manager = GameManager.instance;
         spawner = MonsterSpawner.instance;
         status = GetComponent<EnemyStatus>();
@@ -108,7 +108,7 @@ public class EnemyAI_Mage : EnemyAI
         atkTime += Time.deltaTime;
 
 
-        if (atkTime >= initialAtkTime)
+        if (atkTime >= atkInterval)
         {
             atkTime = 0;
             StartCoroutine(AttackSequence());
@@ -165,13 +165,10 @@ public class EnemyAI_Mage : EnemyAI
 
     void Attack()
     {
-        float randomX = target.position.x;
-        float randomZ = target.position.z;
-
         // Spells are placed at the target's x and z, just above ground level.
-        Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
+        Vector3 targetPos = new Vector3(target.position.x, 0.01f, target.position.z);
 
-        GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation) as GameObject;
+        GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
         bullet.GetComponent<MageSpell>().Set(transform, status.damage);
 
         Invoke("EnableMove", 2);
@@ -189,7 +186,7 @@ public class EnemyAI_Mage : EnemyAI
     IEnumerator AttackSequence()
     {
         // Later delays are randomized around attackDelay; a delay of 5 gives 4 to 5.5 seconds.
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
 
         // Invoke does not replace an earlier call, so a pending EnableMove is cancelled to keep it
         // from resuming movement during the attack.
@@ -241,12 +238,9 @@ public class EnemyAI_Mage : EnemyAI
     {
         for (int i = 0; i < disasterCount; i++)
         {
-            float randomX = target.position.x;
-            float randomZ = target.position.z;
+            Vector3 targetPos = new Vector3(target.position.x, 0.01f, target.position.z);
 
-            Vector3 targetPos = new Vector3(randomX, 0.01f, randomZ);
-
-            GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation) as GameObject;
+            GameObject bullet = Instantiate(projectile, targetPos, projectile.transform.rotation);
             bullet.GetComponent<MageSpell>().Set(transform, status.damage);
 
             // Four casts take about 2.2 seconds; when enraged, six casts take about 3.3 seconds.
@@ -255,7 +249,7 @@ public class EnemyAI_Mage : EnemyAI
 
         // The timer is reset again after the barrage, so the next attack delay counts from its
         // end.
-        initialAtkTime = status.attackDelay * Random.Range(0.8f, 1.1f);
+        atkInterval = status.attackDelay * Random.Range(0.8f, 1.1f);
         anim.SetBool("ult", false);
 
         if (IsInvoking("EnableMove")) { CancelInvoke("EnableMove"); }

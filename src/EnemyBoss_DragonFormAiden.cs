@@ -106,7 +106,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
 
         // The countdown runs only while canAttack is set; each attack's end (slam chain, blast,
         // laser, landing) sets it again.
-        if (canAttack == true)
+        if (canAttack)
         {
             waitForNextAttack -= Time.deltaTime;
             if (waitForNextAttack <= 0.0f)
@@ -300,7 +300,7 @@ public class EnemyBoss_DragonFormAiden : EnemyAI
     {
         m_audio.PlayOneShot(breathSfx);
         CamShaker.instance.EarthQuake(0.5f, 4f);
-        GameObject atk = Instantiate(fireBreath, head);
+        Instantiate(fireBreath, head);
         StartCoroutine(FireGround());
     }
 
