@@ -26,8 +26,7 @@ public class PlayerEquip : MonoBehaviour
 			this.u_weapon = this.t_weapon.transform.Find("Label").GetComponent<UILabel>();
 			// A missing key comes back as an empty string. That string, and any unrecognised name,
 			// selects Alaster.
-			string a = PlayerPrefs.GetString("selected");
-			switch (a.ToLower())
+			switch (PlayerPrefs.GetString("selected").ToLower())
 			{
 			case "edna":
 				this.chr = Character.Edna;
@@ -185,32 +184,32 @@ public class PlayerEquip : MonoBehaviour
 	/// </summary>
 	public void Unequip()
 	{
-		InventoryManager instance = InventoryManager.instance;
+		InventoryManager im = InventoryManager.instance;
 		// Checked before anything moves. The item stays worn when there is no room.
-		if (instance.equipmentFull)
+		if (im.equipmentFull)
 		{
 			MainMenu.instance.InventoryFull();
 			return;
 		}
-		instance.ReturnEquipToInventory(this.inspect);
+		im.ReturnEquipToInventory(this.inspect);
 		switch (this.inspect.type)
 		{
 		case EquipmentType.armor:
 			// The slot gets the placeholder item for its type, with values zeroed so it adds no
 			// stats.
-			this.armor = instance.equipDatabase.GetItem(this.EmptyGear(EquipmentType.armor));
+			this.armor = im.equipDatabase.GetItem(this.EmptyGear(EquipmentType.armor));
 			this.InitEquipment(this.armor);
 			break;
 		case EquipmentType.glove:
-			this.glove = instance.equipDatabase.GetItem(this.EmptyGear(EquipmentType.glove));
+			this.glove = im.equipDatabase.GetItem(this.EmptyGear(EquipmentType.glove));
 			this.InitEquipment(this.glove);
 			break;
 		case EquipmentType.shoes:
-			this.shoes = instance.equipDatabase.GetItem(this.EmptyGear(EquipmentType.shoes));
+			this.shoes = im.equipDatabase.GetItem(this.EmptyGear(EquipmentType.shoes));
 			this.InitEquipment(this.shoes);
 			break;
 		case EquipmentType.weapon:
-			this.weapon = instance.equipDatabase.GetItem(this.EmptyGear(EquipmentType.weapon));
+			this.weapon = im.equipDatabase.GetItem(this.EmptyGear(EquipmentType.weapon));
 			this.InitEquipment(this.weapon);
 			MainMenu.instance.charRef.GetComponent<GearChanger>().ChangeWeapon(this.weapon.id, this.weapon.enhanceLevel);
 			break;
@@ -325,8 +324,8 @@ public class PlayerEquip : MonoBehaviour
 	public void TranscendSubOption(EquipmentType type, bool success)
 	{
 		Equipment equipment = null;
-		float num;
-		int num2 = success ? 1 : -1;
+		float step;
+		int sign = success ? 1 : -1;
 		switch (type)
 		{
 		case EquipmentType.armor:
@@ -342,12 +341,12 @@ public class PlayerEquip : MonoBehaviour
 			equipment = this.weapon;
 			break;
 		}
-		num = this.GetSubOpt1Val(equipment.subOption1.option, equipment.subOption1.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
-		equipment.subOption1.value += num * (float)num2;
-		num = this.GetSubOpt1Val(equipment.subOption2.option, equipment.subOption2.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
-		equipment.subOption2.value += num * (float)num2;
-		num = this.GetSubOpt1Val(equipment.subOption3.option, equipment.subOption3.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
-		equipment.subOption3.value += num * (float)num2;
+		step = this.GetSubOptStep(equipment.subOption1.option, equipment.subOption1.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
+		equipment.subOption1.value += step * sign;
+		step = this.GetSubOptStep(equipment.subOption2.option, equipment.subOption2.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
+		equipment.subOption2.value += step * sign;
+		step = this.GetSubOptStep(equipment.subOption3.option, equipment.subOption3.value, equipment.levelReq, equipment.mainOption1.value, equipment.enhanceLevel);
+		equipment.subOption3.value += step * sign;
 		this.Save();
 	}
 
@@ -356,7 +355,7 @@ public class PlayerEquip : MonoBehaviour
 	/// the rest are fixed. For example, HP at level 40 gives 120 and STR at level 40 gives 4.
 	/// Options not listed, such as socket options, give 0.
 	/// </summary>
-	private float GetSubOpt1Val(Options opt, float value, int levelReq, float baseVal, int enhanceLv)
+	private float GetSubOptStep(Options opt, float value, int levelReq, float baseVal, int enhanceLv)
 	{
 		float result = 0f;
 		switch (opt)
@@ -374,16 +373,16 @@ public class PlayerEquip : MonoBehaviour
 			result = 0.5f;
 			break;
 		case Options.HP:
-			result = (float)(3 * levelReq);
+			result = 3 * levelReq;
 			break;
 		case Options.HP_regen:
-			result = 0.05f * (float)levelReq;
+			result = 0.05f * levelReq;
 			break;
 		case Options.MP:
-			result = (float)(3 * levelReq);
+			result = 3 * levelReq;
 			break;
 		case Options.MP_regen:
-			result = 0.05f * (float)levelReq;
+			result = 0.05f * levelReq;
 			break;
 		case Options.CooldownReduce:
 			result = 0.5f;
@@ -401,16 +400,16 @@ public class PlayerEquip : MonoBehaviour
 			result = 1.5f;
 			break;
 		case Options.STR:
-			result = 0.1f * (float)levelReq;
+			result = 0.1f * levelReq;
 			break;
 		case Options.AGI:
-			result = 0.1f * (float)levelReq;
+			result = 0.1f * levelReq;
 			break;
 		case Options.INT:
-			result = 0.1f * (float)levelReq;
+			result = 0.1f * levelReq;
 			break;
 		case Options.VIT:
-			result = 0.1f * (float)levelReq;
+			result = 0.1f * levelReq;
 			break;
 		}
 		return result;
@@ -590,15 +589,14 @@ public class PlayerEquip : MonoBehaviour
 		}
 		// Main options are shown with enhancement applied. Sub-options and sockets are shown as
 		// stored.
-		float enhancedValue = InventoryManager.GetEnhancedValue(this.EquipMainOpt(this.inspect.type, true), this.inspect.enhanceLevel);
-		float enhancedValue2 = InventoryManager.GetEnhancedValue(this.EquipMainOpt(this.inspect.type, false), this.inspect.enhanceLevel);
+		float mainValueA = InventoryManager.GetEnhancedValue(this.EquipMainOpt(this.inspect.type, true), this.inspect.enhanceLevel);
+		float mainValueB = InventoryManager.GetEnhancedValue(this.EquipMainOpt(this.inspect.type, false), this.inspect.enhanceLevel);
 		this.nameL.text = this.inspect.m_name;
-		UILabel uilabel = this.nameL;
-		uilabel.text = uilabel.text + " +" + this.inspect.enhanceLevel;
+		this.nameL.text += " +" + this.inspect.enhanceLevel;
 		this.level.text = this.inspect.levelReq.ToString();
 		this.desc.text = this.inspect.description;
-		this.mainA.text = this.OptionLabel(this.inspect.mainOption1.option, enhancedValue);
-		this.mainB.text = this.OptionLabel(this.inspect.mainOption2.option, enhancedValue2);
+		this.mainA.text = this.OptionLabel(this.inspect.mainOption1.option, mainValueA);
+		this.mainB.text = this.OptionLabel(this.inspect.mainOption2.option, mainValueB);
 		this.subA.text = this.OptionLabel(this.inspect.subOption1.option, this.inspect.subOption1.value);
 		if (this.inspect.subOption2.option != Options.None)
 		{
@@ -714,9 +712,8 @@ public class PlayerEquip : MonoBehaviour
 	/// </summary>
 	private void GetTransmogInfo()
 	{
-		string arg = MainMenu.instance.charRef.character.ToString().ToLower();
-		string @string = PlayerPrefs.GetString("transmog_" + arg);
-		if (string.IsNullOrEmpty(@string))
+		string transmog = PlayerPrefs.GetString("transmog_" + MainMenu.instance.charRef.character.ToString().ToLower());
+		if (string.IsNullOrEmpty(transmog))
 		{
 			this.transmogInfo.gameObject.SetActive(false);
 		}
@@ -724,7 +721,7 @@ public class PlayerEquip : MonoBehaviour
 		{
 			this.transmogInfo.gameObject.SetActive(true);
 			// The stored value is an item id, shown by its display name.
-			this.transmogInfo.text = "Skin : " + InventoryManager.instance.equipDatabase.GetItem(@string).m_name;
+			this.transmogInfo.text = "Skin : " + InventoryManager.instance.equipDatabase.GetItem(transmog).m_name;
 		}
 	}
 
@@ -733,8 +730,7 @@ public class PlayerEquip : MonoBehaviour
 	/// </summary>
 	public void RemoveTransmog()
 	{
-		string arg = MainMenu.instance.charRef.character.ToString().ToLower();
-		PlayerPrefs.DeleteKey("transmog_" + arg);
+		PlayerPrefs.DeleteKey("transmog_" + MainMenu.instance.charRef.character.ToString().ToLower());
 		this.transmogInfo.gameObject.SetActive(false);
 		MainMenu.instance.charRef.GetComponent<GearChanger>().SetWeapon();
 	}
@@ -745,8 +741,7 @@ public class PlayerEquip : MonoBehaviour
 	public void ToggleAura()
 	{
 		this.hideAura = !this.hideAura;
-		int value = this.hideAura ? 1 : 0;
-		PlayerPrefs.SetInt("hideAura", value);
+		PlayerPrefs.SetInt("hideAura", this.hideAura ? 1 : 0);
 		PlayerStatus charRef = MainMenu.instance.charRef;
 		if (this.hideAura)
 		{
