@@ -249,9 +249,8 @@ public class InventoryManager : MonoBehaviour {
 	public static float GetEnhancedValue(float baseVal, int enhanceLevel)
 	{
 		// Each enhancement level adds 10 percent: base 50 at level 3 gives 50 + 0.3 × 50 = 65.
-		float percent = (float)enhanceLevel / 10.0f;
-		float enhanceBaseVal = baseVal + (percent * baseVal);
-		return enhanceBaseVal;
+		float percent = enhanceLevel / 10.0f;
+		return baseVal + (percent * baseVal);
 	}
 
 	#region RANDOMIZE EQUIPMENT
@@ -449,13 +448,13 @@ public class InventoryManager : MonoBehaviour {
 
 		// The step for ATK and DEF comes from mainOption1 even for slots 2 and 3; for example ATK
 		// adds 0.04 × 200 = 8 when the main value is 200.
-		value = GetSubOpt1Val(newEquip.subOption1.option, newEquip.subOption1.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
+		value = GetSubOptStep(newEquip.subOption1.option, newEquip.subOption1.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
 		newEquip.subOption1.value += (value * signState);
 
-		value = GetSubOpt1Val(newEquip.subOption2.option, newEquip.subOption2.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
+		value = GetSubOptStep(newEquip.subOption2.option, newEquip.subOption2.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
 		newEquip.subOption2.value += (value * signState);
 
-		value = GetSubOpt1Val(newEquip.subOption3.option, newEquip.subOption3.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
+		value = GetSubOptStep(newEquip.subOption3.option, newEquip.subOption3.value, newEquip.levelReq, newEquip.mainOption1.value, newEquip.enhanceLevel);
 		newEquip.subOption3.value += (value * signState);
 
 		equipmentData[index] = newEquip.GetJsonData();
@@ -465,11 +464,11 @@ public class InventoryManager : MonoBehaviour {
 	/// <summary>
 	/// Gets the option sheet value
 	/// </summary>
-	/// <returns>The opt1 value.</returns>
+	/// <returns>The sub option step.</returns>
 	/// <param name="opt">Option type</param>
 	/// <param name="value">Value</param>
 	/// <param name="levelReq">Level req for more dynamic calculation</param>
-	float GetSubOpt1Val(Options opt, float value, int levelReq, float baseVal, int enhanceLv)
+	float GetSubOptStep(Options opt, float value, int levelReq, float baseVal, int enhanceLv)
 	{
 		// Options not listed, including None, give a step of 0, so empty slots stay unchanged.
 		float newValue = 0f;
