@@ -490,18 +490,18 @@ public class BlacksmithMenu : MonoBehaviour
     glove  = playerEquipReference.GetGlove();
     shoes  = playerEquipReference.GetShoes();
     weapon = playerEquipReference.GetWeapon();
-    string a, b, c, d;
+    string armorLabel, gloveLabel, shoesLabel, weaponLabel;
 
     // Gear with level requirement 1 shows no "+level" tag. All other gear shows its upgrade level.
-    a = armor.levelReq > 1 ? "+" + armor.enhanceLevel : string.Empty;
-    b = glove.levelReq > 1 ? "+" + glove.enhanceLevel : string.Empty;
-    c = shoes.levelReq > 1 ? "+" + shoes.enhanceLevel : string.Empty;
-    d = weapon.levelReq > 1 ? "+" + weapon.enhanceLevel : string.Empty;
+    armorLabel = armor.levelReq > 1 ? "+" + armor.enhanceLevel : string.Empty;
+    gloveLabel = glove.levelReq > 1 ? "+" + glove.enhanceLevel : string.Empty;
+    shoesLabel = shoes.levelReq > 1 ? "+" + shoes.enhanceLevel : string.Empty;
+    weaponLabel = weapon.levelReq > 1 ? "+" + weapon.enhanceLevel : string.Empty;
 
-    t_armor.AssignValue(armor.id, a);
-    t_glove.AssignValue(glove.id, b);
-    t_shoes.AssignValue(shoes.id, c);
-    t_weapon.AssignValue(weapon.id, d);
+    t_armor.AssignValue(armor.id, armorLabel);
+    t_glove.AssignValue(glove.id, gloveLabel);
+    t_shoes.AssignValue(shoes.id, shoesLabel);
+    t_weapon.AssignValue(weapon.id, weaponLabel);
   }
 
   /// <summary>
@@ -1537,19 +1537,19 @@ public class BlacksmithMenu : MonoBehaviour
   public void GetOptionsStrings(out string[] opts)
   {
     opts = new string[3];
-    Equipment user = ScriptableObject.CreateInstance<Equipment>();
+    Equipment transcended = ScriptableObject.CreateInstance<Equipment>();
     if (transcendEquip)
     {
-      user = transBase;
+      transcended = transBase;
     }
     else
     {
       // Inventory gear is read from the manager's stored JSON. Equipped gear is used directly.
-      JsonUtility.FromJsonOverwrite(im.equipmentData[transBaseIndex], user);
+      JsonUtility.FromJsonOverwrite(im.equipmentData[transBaseIndex], transcended);
     }
-    opts[0] = playerEquipReference.OptionLabel(user.subOption1.option, user.subOption1.value);
-    opts[1] = playerEquipReference.OptionLabel(user.subOption2.option, user.subOption2.value);
-    opts[2] = playerEquipReference.OptionLabel(user.subOption3.option, user.subOption3.value);
+    opts[0] = playerEquipReference.OptionLabel(transcended.subOption1.option, transcended.subOption1.value);
+    opts[1] = playerEquipReference.OptionLabel(transcended.subOption2.option, transcended.subOption2.value);
+    opts[2] = playerEquipReference.OptionLabel(transcended.subOption3.option, transcended.subOption3.value);
   }
 
   public void TransRemoveMats()
@@ -1652,9 +1652,9 @@ public class BlacksmithMenu : MonoBehaviour
       im.RerollSubOption(selectedIndex, new[] { locked_subA, locked_subB, locked_subC });
       // The rerolled item is rebuilt from the manager's stored JSON so the cached list entry shows
       // the new sub-stats.
-      Equipment temp = ScriptableObject.CreateInstance<Equipment>();
-      JsonUtility.FromJsonOverwrite(im.equipmentData[selectedIndex], temp);
-      eq[selectedIndex] = temp;
+      Equipment rerolled = ScriptableObject.CreateInstance<Equipment>();
+      JsonUtility.FromJsonOverwrite(im.equipmentData[selectedIndex], rerolled);
+      eq[selectedIndex] = rerolled;
       prevSelected      = eq[selectedIndex];
       InspectUpgrade(eq[selectedIndex]);
     }
@@ -1880,16 +1880,16 @@ public class BlacksmithMenu : MonoBehaviour
     // The second and third characters of the id form the number that selects the ingot and cloth
     // type.
     string tier = e.id[1].ToString() + e.id[2].ToString();
-    int ID = int.Parse(tier);
+    int level = int.Parse(tier);
     // if unupgraded
     if(e.enhanceLevel == 0)
     {
       // Unupgraded armor gives only ingots, and other unupgraded gear gives ingots and cloth.
-      material_1 = InventoryManager.GetIngotMaterial(ID);
+      material_1 = InventoryManager.GetIngotMaterial(level);
       mat_amt_1  = GetMaterialAmount(true, e.type, material_1);
       if (e.type != EquipmentType.armor)
       {
-        material_2 = InventoryManager.GetClothMaterial(ID);
+        material_2 = InventoryManager.GetClothMaterial(level);
         mat_amt_2  = GetMaterialAmount(true, e.type, material_2);
       }
       else
@@ -1906,34 +1906,34 @@ public class BlacksmithMenu : MonoBehaviour
         // The integer division happens before the ceiling, and the upper bound of Range is
         // exclusive. At +5 this yields 2 to 5 dull gems.
         mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2), e.enhanceLevel + 1);
-        material_2 = InventoryManager.GetIngotMaterial(ID);
+        material_2 = InventoryManager.GetIngotMaterial(level);
         mat_amt_2  = GetMaterialAmount(true, e.type, material_2);
       }
       else
       {
         // Non-armor gear has an even chance of giving gems. With gems, its second material is an
         // ingot or a cloth with equal odds.
-        bool withGem = UnityEngine.Random.Range(0, 2) == 0 ? true : false;
+        bool withGem = UnityEngine.Random.Range(0, 2) == 0;
         if (withGem)
         {
           material_1 = CraftMaterials.dull_gem;
           mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2), e.enhanceLevel + 1);
           if(UnityEngine.Random.Range(0,2)== 0)
           {
-            material_2 = InventoryManager.GetIngotMaterial(ID);
+            material_2 = InventoryManager.GetIngotMaterial(level);
             mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
           }
           else
           {
-            material_2 = InventoryManager.GetClothMaterial(ID);
+            material_2 = InventoryManager.GetClothMaterial(level);
             mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
           }
         }
         else
         {
-          material_1 = InventoryManager.GetIngotMaterial(ID);
+          material_1 = InventoryManager.GetIngotMaterial(level);
           mat_amt_1 = GetMaterialAmount(true, e.type, material_1);
-          material_2 = InventoryManager.GetClothMaterial(ID);
+          material_2 = InventoryManager.GetClothMaterial(level);
           mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
         }
       }
@@ -2182,15 +2182,15 @@ public class BlacksmithMenu : MonoBehaviour
   private void GetBulkDismantleResult(Equipment e)
   {
     string tier = e.id[1].ToString() + e.id[2].ToString();
-    int ID = int.Parse(tier);
+    int level = int.Parse(tier);
     // if unupgraded
     if (e.enhanceLevel == 0)
     {
-      material_1 = InventoryManager.GetIngotMaterial(ID);
+      material_1 = InventoryManager.GetIngotMaterial(level);
       mat_amt_1 = GetMaterialAmount(true, e.type, material_1);
       if (e.type != EquipmentType.armor)
       {
-        material_2 = InventoryManager.GetClothMaterial(ID);
+        material_2 = InventoryManager.GetClothMaterial(level);
         mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
       }
       else
@@ -2205,19 +2205,19 @@ public class BlacksmithMenu : MonoBehaviour
       mat_amt_1 = UnityEngine.Random.Range(Mathf.CeilToInt(e.enhanceLevel / 2), e.enhanceLevel + 1);
       if (e.type == EquipmentType.armor)
       {
-        material_2 = InventoryManager.GetIngotMaterial(ID);
+        material_2 = InventoryManager.GetIngotMaterial(level);
         mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
       }
       else
       {
         if(UnityEngine.Random.Range(0, 2) == 0)
         {
-          material_2 = InventoryManager.GetIngotMaterial(ID);
+          material_2 = InventoryManager.GetIngotMaterial(level);
           mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
         }
         else
         {
-          material_2 = InventoryManager.GetClothMaterial(ID);
+          material_2 = InventoryManager.GetClothMaterial(level);
           mat_amt_2 = GetMaterialAmount(true, e.type, material_2);
         }
       }
@@ -2346,25 +2346,25 @@ public class BlacksmithMenu : MonoBehaviour
     {
       socketBtn.SetActive(true);
     }
-    string temp = string.Empty;
+    string jewelName = string.Empty;
     // The last character of the jewel id sets rarity: 'c' for common, 'r' for rare, 'e' for epic.
     switch (id[id.Length - 1])
     {
     case 'c':
-      temp += "[ffffff]";
+      jewelName += "[ffffff]";
       jewelR = Rarity.common;
       break;
     case 'r':
-      temp += "[00ffff]";
+      jewelName += "[00ffff]";
       jewelR = Rarity.rare;
       break;
     case 'e':
-      temp += "[ff7700]";
+      jewelName += "[ff7700]";
       jewelR = Rarity.epic;
       break;
     }
-    temp        += im.materialDatabase.GetItem(id).m_name;
-    s_jewelName.text = temp;
+    jewelName += im.materialDatabase.GetItem(id).m_name;
+    s_jewelName.text = jewelName;
     HideJewelInfo();
     if (id.Contains("courage"))
     {
@@ -2446,9 +2446,9 @@ public class BlacksmithMenu : MonoBehaviour
     {
       InventoryManager im = InventoryManager.instance;
       im.RerollSocketOption(selectedIndex, jewelType, jewelR, isSlotA);
-      Equipment temp = ScriptableObject.CreateInstance<Equipment>();
-      JsonUtility.FromJsonOverwrite(im.equipmentData[selectedIndex], temp);
-      eq[selectedIndex] = temp;
+      Equipment rerolled = ScriptableObject.CreateInstance<Equipment>();
+      JsonUtility.FromJsonOverwrite(im.equipmentData[selectedIndex], rerolled);
+      eq[selectedIndex] = rerolled;
       prevSelected      = eq[selectedIndex];
       InspectSocket(eq[selectedIndex]);
     }
@@ -2896,16 +2896,12 @@ public class BlacksmithMenu : MonoBehaviour
 
   private int GetGemAmount(string key)
   {
-    int retVal = 0;
-    retVal = im.materialDatabase.GetItem(key).amount;
-    return retVal;
+    return im.materialDatabase.GetItem(key).amount;
   }
 
   private float GetGemRate(string key)
   {
-    float retVal = 0;
-    retVal = im.materialDatabase.GetItem(key).value;
-    return retVal;
+    return im.materialDatabase.GetItem(key).value;
   }
 
   private void SetBoosterGui(bool resetSelected)
@@ -3216,17 +3212,17 @@ public class BlacksmithMenu : MonoBehaviour
     }
   }
 
-  private void SetBlueprint(GameObject[] obj, bool state)
+  private void SetBlueprint(GameObject[] tierObjects, bool state)
   {
     // An unassigned or empty tier list is ignored.
-    if(obj == null || obj.Length == 0)
+    if(tierObjects == null || tierObjects.Length == 0)
     {
       return;
     }
 
-    for (int i = 0; i < obj.Length; i++)
+    for (int i = 0; i < tierObjects.Length; i++)
     {
-      obj[i].SetActive(state);
+      tierObjects[i].SetActive(state);
     }
   }
 
