@@ -137,13 +137,13 @@ public class CompanionWindow : MonoBehaviour
         if (petFace != null)
             return;
         
-        Transform level = stats.transform.Find("PetInfo");
-        petFace = level.Find("Icon").GetComponent<UISprite>();
-        petName = level.Find("Name").GetComponent<UILabel>();
-        petExp = level.Find("exp").GetComponent<UISlider>();
-        petHunger = level.Find("hunger").GetComponent<UISlider>();
+        Transform petInfo = stats.transform.Find("PetInfo");
+        petFace = petInfo.Find("Icon").GetComponent<UISprite>();
+        petName = petInfo.Find("Name").GetComponent<UILabel>();
+        petExp = petInfo.Find("exp").GetComponent<UISlider>();
+        petHunger = petInfo.Find("hunger").GetComponent<UISlider>();
         petLevel = petExp.transform.Find("Level").GetComponent<UILabel>();
-        combatType = level.Find("Combat/Label").GetComponent<UILabel>();
+        combatType = petInfo.Find("Combat/Label").GetComponent<UILabel>();
         noCandyNotif = transform.Find("NoCandy").GetComponent<Animator>();
         petFullNotif = transform.Find("PetFull").GetComponent<Animator>();
         
@@ -161,9 +161,9 @@ public class CompanionWindow : MonoBehaviour
         if (petSkill)
             petSkill.SetActive(false);
         
-        Transform el = stats.transform.Find("PetInfo");
+        Transform petInfo = stats.transform.Find("PetInfo");
         // The child name must match the lowercase pet key, e.g. "Skills/sv/golem".
-        Transform pet = el.Find("Skills/sv/" + selected.ToLower());
+        Transform pet = petInfo.Find("Skills/sv/" + selected.ToLower());
         s_passive_valA = pet.Find("Passive/ValA/Val").GetComponent<UILabel>();
         s_auto_valA = pet.Find("Auto/ValA/Val").GetComponent<UILabel>();
         s_auto_valB = pet.Find("Auto/ValB/Val").GetComponent<UILabel>();
@@ -181,12 +181,12 @@ public class CompanionWindow : MonoBehaviour
         petName.text = "Flame Fox";
         petLevel.text = "Lv " + fox.level;
         // Fraction of the bar, e.g. 50 exp at level 3 gives 50/150 ≈ 0.33.
-        petExp.value = (float)fox.exp / (float)GetMaxXp(fox.level);
+        petExp.value = (float)fox.exp / GetMaxXp(fox.level);
         // Level 10 is the cap, so the bar shows empty there.
         if (fox.level == 10)
             petExp.value = 0;
         // Hunger is shown on a 0 to 100 scale.
-        petHunger.value = (float)fox.hunger / 100f;
+        petHunger.value = fox.hunger / 100f;
 
         // The passive is 10% per level, e.g. level 4 gives "40%".
         s_passive_valA.text = (fox.level * 10) + "%";
@@ -205,10 +205,10 @@ public class CompanionWindow : MonoBehaviour
         petFace.spriteName = "Pet_Golem";
         petName.text = "Wood Golem";
         petLevel.text = "Lv " + golem.level;
-        petExp.value = (float)golem.exp / (float)GetMaxXp(golem.level);
+        petExp.value = (float)golem.exp / GetMaxXp(golem.level);
         if (golem.level == 10)
             petExp.value = 0;
-        petHunger.value = (float)golem.hunger / 100f;
+        petHunger.value = golem.hunger / 100f;
 
         s_passive_valA.text = (golem.level * 10) + "%";
 
@@ -228,10 +228,10 @@ public class CompanionWindow : MonoBehaviour
         petFace.spriteName = "Pet_Fairy";
         petName.text = "Snow Fairy";
         petLevel.text = "Lv " + fairy.level;
-        petExp.value = (float)fairy.exp / (float)GetMaxXp(fairy.level);
+        petExp.value = (float)fairy.exp / GetMaxXp(fairy.level);
         if (fairy.level == 10)
             petExp.value = 0;
-        petHunger.value = (float)fairy.hunger / 100f;
+        petHunger.value = fairy.hunger / 100f;
 
         s_passive_valA.text = (fairy.level * 10) + "%";
 
@@ -423,17 +423,17 @@ public class CompanionWindow : MonoBehaviour
 
     public void ChangeCombatType()
     {
-        int num = PlayerPrefs.GetInt("petCombat");
-        num++;
+        int mode = PlayerPrefs.GetInt("petCombat");
+        mode++;
         // Cycles 0 → 1 → 2 → 0 through the three PetCombatType modes.
-        if (num > 2) num = 0;
-        PlayerPrefs.SetInt("petCombat", num);
-        SetCombatType(num);
+        if (mode > 2) mode = 0;
+        PlayerPrefs.SetInt("petCombat", mode);
+        SetCombatType(mode);
     }
 
-    void SetCombatType(int num)
+    void SetCombatType(int mode)
     {
-        PetCombatType type = (PetCombatType)num;
+        PetCombatType type = (PetCombatType)mode;
         string txt = string.Empty;
 
         switch (type)
