@@ -354,26 +354,26 @@ public class GearChanger : MonoBehaviour
     {
       id = 0;
     }
-    int ids = 0;
+    int costumeId = 0;
     if (ps.character == Character.Alaster)
     {
-      ids = gc.alasterCostume[id].id;
-      ChangeCostumeAlaster(ids);
+      costumeId = gc.alasterCostume[id].id;
+      ChangeCostumeAlaster(costumeId);
     }
     else if (ps.character == Character.Edna)
     {
-      ids = gc.ednaCostume[id].id;
-      ChangeCostumeEdna(ids);
+      costumeId = gc.ednaCostume[id].id;
+      ChangeCostumeEdna(costumeId);
     }
     else if (ps.character == Character.Louisa)
     {
-      ids = gc.louisaCostume[id].id;
-      ChangeCostumeLouisa(ids);
+      costumeId = gc.louisaCostume[id].id;
+      ChangeCostumeLouisa(costumeId);
     }
     else if (ps.character == Character.Soul)
     {
-      ids = gc.soulCostume[id].id;
-      ChangeCostumeSoul(ids);
+      costumeId = gc.soulCostume[id].id;
+      ChangeCostumeSoul(costumeId);
     }
   }
 
@@ -463,7 +463,7 @@ public class GearChanger : MonoBehaviour
     body.sharedMaterial = gc.GetCostumeEdna(id).mat_body;
     // Edna's branches use indices 0 to 5, so six DynamicBone components must be present.
     DynamicBone[] dyns = GetComponents<DynamicBone>();
-    EdnaViewer matCh = GetComponent<EdnaViewer>();
+    EdnaViewer ednaViewer = GetComponent<EdnaViewer>();
     if (id == 0)
     {
       book.SetActive(true);
@@ -523,9 +523,9 @@ public class GearChanger : MonoBehaviour
       dyns[4].enabled = true;
       dyns[5].enabled = true;
       zeravWing.sharedMaterial = darkWing;
-      if (matCh)
+      if (ednaViewer)
       {
-        matCh.OrbToPos2();
+        ednaViewer.OrbToPos2();
       }
       if (wyvernWingAnim)
       {
@@ -542,9 +542,9 @@ public class GearChanger : MonoBehaviour
       dyns[4].enabled = true;
       dyns[5].enabled = true;
       zeravWing.sharedMaterial = celesWing;
-      if (matCh)
+      if (ednaViewer)
       {
-        matCh.OrbToPos2();
+        ednaViewer.OrbToPos2();
       }
       if (wyvernWingAnim)
       {
@@ -563,9 +563,9 @@ public class GearChanger : MonoBehaviour
       dyns[3].enabled = false;
       dyns[4].enabled = false;
       dyns[5].enabled = false;
-      if (matCh)
+      if (ednaViewer)
       {
-        matCh.OrbToPos1();
+        ednaViewer.OrbToPos1();
       }
     }
   }
