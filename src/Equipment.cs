@@ -29,7 +29,6 @@ public class Equipment : ScriptableObject {
 	public int sellPrice; //this equipment price
 
 	public string GetJsonData(){
-		string json = JsonUtility.ToJson(this);
-		return json;
+		return JsonUtility.ToJson(this);
 	}
 }

@@ -27,7 +27,6 @@ public class Item : ScriptableObject {
 	public int sellPrice; //this item price
 
 	public string GetJsonData(){
-		string json = JsonUtility.ToJson(this);
-		return json;
+		return JsonUtility.ToJson(this);
 	}
 }
