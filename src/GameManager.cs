@@ -333,7 +333,7 @@ public class GameManager : MonoBehaviour
         switch (selected.ToLower())
         {
             case "edna":
-                activeCharacter = Instantiate(edna, spawnPoint.position, spawnPoint.rotation) as GameObject;
+                activeCharacter = Instantiate(edna, spawnPoint.position, spawnPoint.rotation);
                 alasterControlUI.SetActive(false);
                 louisaControlUI.SetActive(false);
                 soulControlUI.SetActive(false);
@@ -341,7 +341,7 @@ public class GameManager : MonoBehaviour
                 portraitTex.mainTexture = face_edna;
                 break;
             case "louisa":
-                activeCharacter = Instantiate(louisa, spawnPoint.position, spawnPoint.rotation) as GameObject;
+                activeCharacter = Instantiate(louisa, spawnPoint.position, spawnPoint.rotation);
                 louisaControlUI.SetActive(true);
                 alasterControlUI.SetActive(false);
                 ednaControlUI.SetActive(false);
@@ -349,7 +349,7 @@ public class GameManager : MonoBehaviour
                 portraitTex.mainTexture = face_louisa;
                 break;
             case "soul":
-                activeCharacter = Instantiate(soul, spawnPoint.position, spawnPoint.rotation) as GameObject;
+                activeCharacter = Instantiate(soul, spawnPoint.position, spawnPoint.rotation);
                 soulControlUI.SetActive(true);
                 soulBeads.SetActive(true);
                 alasterControlUI.SetActive(false);
@@ -358,7 +358,7 @@ public class GameManager : MonoBehaviour
                 portraitTex.mainTexture = face_soul;
                 break;
             default:
-                activeCharacter = Instantiate(alaster, spawnPoint.position, spawnPoint.rotation) as GameObject;
+                activeCharacter = Instantiate(alaster, spawnPoint.position, spawnPoint.rotation);
                 ednaControlUI.SetActive(false);
                 louisaControlUI.SetActive(false);
                 alasterControlUI.SetActive(true);
@@ -382,15 +382,15 @@ public class GameManager : MonoBehaviour
 
             switch (selectedPet) {
                 case "fox":
-                    activePetGO = Instantiate(pet_Fox, spawnPosition, Quaternion.identity) as GameObject;
+                    activePetGO = Instantiate(pet_Fox, spawnPosition, Quaternion.identity);
                     img_dn.spriteName = img_up.spriteName = "Pet_Fox";
                     break;
                 case "golem":
-                    activePetGO = Instantiate(pet_Golem, spawnPosition, Quaternion.identity) as GameObject;
+                    activePetGO = Instantiate(pet_Golem, spawnPosition, Quaternion.identity);
                     img_dn.spriteName = img_up.spriteName = "Pet_Golem";
                     break;
                 case "fairy":
-                    activePetGO = Instantiate(pet_Fairy, spawnPosition, Quaternion.identity) as GameObject;
+                    activePetGO = Instantiate(pet_Fairy, spawnPosition, Quaternion.identity);
                     img_dn.spriteName = img_up.spriteName = "Pet_Fairy";
                     break;
                 // An unknown pet name hides the ult button and spawns no pet, as with no pet.
@@ -533,7 +533,7 @@ public class GameManager : MonoBehaviour
         } else {
             go = furyAura;
         }
-        fury = Instantiate(go, Vector3.zero, go.transform.rotation) as GameObject;
+        fury = Instantiate(go, Vector3.zero, go.transform.rotation);
         fury.GetComponent<FollowObject>().SetTarget(ActivePlayer.instance.transform, Vector3.up * 0.01f);
     }
     public void DeactivateFury() {

@@ -38,7 +38,7 @@ public class HpBarManager : MonoBehaviour {
 	public GameObject CreateCustom(Transform t, GameObject prefab)
 	{
 		Vector3 offset = prefab.transform.position;
-		GameObject go = Instantiate(prefab, t.position + offset, prefab.transform.rotation) as GameObject;
+		GameObject go = Instantiate(prefab, t.position + offset, prefab.transform.rotation);
 		go.AddComponent<FollowObject>().SetTarget(t, offset);
 		return go;
 	}
